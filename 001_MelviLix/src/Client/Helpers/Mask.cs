@@ -1,0 +1,13 @@
+namespace MelviLix.Client.Helpers
+{
+    public enum Mask
+	{
+		None,
+		DateOnly,
+		PhoneWithArea,
+		IpAddress,
+		SSN,
+		Decimal,
+		Digit
+	}
+}

@@ -1,0 +1,15 @@
+namespace MelviLix.Client.Panels
+{
+    public enum ConnectionStatusFormState
+    {
+        CancelEnabled,
+        CancelDisabled,
+        Connected,
+        LoginError,
+        DownloadNewVersion,
+        UpdatePlugins,
+        Confirmation,
+        Error,
+        Close
+    }
+}

@@ -1,0 +1,9 @@
+using MelviLix.Client.Data;
+
+namespace MelviLix.Client.Panels
+{
+    public interface IConnectionPanelForm
+    {
+        void ShowPanel(ProfilePanel host);
+    }
+}

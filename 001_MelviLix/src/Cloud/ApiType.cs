@@ -1,0 +1,8 @@
+namespace MelviLix.Cloud
+{
+    public enum ApiType
+    {
+        GoogleSmartHome,
+        Alexa
+    }
+}

@@ -1,0 +1,4 @@
+namespace MelviLix.Cloud.Weather
+{
+    public enum WeatherUnit { Metric, US }
+}

@@ -1,0 +1,8 @@
+namespace MelviLix.Common
+{
+    public enum EndiannessEnum
+    {
+        LittleEndian,
+        BigEndian
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelviLix.Common
+{
+    public enum ImportActionEnum
+    {
+        Add,
+        Replace,
+        Merge,
+        Upload
+    }
+}

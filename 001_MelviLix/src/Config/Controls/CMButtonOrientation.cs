@@ -1,0 +1,9 @@
+namespace MelviLix.Config.Controls
+{
+    public enum CMButtonOrientation
+    {
+        Auto,
+        Horizontal,
+        Vertical
+    }
+}

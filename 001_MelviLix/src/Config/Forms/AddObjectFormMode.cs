@@ -1,0 +1,9 @@
+namespace MelviLix.Config.Forms
+{
+    public enum AddObjectFormMode
+    {
+        Devices,
+        Tasks,
+        Themes
+    }
+}

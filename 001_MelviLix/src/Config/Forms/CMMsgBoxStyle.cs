@@ -1,0 +1,8 @@
+namespace MelviLix.Config.Forms
+{
+    public enum CMMsgBoxStyle
+    {
+        Error,
+        Warning 
+    }
+}

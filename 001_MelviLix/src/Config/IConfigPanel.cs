@@ -1,0 +1,9 @@
+using MelviLix.Node.Common;
+
+namespace MelviLix.Config
+{
+    public interface IConfigPanel
+    {
+        void LoadPanel(NodeHost selectedObject);
+    }
+}

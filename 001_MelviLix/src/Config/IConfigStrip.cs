@@ -1,0 +1,9 @@
+using MelviLix.Node.Common;
+
+namespace MelviLix.Config
+{
+    public interface IConfigStrip
+    {
+        void LoadPanel(NodeHost selectedObject);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelviLix.Data
+{
+    public enum EventType
+    {
+        Event,
+        Alert,
+        Message,
+        CriticalAlert
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+namespace MelviLix.Data
+{
+    [Serializable]
+    public enum License2Status
+    {
+        Valid,
+        NotRegistered,
+        Exceeded,
+        SignatureError,
+        WrongID,
+        Revoked
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelviLix.Data
+{
+    public class ProfileUrlData
+    {
+        public string AccessID { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace MelviLix.Data
+{
+    [Serializable]
+    public enum UserType
+    {
+        Administrator,
+        SuperUser,
+        User,
+        Guest,
+    }
+}

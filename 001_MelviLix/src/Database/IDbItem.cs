@@ -1,0 +1,7 @@
+namespace MelviLix.Database
+{
+    public interface IDbItem
+    {
+        long ID { get; set; }
+    }
+}

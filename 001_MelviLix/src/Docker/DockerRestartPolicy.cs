@@ -1,0 +1,10 @@
+namespace MelviLix.Docker
+{
+    public enum DockerRestartPolicy
+    {
+        No,
+        OnFailure,
+        Always,
+        UnlessStopped,
+    }
+}

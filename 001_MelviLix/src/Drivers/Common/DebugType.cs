@@ -1,0 +1,9 @@
+namespace MelviLix.Drivers.Common
+{
+    public enum DebugType
+    {
+        Bytes,
+        ASCII,
+        UTF8
+    }
+}

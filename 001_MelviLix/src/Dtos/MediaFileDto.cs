@@ -1,0 +1,7 @@
+namespace MelviLix.Dtos;
+
+public record MediaFileDto
+{
+    public required long NodeItemId { get; set; }
+    public required string RelativeMediaPath { get; set; }
+}

@@ -1,0 +1,6 @@
+namespace MelviLix.Dtos;
+
+public record NodeItemConfigDto: NodeItemDto
+{
+    public bool HasReferencesInError { get; set; }
+}

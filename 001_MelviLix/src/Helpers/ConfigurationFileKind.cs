@@ -1,0 +1,12 @@
+namespace MelviLix.Helpers
+{
+    public enum ConfigurationFileKind
+    {
+        Unknown,
+        Backup,
+        Export,
+        LegacyBackup,
+        LegacyExport,
+        Zip
+    }
+}

@@ -1,0 +1,13 @@
+using MelviLix.Node.Common;
+using MelviLix.Node.UniversalDeviceType.Devices;
+using System.Collections.Concurrent;
+
+namespace MelviLix.Helpers
+{
+    public static class GlobalFlags
+    {
+        public static bool BypassAuthentication { get; set; } = false;
+
+        public static bool PreventMessaging { get; set; } = false;
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelviLix.Helpers.Hardware
+{
+    public static class Firewall
+    {
+        public enum PortType
+        {
+            TCP,
+            UDP
+        }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelviLix.Helpers
+{
+    public enum ParserTypeEnum
+    {
+        Text,
+        Json,
+        Xml
+    }
+}

@@ -1,0 +1,8 @@
+namespace MelviLix.Helpers.Serialization
+{
+    public enum NORSAVANSerializerContextEnum
+    {
+        Default,
+        Db
+    }
+}

@@ -1,0 +1,11 @@
+namespace MelviLix.Helpers
+{
+    public enum ShowFilter
+    {
+        Functions,
+        ReadableProperties,
+        WritableProperties,
+        ReadableAndWritableProperties,
+        FunctionsAndWritableProperties
+    }
+}

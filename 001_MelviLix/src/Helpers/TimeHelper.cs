@@ -1,0 +1,18 @@
+using System;
+
+namespace MelviLix.Helpers
+{
+
+	public static class TimeHelper
+	{
+
+		public static long GetJSTicks(DateTime time)
+
+		{
+			TimeSpan t = time.Subtract(new DateTime(1970, 1, 1));
+
+			return (long)t.TotalMilliseconds;
+		}
+
+	}
+}

@@ -1,0 +1,11 @@
+namespace MelviLix.Interfaces
+{
+    public enum BackupResult
+    {
+        Created,
+        Cancelled,
+        Failed,
+        ConnectionLost,
+        ServerBusy,
+    }
+}

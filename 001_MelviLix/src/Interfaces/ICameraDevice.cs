@@ -1,0 +1,7 @@
+namespace MelviLix.Interfaces
+{
+    public interface ICameraDevice
+    {
+        void StartStream(System.IO.Stream workSocket);
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Interfaces
+{
+    public interface IConfigMain
+    {
+        IConfig IConfigPanel { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace MelviLix.Interfaces
+{
+    public delegate void ControlValueChangedDelegate(string value);
+
+    public interface IControlNode
+    {
+        event ControlValueChangedDelegate ControlValueChanged;
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Interfaces
+{
+    public interface IHideable
+    {
+        bool IsHidden { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using MelviLix.Node.Common;
+
+namespace MelviLix.Interfaces
+{
+    public interface IImagesEditor
+    {
+        void RefreshSubNodes(NodeHost nh);
+    }
+}

@@ -1,0 +1,9 @@
+using MelviLix.Log.Data;
+
+namespace MelviLix.Interfaces
+{
+    public interface IKNXForm
+    {
+        void WriteDebug(DebugLogSourceType type, string msg);
+    }
+}

@@ -1,0 +1,10 @@
+namespace MelviLix.Log.Common
+{
+
+    public enum MessageType
+    {
+        Event,
+        Alert,
+        Error
+    }
+}

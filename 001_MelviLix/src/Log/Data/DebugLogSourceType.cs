@@ -1,0 +1,10 @@
+namespace MelviLix.Log.Data
+{
+    public enum DebugLogSourceType
+    {
+        Write,
+        Read,
+        Info,
+        Exception
+    }
+}

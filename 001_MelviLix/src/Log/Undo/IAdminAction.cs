@@ -1,0 +1,10 @@
+using MelviLix.Log.Data;
+
+namespace MelviLix.Log.Undo
+{
+    public interface IAdminAction : IAction
+    {
+        AdminLogSourceType LogType();
+        string ToShortString();
+    }
+}

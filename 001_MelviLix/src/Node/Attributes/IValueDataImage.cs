@@ -1,0 +1,9 @@
+using MelviLix.References;
+
+namespace MelviLix.Node.Attributes
+{
+    public interface IValueDataImage
+    {
+        ImageReference Image { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Node.Attributes
+{
+    public interface IValueSettable
+    {
+        bool ButtonSettable { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Node.Common
+{
+    public interface IUnresolvedNode
+    {
+        string UnresolvedNodeObject { get; set; }
+    }
+}

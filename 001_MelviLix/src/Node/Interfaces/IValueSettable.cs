@@ -1,0 +1,7 @@
+namespace MelviLix.Node.Interfaces
+{
+    public interface IValueSettable
+    {
+        bool ButtonSettable { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Obsolete
+{
+    public interface IConvertFunctionName
+    {
+        string ConvertFuntionName(string name);
+    }
+}

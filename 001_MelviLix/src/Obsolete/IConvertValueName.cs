@@ -1,0 +1,7 @@
+namespace MelviLix.Obsolete
+{
+    public interface IConvertValueName
+    {
+        string ConvertValueName(string name);
+    }
+}

@@ -1,0 +1,4 @@
+namespace MelviLix.References.Common
+{
+    public delegate void ObjectPropertyChangedDelagate(string deviceName, string propertyName, object value);
+}

@@ -1,0 +1,4 @@
+namespace MelviLix.References.Common
+{
+    public delegate void ObjectPropertyChangedDelegate(string deviceName, string propertyName, object value);
+}

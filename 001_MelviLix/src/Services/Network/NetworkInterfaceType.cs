@@ -1,0 +1,8 @@
+namespace MelviLix.Services.Network
+{
+    public enum NetworkInterfaceType
+    {
+        Ethernet,
+        WiFi
+    }
+}

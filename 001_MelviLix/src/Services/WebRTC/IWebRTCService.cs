@@ -1,0 +1,7 @@
+namespace MelviLix.Services.WebRTC
+{
+    public interface IWebRTCService
+    {
+        WebRTCSession GetSession();
+    }
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace MelviLix.Services.WebRTC;
+[Serializable]
+public class WebRTCOffer : WebRTCOfferBase
+{
+    public string HostPath;
+}

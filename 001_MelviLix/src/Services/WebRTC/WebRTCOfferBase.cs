@@ -1,0 +1,18 @@
+using System;
+using MelviLix.Data;
+using MelviLix.Settings;
+
+namespace MelviLix.Services.WebRTC;
+
+[Serializable]
+public class WebRTCOfferBase
+{
+    public WebRTCOfferBase()
+    {
+        this.Id = Guid.NewGuid().ToString();
+    }
+    
+    public string Id;
+    public string SDPOffer;
+    public string SDPAnswer;
+}

@@ -1,0 +1,7 @@
+namespace MelviLix.Validators
+{
+    public interface IAutoCorrectAttribute
+    {
+        object GetCorrectedValue(object value);
+    }
+}

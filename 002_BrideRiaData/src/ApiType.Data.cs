@@ -1,0 +1,6 @@
+namespace BrideRia.Data;
+
+public enum ApiType
+{
+    GoogleSmartHome, AmazonAlexa
+}

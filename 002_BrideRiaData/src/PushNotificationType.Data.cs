@@ -1,0 +1,6 @@
+namespace BrideRia.Data;
+
+public enum PushNotificationType
+{
+    Alert, CriticalAlert, Event
+}

@@ -1,0 +1,7 @@
+namespace BrideRia.Data.Users;
+
+[Serializable]
+public enum UserType
+{
+    Administrator, SuperUser, User, Guest
+}

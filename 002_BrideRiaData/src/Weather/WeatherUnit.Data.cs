@@ -1,0 +1,6 @@
+namespace BrideRia.Data.Weather;
+
+public enum WeatherUnit
+{
+    Metric, US
+}

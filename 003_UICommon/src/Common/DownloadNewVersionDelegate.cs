@@ -1,0 +1,4 @@
+namespace UICommon.Common
+{
+    public delegate void DownloadNewVersionDelegate();
+}

@@ -1,0 +1,10 @@
+using NuGet.Versioning;
+
+namespace UICommon.Common
+{
+    public interface IInstall
+    {
+        SemanticVersion ServerVersion { get; set; }
+        string AppName { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace UICommon.Controls
+{
+    public enum CMButtonOrientation
+    {
+        Auto, Horizontal, Vertical
+    }
+}

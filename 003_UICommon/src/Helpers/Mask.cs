@@ -1,0 +1,13 @@
+namespace UICommon.Helpers
+{
+    public enum Mask
+    {
+        None,
+        DateOnly, 
+        PhoneWithArea,
+        IpAddress,
+        SSN,
+        Decimal,
+        Digit
+    }
+}

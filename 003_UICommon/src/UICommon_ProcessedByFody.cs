@@ -1,0 +1,5 @@
+class UICommon_ProcessedByFody
+{
+	internal const string FodyVersion = "6.9.2.0";
+	internal const string PropertyChanged = "4.1.0.0";
+}
