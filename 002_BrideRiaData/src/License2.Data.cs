@@ -348,9 +348,10 @@ public class License2 : ISerializable
             {
                 RSAalg.ImportCspBlob(pKey);
             }
-            catch (System.Security.Cryptography.CryptographicException)
+            catch (Exception)
             {
-                // Without the signer's key no signature verifies.
+                // A key blob that does not import (Mono throws other than CryptographicException for it):
+                // without the signer's key no signature verifies.
                 return false;
             }
             using (var shaM = System.Security.Cryptography.SHA1.Create())

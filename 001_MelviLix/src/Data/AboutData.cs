@@ -14,7 +14,7 @@ namespace MelviLix.Data
             get => Version.ToString();
         }
 
-        public License2 License { get; set; }
+        public BrideRia.Data.License2 License { get; set; }
         public string? Brand { get; set; } = "";
         public string? Website { get; set; } = "";
         public string? Url { get; set; } = "";

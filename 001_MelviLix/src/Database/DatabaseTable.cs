@@ -62,7 +62,7 @@ namespace MelviLix.Database
             {
                 using (DbContext db = GetDb())
                 {
-                    filter.Skip = Math.Max(0, db.Set<T>().Count() - (filter.CurrentPage * filter.Limit) - filter.Limit);
+                    filter.Skip = Math.Max(0, db.Set<T>().Count() - filter.Offset - filter.Limit);
                     return db.Set<T>().Skip(filter.Skip).Take(filter.Limit).ToList();
                 }
             }
@@ -88,6 +88,40 @@ namespace MelviLix.Database
                 CanAccess.Release();
             }
         }
+        public virtual void AddItem(T item)
+        {
+            CanAccess.Wait();
+            try
+            {
+                using (DbContext db = GetDb())
+                {
+                    db.Set<T>().Add(item);
+                    db.SaveChanges();
+                }
+            }
+            finally
+            {
+                CanAccess.Release();
+            }
+        }
+
+        public virtual void AddItems(List<T> items)
+        {
+            CanAccess.Wait();
+            try
+            {
+                using (DbContext db = GetDb())
+                {
+                    db.Set<T>().AddRange(items);
+                    db.SaveChanges();
+                }
+            }
+            finally
+            {
+                CanAccess.Release();
+            }
+        }
+
         public virtual async Task AddItemsAsync(List<T> items, CancellationToken cancellationToken)
         {
             await CanAccess.WaitAsync(cancellationToken);
@@ -140,7 +174,7 @@ namespace MelviLix.Database
             // This disconnects the existing connections
             using (DbContext db = this.GetDb())
             {
-                SqliteConnection.ClearPool((SqliteConnection)db.Database.GetDbConnection());
+                db.Database.CloseConnection();
             }
         }
 
@@ -158,16 +192,54 @@ namespace MelviLix.Database
                     {
                         int toDelete = count - rowsLimit;
 
-                        await db.Set<T>()
-                            .OrderBy(e => ((LogDataCommon)(object)e).Time)
+                        List<long> ids = await db.Set<T>()
+                            .OrderBy(e => EF.Property<DateTime>(e, nameof(LogDataCommon.Time)))
                             .Take(toDelete)
-                            .ExecuteDeleteAsync(cancellationToken);
+                            .Select(e => e.ID).ToListAsync(cancellationToken);
+                        db.Set<T>().RemoveRange(ids.Select(id => new T { ID = id }));
+                        await db.SaveChangesAsync(cancellationToken);
                     }
                 }
             }
             finally
             {
                 CanAccess.Release();
+            }
+        }
+
+        public void DeleteExceedingByTime(int rowsLimit)
+        {
+            CanAccess.Wait();
+            try
+            {
+                using (DbContext db = GetDb())
+                {
+                    int count = db.Set<T>().Count();
+
+                    if (count > rowsLimit)
+                    {
+                        List<long> ids = db.Set<T>()
+                            .OrderBy(e => EF.Property<DateTime>(e, nameof(LogDataCommon.Time)))
+                            .Take(count - rowsLimit)
+                            .Select(e => e.ID).ToList();
+                        db.Set<T>().RemoveRange(ids.Select(id => new T { ID = id }));
+                        db.SaveChanges();
+                    }
+                }
+            }
+            finally
+            {
+                CanAccess.Release();
+            }
+        }
+
+        // Microsoft.Data.Sqlite 3.1 keeps no connection pool: a connection releases the database file
+        // when it closes, so closing the connection is what clearing the pool comes to.
+        public void ClearConnectionPool()
+        {
+            using (DbContext db = GetDb())
+            {
+                db.Database.CloseConnection();
             }
         }
 

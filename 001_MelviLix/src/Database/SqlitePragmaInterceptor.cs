@@ -32,7 +32,7 @@ public sealed class SqlitePragmaInterceptor : DbConnectionInterceptor
         ConnectionEndEventData eventData,
         CancellationToken cancellationToken = default)
     {
-        await using var command = connection.CreateCommand();
+        using var command = connection.CreateCommand();
         command.CommandText = BuildPragmaSql();
         await command.ExecuteNonQueryAsync(cancellationToken);
     }

@@ -2,7 +2,6 @@
 using MelviLix.Helpers.Serialization.Converters;
 using MelviLix.Node.Common;
 using MelviLix.Object.Attributes;
-using MelviLix.Object.Common;
 using MelviLix.References.Common;
 using System.ComponentModel;
 using System.Runtime.Serialization;
@@ -12,7 +11,7 @@ using System.Text.Json.Serialization;
 namespace MelviLix.Drawing
 {
     [Serializable]
-    [Editor("Helpers.CMColorEditor")]
+    [MelviLix.Object.Attributes.Editor("Helpers.CMColorEditor")]
     [TypeConverter(typeof(ColorConverter))]
     [JsonConverter(typeof(MelviLix.Helpers.Serialization.Converters.ColorConverter))]
     public class Color : ReferenceBase

@@ -30,6 +30,7 @@ namespace MelviLix.Drivers
             mBusHandle = SMBusWrapper.OpenBus(mBusFileName);
             mDevice.WriteDebug(DebugLogSourceType.Info, "Bus opened.");
             await base.OpenAsync();
+            ConnectionEstablished();
         }
 
         protected override async Task CloseAsync()

@@ -8,6 +8,7 @@ using MelviLix.Log.Data;
 using MelviLix.Node.Common;
 using System.IO.Ports;
 using MelviLix.Helpers.Hardware;
+using System.Runtime.InteropServices;
 
 namespace MelviLix.Drivers
 {
@@ -71,6 +72,7 @@ namespace MelviLix.Drivers
 
                 WaitForData();
                 await base.OpenAsync();
+                ConnectionEstablished();
             }
             else
             {
@@ -207,9 +209,9 @@ namespace MelviLix.Drivers
         {
             List<string> ports;
 
-            if (OperatingSystem.IsLinux())
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                 ports = GetPortNamesLinux();
-            else if (OperatingSystem.IsWindows())
+            else if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 ports = GetPortNamesWindows();
             else
                 throw new PlatformNotSupportedException("Serial ports are supported only on Linux and Windows.");
@@ -225,10 +227,10 @@ namespace MelviLix.Drivers
         /// <returns>true if exists, false if not</returns>
         public static bool SerialPortExists(string comPort)
         {
-            if (OperatingSystem.IsLinux())
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Linux))
                 return System.IO.File.Exists(comPort);
 
-            if (OperatingSystem.IsWindows())
+            if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows))
                 return GetPortNamesWindows().Any(x => x == comPort);
 
             throw new PlatformNotSupportedException("Serial ports are supported only on Linux and Windows.");

@@ -48,7 +48,7 @@ namespace MelviLix.Drivers
         /// </summary>
         protected virtual Task ConnectSocketAsync(TcpClient client, CancellationToken ct)
         {
-            return client.ConnectAsync(mAddress, mPort, ct).AsTask();
+            return Task.WhenAny(client.ConnectAsync(mAddress, mPort), Task.Delay(-1, ct)).Unwrap();
         }
 
         protected override async Task OpenAsync()
@@ -86,6 +86,7 @@ namespace MelviLix.Drivers
 
             await base.OpenAsync();
             WaitForData();
+            ConnectionEstablished();
         }
 
         protected override async Task CloseAsync()

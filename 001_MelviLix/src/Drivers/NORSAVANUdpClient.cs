@@ -53,6 +53,7 @@ namespace MelviLix.Drivers
                 WaitForData();
 
                 await base.OpenAsync();
+                ConnectionEstablished();
             }
             catch (Exception ex)
             {

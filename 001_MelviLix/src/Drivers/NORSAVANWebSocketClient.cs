@@ -78,6 +78,7 @@ namespace MelviLix.Drivers
                 {
                     _ = ReceiveAsync();
                     await base.OpenAsync();
+                    ConnectionEstablished();
                 }
                 else
                     Reconnect("Remote host not reachable.", 30000);

@@ -22,7 +22,7 @@ namespace MelviLix.Dtos
         List<EnumItem> _Descriptions;
         bool _UnitEdit;
         public string Name { get => _Name; set => _Name = value; }
-        [System.Text.Json.Serialization.JsonConverter(typeof(TypeConverter))]
+        [System.Text.Json.Serialization.JsonConverter(typeof(Helpers.Serialization.Converters.TypeToStringConverter))]
         public Type ValueType { get => _ValueType; set => _ValueType = value; }
         public object Value { get => _Value; set => _Value = value; }
         public DateTime LastChange { get => _LastChange; set => _LastChange = value; }

@@ -138,7 +138,7 @@ namespace MelviLix.Helpers
         {
             // Only the first two comma-separated fragments make up the lookup key (namespace.Class, AssemblyName).
             // Everything after (Version=..., PublicKeyToken=...) is noise for the lookup.
-            return string.Join(",", assemblyQualifiedName.Split(",").Take(2));
+            return string.Join(",", assemblyQualifiedName.Split(',').Take(2));
         }
 
         /// <summary>

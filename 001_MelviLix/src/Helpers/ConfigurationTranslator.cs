@@ -1,6 +1,4 @@
 using MelviLix.Interfaces;
-using MelviLix.Node.UniversalDeviceType.Connections;
-using MelviLix.Node.UniversalDeviceType.Devices;
 using System.Globalization;
 
 namespace MelviLix.Helpers
@@ -56,7 +54,7 @@ namespace MelviLix.Helpers
                 {
                     string translatedValue = GetTranslatedValue(entry, languageCode);
 
-                    result.TryAdd(entry.Key, translatedValue);
+                    if (!result.ContainsKey(entry.Key)) result.Add(entry.Key, translatedValue);
                 }
             }
             catch
@@ -66,7 +64,7 @@ namespace MelviLix.Helpers
 
             return result;
         }
-        private static string GetTranslatedValue(Translations.TranslationData entry, string twoLetterISOLanguageName)
+        private static string GetTranslatedValue(MelviLix.Translations.TranslationData entry, string twoLetterISOLanguageName)
         {
             var translatedValue = entry.Key;
             entry.TryGetTranslation(twoLetterISOLanguageName.ToLower(), out var translation);

@@ -6,6 +6,7 @@ using System.Runtime.Serialization;
 
 namespace MelviLix.Helpers
 {
+    using Object = System.Object;
     public class CultureInfoSurrogate : ISerializationSurrogate
     {
       

@@ -1,5 +1,4 @@
 using MelviLix.Node.Common;
-using MelviLix.Node.UniversalDeviceType.Devices;
 using System.Collections.Concurrent;
 
 namespace MelviLix.Helpers

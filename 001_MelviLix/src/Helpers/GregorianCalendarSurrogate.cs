@@ -3,6 +3,7 @@ using System.Runtime.Serialization;
 
 namespace MelviLix.Helpers
 {
+    using Object = System.Object;
     public class GregorianCalendarSurrogate : ISerializationSurrogate
     {
         public void GetObjectData(Object obj, SerializationInfo info, StreamingContext context)

@@ -6,7 +6,7 @@ namespace MelviLix.Helpers
 	public static class TimeHelper
 	{
 
-		public static long GetJSTicks(DateTime time)
+		public static long GetJSTicks(this DateTime time)
 
 		{
 			TimeSpan t = time.Subtract(new DateTime(1970, 1, 1));

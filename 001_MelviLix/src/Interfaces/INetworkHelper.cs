@@ -7,8 +7,6 @@ namespace MelviLix.Interfaces
 {
     public interface INetworkHelper
     {
-        public const string LocationServicesBlocked = "__LOCATION_SERVICES_BLOCKED__";
-
         NetworkAdapterSettings GetDefaultAdapter();
 
         List<NetworkInterface> GetInterfaces();
@@ -23,5 +21,10 @@ namespace MelviLix.Interfaces
         void Connect(string interfaceName, string ssid, string password);
         void Disconnect(string interfaceName);
         string GetWifiNetwork(string interfaceName);
+    }
+
+    public static class NetworkHelperConstants
+    {
+        public const string LocationServicesBlocked = "__LOCATION_SERVICES_BLOCKED__";
     }
 }

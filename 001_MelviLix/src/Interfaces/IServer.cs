@@ -83,5 +83,8 @@ namespace MelviLix.Interfaces
         System.Threading.Tasks.Task RemoveNodeAsync(long nodeId);
         void SaveValue(NodeHost host, string valueName);
         System.Threading.Tasks.Task MoveNodeAsync(long nodeId, long parentId, uint index);
+        string AppDir { get; }
+        void SendIceCandidate(MelviLix.Services.WebRTC.IceCandidateData data);
+        void ClientStart(MelviLix.Services.WebRTC.ServerConnect par);
     }
 }

@@ -92,7 +92,7 @@ namespace MelviLix.Log
             int maxSize = 100000;
             int pruneSize = (int)((double)maxSize * 0.1);
 
-            if (!Helpers.Hardware.OS.Mono)
+            if (!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 try
                 {
@@ -183,7 +183,7 @@ namespace MelviLix.Log
 
         public bool ExecuteNonQuery(string sqlQuery, Dictionary<string, SQLiteDBParameterTypeValuePair> parameters)
         {
-            if (!Helpers.Hardware.OS.Mono)
+            if (!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 try
                 {
@@ -237,7 +237,7 @@ namespace MelviLix.Log
 
         public int ExecuteInsertQuery(string sqlQuery, Dictionary<string, SQLiteDBParameterTypeValuePair> parameters)
         {
-            if (!Helpers.Hardware.OS.Mono)
+            if (!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 try
                 {
@@ -303,7 +303,7 @@ namespace MelviLix.Log
 
         public object ExecuteSQLScalar(string sqlQuery, Dictionary<string, SQLiteDBParameterTypeValuePair> parameters)
         {
-            if (!Helpers.Hardware.OS.Mono)
+            if (!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 try
                 {
@@ -355,7 +355,7 @@ namespace MelviLix.Log
 
         public DataTable ExecuteSQL(string sqlQuery, Dictionary<string, SQLiteDBParameterTypeValuePair> parameters)
         {
-            if (!Helpers.Hardware.OS.Mono)
+            if (!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 var results = new DataTable();
                 try
@@ -417,7 +417,7 @@ namespace MelviLix.Log
 
         public void SaveTable(DataTable dt)
         {
-            if(!Helpers.Hardware.OS.Mono)
+            if(!MelviLix.Helpers.Hardware.OS.Mono)
             {
                 try
                 {
@@ -502,7 +502,7 @@ namespace MelviLix.Log
                                     DateTime currTime = DateTime.Now;
                                     command.Parameters.Add(key, DbType.String).Value = 
                                         (currTime).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-                                    LogUpdates.UpdatelastTime(asyncObj, currTime);
+                                    LogUpdates.UpdateLastTime(asyncObj, currTime);
                                 }
                                 else
                                 {
@@ -552,7 +552,7 @@ namespace MelviLix.Log
                                 DateTime currTime = DateTime.Now;
                                 command.Parameters.Add(key, DbType.String).Value =
                                     (currTime).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture);
-                                LogUpdates.UpdatelastTime(asyncObj, currTime);
+                                LogUpdates.UpdateLastTime(asyncObj, currTime);
                             }
                             else
                             {

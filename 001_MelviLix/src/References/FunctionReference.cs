@@ -10,7 +10,7 @@ using MelviLix.References.Common;
 namespace MelviLix.References
 {
     [Serializable]
-    [Editor("Tasks.TypeEditors.FunctionReferenceEditor")]
+    [MelviLix.Object.Attributes.Editor("Tasks.TypeEditors.FunctionReferenceEditor")]
     public class FunctionReference : ReferenceBase
     {
         private string _functionName;

@@ -13,7 +13,7 @@ using MelviLix.References.Common;
 namespace MelviLix.References
 {
     [Serializable]
-    [Editor("TypeEditors.ImagePathTypeEditor")]
+    [MelviLix.Object.Attributes.Editor("TypeEditors.ImagePathTypeEditor")]
     [TypeConverter(typeof(ImageReferenceConverter))]
     public class ImageReference : ReferenceBase
     {
@@ -145,7 +145,7 @@ namespace MelviLix.References
         {
             if (!string.IsNullOrEmpty(this.InternalImageName))
             {
-                return $@"InternalImage?path={HttpUtility.UrlEncode(this.ObjectName.Replace(@"\", @"/"))}&name={HttpUtility.UrlEncode(this.InternalImageName.Replace(@"\", " / "))}& _={LastChange.GetJSTicks()}";
+                return $@"InternalImage?path={HttpUtility.UrlEncode(this.ObjectName.Replace(@"\", @"/"))}&name={HttpUtility.UrlEncode(this.InternalImageName.Replace(@"\", @"/"))}&_={LastChange.GetJSTicks()}";
             }
 
             if (!string.IsNullOrEmpty(this.ObjectName))

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.Json.Serialization;
 using MelviLix.Helpers.Namespace;
 using MelviLix.Services;
-using MelviLix.Wrappers;
 
 namespace MelviLix.Translations
 {

@@ -51,7 +51,7 @@ namespace UICommon.Connection
 
         public async Task DisconnectAsync()
         {
-            await mCancellationTokenSource.CancelAsync();
+            mCancellationTokenSource.Cancel();
 
             if (mConnectionTask != null)
             {
@@ -116,7 +116,7 @@ namespace UICommon.Connection
             SetConnectionStatus(ConnectionStatusFormState.CancelEnabled, mResourceManager.GetString("Updating") + " " + MelviLix.Helpers.Instance.GlobalVariables.AssemblyTitle + ".");
 
             string name = mInstallInfo.AppName + "Setup.msi";
-            using (var client = new HttpClient() { BaseAddress = new Uri("https://storage.example/"), DefaultRequestVersion = System.Net.HttpVersion.Version20, DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower })
+            using (var client = new HttpClient() { BaseAddress = new Uri("https://storage.example/") })
             {
                 Stream inputStream;
                 HttpResponseMessage test = await client.GetAsync($"bosbuild/{mInstallInfo.ServerVersion}/{name}", HttpCompletionOption.ResponseHeadersRead);
@@ -194,7 +194,7 @@ namespace UICommon.Connection
             }
 
             string bundleFileName;
-            using (var client = new HttpClient { DefaultRequestVersion = System.Net.HttpVersion.Version20, DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower })
+            using (var client = new HttpClient())
             {
                 HttpResponseMessage bundleResponse = await client.GetAsync(bundleUri, HttpCompletionOption.ResponseHeadersRead, token);
 
@@ -203,7 +203,7 @@ namespace UICommon.Connection
                     throw new InstallerNotAvailableException(notAvailableMessage);
                 }
 
-                using var inputStream = await bundleResponse.Content.ReadAsStreamAsync(token);
+                using var inputStream = await bundleResponse.Content.ReadAsStreamAsync();
                 bundleFileName = bundleUri.Segments.Last();
                 using (Stream outputStream = File.Create(localApplicationPath + "\\" + bundleFileName))
                 {
@@ -211,7 +211,7 @@ namespace UICommon.Connection
                     int bytesRead;
                     while ((bytesRead = await inputStream.ReadAsync(buffer, 0, 4096, token)) > 0)
                     {
-                        await outputStream.WriteAsync(buffer.AsMemory(0, bytesRead), token);
+                        await outputStream.WriteAsync(buffer, 0, bytesRead, token);
                     }
                 }
 

@@ -1,7 +1,9 @@
 using MelviLix.Config.Helpers;
 using System.ComponentModel;
+using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
+using System.Windows.Forms;
 
 namespace UICommon.Controls
 {

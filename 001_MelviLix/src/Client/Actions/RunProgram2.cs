@@ -34,6 +34,20 @@ public class RunProgram2 : ISerializable
 
     public RunProgram2(SerializationInfo info, StreamingContext ctxt)
     {
+        WinEnable = info.GetBoolean("WinEnable");
+        WinProgramName = info.GetString("WinProgramName");
+        WinProgramArguments = info.GetString("WinProgramArguments");
+        WinWorkingDirectory = info.GetString("WinWorkingDirectory");
+
+        AndroidEnable = (AndroidProgStartEnable)info.GetValue("AndroidEnable", typeof(AndroidProgStartEnable));
+        AndroidProgramName = info.GetString("AndroidProgramName");
+        AndroidUrl = info.GetString("AndroidUrl");
+
+        IOSEnable = info.GetBoolean("IOSEnable");
+        IOSUrl = info.GetString("IOSUrl");
+
+        BrowserEnable = info.GetBoolean("BrowserEnable");
+        BrowserUrl = info.GetString("BrowserUrl");
     }
 
     public void GetObjectData(SerializationInfo info, StreamingContext ctxt)

@@ -90,10 +90,7 @@ namespace MelviLix.Client.Common
             };
             _defaultClient = new HttpClient(defaultClientHandler)
             {
-                BaseAddress = serverUri,
-                //We want to 'default' to our HTTP/2-TLS connection
-                DefaultRequestVersion = HttpVersion.Version20,
-                DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower
+                BaseAddress = serverUri
             };
             var longRunningClientHandler = new HttpClientHandler
             {
@@ -103,10 +100,7 @@ namespace MelviLix.Client.Common
             _longRunningClient = new HttpClient(longRunningClientHandler)
             {
                 BaseAddress = serverUri,
-                Timeout = Timeout.InfiniteTimeSpan,
-                //We want to 'default' to our HTTP/2-TLS connection
-                DefaultRequestVersion = HttpVersion.Version20,
-                DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower
+                Timeout = Timeout.InfiniteTimeSpan
             };
         }
 
@@ -124,7 +118,7 @@ namespace MelviLix.Client.Common
 
             if (response.StatusCode == HttpStatusCode.ServiceUnavailable)
             {
-                var json = await response.Content.ReadAsStringAsync(ct);
+                var json = await response.Content.ReadAsStringAsync();
                 var doc = JsonDocument.Parse(json);
                 var error = doc.RootElement.GetProperty("error").GetString();
                 throw new Exceptions.ConfigurationLoadingException(error);
@@ -150,7 +144,7 @@ namespace MelviLix.Client.Common
 
         public async Task<Stream> GetConfigurationAsync(CancellationToken ct)
         {
-            var stream = await DefaultClient.GetStreamAsync("api/configuration", ct);
+            var stream = await DefaultClient.GetStreamAsync("api/configuration");
             return stream;
         }
 
@@ -444,7 +438,7 @@ namespace MelviLix.Client.Common
                         fs.Seek(start, SeekOrigin.Begin);
 
                         byte[] buffer = new byte[bytesToRead];
-                        await fs.ReadExactlyAsync(buffer, 0, bytesToRead, ct);
+                        for (int read = 0, n; read < bytesToRead; read += n) if ((n = await fs.ReadAsync(buffer, read, bytesToRead - read, ct)) == 0) throw new EndOfStreamException();
 
                         using var content = new MultipartFormDataContent();
                         content.Add(new StringContent(uploadId), "uploadId");
@@ -492,7 +486,7 @@ namespace MelviLix.Client.Common
                 if (startResponse.StatusCode == HttpStatusCode.Conflict)
                 {
                     //another operation owns the single slot; retrying from here cannot help
-                    var busyMessage = await startResponse.Content.ReadAsStringAsync(ct);
+                    var busyMessage = await startResponse.Content.ReadAsStringAsync();
                     throw new OperationInProgressException(
                         string.IsNullOrWhiteSpace(busyMessage) ? "Another backup, export or restore is in progress." : busyMessage);
                 }
@@ -545,13 +539,13 @@ namespace MelviLix.Client.Common
         /// </summary>
         private async Task WaitForOperationAsync(Guid id, IProgress<int>? progress, Action serverForgot, CancellationToken ct)
         {
-            var lastAnswerAt = Environment.TickCount64;
+            var lastAnswerAt = Environment.TickCount;
             while (true)
             {
                 var status = await TryGetOperationStatusAsync(id, serverForgot, ct);
                 if (status is not null)
                 {
-                    lastAnswerAt = Environment.TickCount64;
+                    lastAnswerAt = Environment.TickCount;
                     progress?.Report(status.Percent);
 
                     if (status.State == "Succeeded")
@@ -561,7 +555,7 @@ namespace MelviLix.Client.Common
                     if (status.State != "Running")
                         throw new InvalidOperationException("The server reported an unknown operation state.");
                 }
-                else if (TimeSpan.FromMilliseconds(Environment.TickCount64 - lastAnswerAt) >= OperationUnreachableLimit)
+                else if (TimeSpan.FromMilliseconds(Environment.TickCount - lastAnswerAt) >= OperationUnreachableLimit)
                 {
                     throw new OperationConnectionLostException();
                 }
@@ -708,7 +702,7 @@ namespace MelviLix.Client.Common
             if (idList.Count == 0)
                 return;
 
-            var queryString = "?" + string.Join('&', idList.Select(id => $"ids={id}"));
+            var queryString = "?" + string.Join("&", idList.Select(id => $"ids={id}"));
             var response = await DefaultClient.DeleteAsync($"api/blocklist{queryString}", ct);
             response.EnsureSuccessStatusCode();
         }
@@ -791,7 +785,7 @@ namespace MelviLix.Client.Common
             // Handle binary responses (byte[])
             if (contentType == "application/octet-stream")
             {
-                Stream responseStream = await response.Content.ReadAsStreamAsync(ct);
+                Stream responseStream = await response.Content.ReadAsStreamAsync();
                 Exception deserializationError = null;
                 TResponse deserializedObject = default;
 
@@ -805,7 +799,7 @@ namespace MelviLix.Client.Common
                 }
 
                 if (responseStream != null)
-                    await responseStream.DisposeAsync();
+                    responseStream.Dispose();
 
                 if (deserializationError != null)
                 {
@@ -817,7 +811,7 @@ namespace MelviLix.Client.Common
             }
             else if (contentType?.Contains("application/json") == true)
             {
-                var json = await response.Content.ReadAsStringAsync(ct);
+                var json = await response.Content.ReadAsStringAsync();
 
                 return NorsavanSerializer.Deserialize<TResponse>(json);
             }
@@ -843,16 +837,16 @@ namespace MelviLix.Client.Common
                 {
                     await ThrowIfErrorAsync(response, ct);
 
-                    var responseStream = await response.Content.ReadAsStreamAsync(ct);
+                    var responseStream = await response.Content.ReadAsStreamAsync();
                     try
                     {
-                        await using var fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None, 81920, useAsync: true);
+                        using var fileStream = new FileStream(tempPath, FileMode.Create, FileAccess.Write, FileShare.None, 81920, useAsync: true);
                         await CopyWithIdleTimeoutAsync(responseStream, fileStream, response.Content.Headers.ContentLength, progress, ct);
                     }
                     finally
                     {
                         if (responseStream != null)
-                            await responseStream.DisposeAsync();
+                            responseStream.Dispose();
                     }
 
                     var directory = Path.GetDirectoryName(destinationPath);
@@ -889,7 +883,7 @@ namespace MelviLix.Client.Common
                 int read;
                 try
                 {
-                    read = await source.ReadAsync(buffer, idle.Token);
+                    read = await source.ReadAsync(buffer, 0, buffer.Length, idle.Token);
                 }
                 catch (OperationCanceledException) when (!ct.IsCancellationRequested)
                 {
@@ -899,7 +893,7 @@ namespace MelviLix.Client.Common
                 if (read == 0)
                     break;
 
-                await destination.WriteAsync(buffer.AsMemory(0, read), ct);
+                await destination.WriteAsync(buffer, 0, read, ct);
                 receivedBytes += read;
 
                 if (progress != null && totalBytes is > 0)
@@ -926,7 +920,7 @@ namespace MelviLix.Client.Common
             if (response.IsSuccessStatusCode)
                 return;
 
-            var content = await response.Content.ReadAsStringAsync(ct);
+            var content = await response.Content.ReadAsStringAsync();
             string? incomingMediaType = response.Content.Headers.ContentType?.MediaType;
 
             if (incomingMediaType == "application/json" || incomingMediaType == "application/problem+json")
@@ -940,11 +934,11 @@ namespace MelviLix.Client.Common
                 }
                 catch (JsonException) { }
 
-                throw new System.Web.HttpException(response.StatusCode, message);
+                throw new System.Web.HttpException((int)response.StatusCode, message);
             }
             else
             {
-                throw new System.Web.HttpException(response.StatusCode, content);
+                throw new System.Web.HttpException((int)response.StatusCode, content);
             }
         }
 

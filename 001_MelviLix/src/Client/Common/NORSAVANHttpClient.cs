@@ -51,9 +51,7 @@ public class NORSAVANHttpClient
         var wwwClient = new HttpClient(handler)
         {
             BaseAddress = new Uri(url),
-            Timeout = new TimeSpan(0, 0, 0, timeout),
-            DefaultRequestVersion = HttpVersion.Version20,
-            DefaultVersionPolicy = HttpVersionPolicy.RequestVersionOrLower
+            Timeout = new TimeSpan(0, 0, 0, timeout)
         };
 
         wwwClient.DefaultRequestHeaders.Accept.Clear();
@@ -132,7 +130,7 @@ public class NORSAVANHttpClient
 
             if (response.IsSuccessStatusCode)
             {
-                return await response.Content.ReadAsStreamAsync(cancellationToken);
+                return await response.Content.ReadAsStreamAsync();
             }
         }
         catch (Exception)
@@ -246,7 +244,7 @@ public class NORSAVANHttpClient
         {
             var response =
                 await HttpClient.GetAsync(path, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
-            if (response.IsSuccessStatusCode) return await response.Content.ReadAsStreamAsync(cancellationToken);
+            if (response.IsSuccessStatusCode) return await response.Content.ReadAsStreamAsync();
         }
         catch (Exception)
         {

@@ -10,6 +10,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using MelviLix.Client.Data;
 using MelviLix.Data;
+using MelviLix.Helpers.Namespace;
 using MelviLix.Helpers.Serialization;
 using MelviLix.References.Common;
 using MelviLix.Services.Params;
@@ -238,7 +239,7 @@ public class WebClient
 
             if (response.IsSuccessStatusCode)
             {
-                var json = await response.Content.ReadAsStringAsync(ct);
+                var json = await response.Content.ReadAsStringAsync();
                 var o = NorsavanSerializer.Deserialize<string>(json);
                 return o;
             }
@@ -667,6 +668,29 @@ public class WebClient
 
     #endregion
 
+
+    #region Plugins
+
+    /// <summary>
+    /// Use AspClient for new code!
+    /// </summary>
+    /// <returns>The plugin assemblies the server offers, each with its server path and creation time.</returns>
+    public List<PluginInfo> GetPluginList()
+    {
+        return HttpClient.Get<List<PluginInfo>>("GetPluginList", CancellationToken.None) ?? new List<PluginInfo>();
+    }
+
+    /// <summary>
+    /// Use AspClient for new code!
+    /// </summary>
+    /// <param name="serverPath">PluginInfo.ServerPath of a plugin from GetPluginList.</param>
+    /// <returns></returns>
+    public Stream GetPlugin(string serverPath)
+    {
+        return HttpClient.GetStream("GetPlugin?path=" + Uri.EscapeDataString(serverPath));
+    }
+
+    #endregion
 
     public string? GetServerDir(CancellationToken cancellationToken)
     {

@@ -115,6 +115,17 @@ namespace MelviLix.Client.Data
 			}
 		}
 
+		/// <summary>
+		/// Adds to target the profiles of a settings file (any of the three file versions) that it
+		/// does not have yet, and returns how many were added.
+		/// </summary>
+		public static int Import(ConnectionPanelSettings target, string path)
+		{
+			var source = ReadBinary(path, out _) ?? throw new InvalidDataException("Not a connection settings file: " + path);
+			var count = Normalize(target).ProfileList.Count;
+			return Merge(target, source).ProfileList.Count - count;
+		}
+
 		private void TrySave(ConnectionPanelSettings settings)
 		{
 			try
@@ -251,7 +262,7 @@ namespace MelviLix.Client.Data
 
 			private static bool NamesNewerAssembly(string name)
 			{
-				return AssemblyVersionPattern.Matches(name).Any(match =>
+				return AssemblyVersionPattern.Matches(name).Cast<Match>().Any(match =>
 					Version.TryParse(match.Groups[1].Value, out var version) && version > LegacyVersion);
 			}
 		}

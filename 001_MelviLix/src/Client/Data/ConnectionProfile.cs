@@ -3,7 +3,9 @@ using MelviLix.Data;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Serialization;
 using System.Net;
+using System.Net.Http;
 using System.Runtime.Serialization;
+using System.Threading;
 
 namespace MelviLix.Client.Data
 {
@@ -147,7 +149,7 @@ namespace MelviLix.Client.Data
                     //Read result
                     if (!response.IsSuccessStatusCode)
                         return null;
-                    var result = (ServerAddresses)NorsavanSerializer.Deserialize(await response.Content.ReadAsStringAsync(ct), typeof(ServerAddresses), NORSAVANSerializerContextEnum.Default);
+                    var result = (ServerAddresses)NorsavanSerializer.Deserialize(await response.Content.ReadAsStringAsync(), typeof(ServerAddresses), NORSAVANSerializerContextEnum.Default);
                     PublicAddress = result.ServerAddress;
                     LocalAddress = result.LocalAddress;
                     GatewayAddress = result.RemoteAccessAddress;
@@ -226,8 +228,8 @@ namespace MelviLix.Client.Data
                 {
                     // compare the hosts IP to the target IP taking into
                     // account the address class
-                    byte[] hostIPAddr = targetIP.GetAddressBytes();
-                    byte[] targetIPAddr = hostIP.GetAddressBytes();
+                    byte[] hostIPAddr = hostIP.GetAddressBytes();
+                    byte[] targetIPAddr = targetIP.GetAddressBytes();
 
                     var first8bit = hostIPAddr[0];
 

@@ -668,7 +668,7 @@ namespace MelviLix.Config.Controls
             List<NodeValueInfo> taskReadableProperties = nodeTypeData.GetTaskReadableProperties(compatibleTypes);
             List<NodeValueInfo> taskWritableProperties = nodeTypeData.GetTaskWritableProperties(compatibleTypes);
             List<NodeValueInfo> taskReadableAndWritableProperties = nodeTypeData.GetTaskReadableAndWritableProperties(compatibleTypes);
-            if (mShowTaskInputProperties == ShowFilter.Nothing)
+            if (mShowTaskInputProperties == ShowFilter.Functions)
             {
                 if (taskFunctions.Count > 0)
                 {
@@ -888,6 +888,7 @@ namespace MelviLix.Config.Controls
         {
             foreach (TreeNode tn in Nodes)
             {
+                if (((NodeHost)tn.Tag).Path == path) return tn;
                 return SearchNodeWithObjectPath(tn, path);
             }
             return null;

@@ -40,7 +40,7 @@ namespace MelviLix.Config.Controls
         {
             // The resource name wraps ImageSvg in a fixed prefix and the .svg extension; e.g. an
             // item 24 pixels high requests a 20-pixel icon.
-            Image = BitmapGet.GetIcon("NORSAVANImages", "NORSAVANImages.Main." + ImageSvg + ".svg", Height-4); 
+            Image = BitmapGet.GetIcon(ImageSvg + ".svg", Height-4); 
         }
 
         [Browsable(false)]
@@ -83,7 +83,7 @@ namespace MelviLix.Config.Controls
         private void RefreshImage()
         {
             // Uses the same resource naming and height rule as ToolStripButtonSvg.
-            Image = BitmapGet.GetIcon("NORSAVANImages", "NORSAVANImages.Main." + ImageSvg + ".svg", Height - 4); 
+            Image = BitmapGet.GetIcon(ImageSvg + ".svg", Height - 4); 
         }
 
         [Browsable(false)]
@@ -126,7 +126,7 @@ namespace MelviLix.Config.Controls
         private void RefreshImage()
         {
             // Uses the same resource naming and height rule as ToolStripButtonSvg.
-            Image = BitmapGet.GetIcon("NORSAVANImages","NORSAVANImages.Main."+ImageSvg + ".svg", Height-4);
+            Image = BitmapGet.GetIcon(ImageSvg + ".svg", Height-4);
         }
 
         [Browsable(false)]

@@ -222,7 +222,7 @@ namespace MelviLix.Config.Helpers
 			{
 				SynchronizeMediaBufferIndex();
 				MediaBuffer.Add(new MediaBufferItem { Key = key.WebPath, Size = size, Bitmap = bmp });
-				_mediaBufferIndex.TryAdd((key.WebPath, size), bmp);
+				if (!_mediaBufferIndex.ContainsKey((key.WebPath, size))) _mediaBufferIndex.Add((key.WebPath, size), bmp);
 				_indexedMediaBuffer = MediaBuffer;
 				_indexedMediaBufferCount = MediaBuffer.Count;
 			}
@@ -253,7 +253,7 @@ namespace MelviLix.Config.Helpers
 
 			foreach (var item in MediaBuffer)
 			{
-				_mediaBufferIndex.TryAdd((item.Key, item.Size), item.Bitmap);
+				if (!_mediaBufferIndex.ContainsKey((item.Key, item.Size))) _mediaBufferIndex.Add((item.Key, item.Size), item.Bitmap);
 			}
 
 			_indexedMediaBuffer = MediaBuffer;

@@ -25,6 +25,7 @@ namespace MelviLix.Config.Interfaces
             Config = configuration;
             Host = selectedObject;
             value.LockConfig = true;
+            EditedData = value;
             NewObjectState = value;
             OnBeforeNodeEdited();
         }

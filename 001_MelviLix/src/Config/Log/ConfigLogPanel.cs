@@ -3,7 +3,6 @@ using MelviLix.Log;
 using MelviLix.Log.Common;
 using MelviLix.Log.Data;
 using MelviLix.Log.Filters;
-using MelviLix.Net.Messages.Single;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

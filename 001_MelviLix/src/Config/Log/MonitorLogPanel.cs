@@ -148,7 +148,7 @@ namespace MelviLix.Config.Log
 		void toolStripButtonRecord_Click(object sender, EventArgs e)
 		{
 			mMonitor = toolStripButtonRecord.Checked = !mMonitor;
-			this.Config.Configuration.CallFunction("SetMonitorStatus", toolStripButtonRecord.Checked);
+			this.Config.Configuration.CallFunction("SetMonitorStatus", new object[] { toolStripButtonRecord.Checked });
 		}
 	}
 }

@@ -371,7 +371,7 @@ namespace MelviLix.Config.SettingsAdapters
       {
         foreach (object o in i.GetCustomAttributes(true))
         {
-          SettingInfo nsi = o as SettingInfo;
+          SettingInfoAttribute nsi = o as SettingInfoAttribute;
           if (nsi != null)
           {
             var tsi = new SettingInfoInfo(i.Name, nsi, i);
@@ -449,7 +449,7 @@ namespace MelviLix.Config.SettingsAdapters
 
       foreach (SettingData si in this.SettingList)
       {
-        si.RefreshValue();
+        si.UpdateValueFromPropertyInfo();
       }
 
       foreach (SettingData si in this.SettingList)

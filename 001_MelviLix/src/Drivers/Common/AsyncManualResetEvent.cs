@@ -11,6 +11,14 @@ public class AsyncManualResetEvent
 
     public void Set() => _tcs.TrySetResult(true);
 
+    /// <summary>Waits until set; throws OperationCanceledException when <paramref name="ct"/> is cancelled first.</summary>
+    public async Task WaitAsync(CancellationToken ct)
+    {
+        var cancelled = new TaskCompletionSource<bool>();
+        using (ct.Register(() => cancelled.TrySetCanceled()))
+            await await Task.WhenAny(Task, cancelled.Task);
+    }
+
     public void Reset()
     {
         TaskCompletionSource<bool> currentTcs;

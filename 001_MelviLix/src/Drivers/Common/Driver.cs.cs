@@ -142,7 +142,7 @@ public abstract class DriverBase : IDriver
         //Cancel the reconnect sleep loop and dispose abortRetryTokenSource
         if (AbortReconnectSource != null)
         {
-            await AbortReconnectSource.CancelAsync();
+            AbortReconnectSource.Cancel();
         }
 
         if (AbortReconnectSource != null)
@@ -213,7 +213,7 @@ public abstract class DriverBase : IDriver
         //stop reading before closing
         if (AbortSource != null)
         {
-            await AbortSource.CancelAsync();
+            AbortSource.Cancel();
         }
 
         _resumeSignal?.Set(); // releases the lock if we were waiting on an ack
@@ -414,7 +414,7 @@ public abstract class DriverBase : IDriver
             return;  // multiple SenderAsync loops are OK
         }
 
-        TaskCompletionSource? tcs = null;  // created only if we need to start a new loop
+        TaskCompletionSource<bool>? tcs = null;  // created only if we need to start a new loop
         lock (_senderLock)
         {
             _queueEmptySignal.Reset();
@@ -423,7 +423,7 @@ public abstract class DriverBase : IDriver
             if (_senderTask == null || _senderTask.IsCompleted)
             {
                 // Kick off a new loop, synchronously
-                tcs = new TaskCompletionSource(TaskCreationOptions.RunContinuationsAsynchronously);
+                tcs = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
                 _senderTask = tcs.Task;
             }
             // else: another loop already running; our item will be serviced by that loop
@@ -473,7 +473,7 @@ public abstract class DriverBase : IDriver
         _resumeSignal.Set(); // Signal to continue with the next item in the queue
     }
 
-    private async Task SenderAsync(TaskCompletionSource senderDone = null)
+    private async Task SenderAsync(TaskCompletionSource<bool> senderDone = null)
     {
         var finished = false;
         try
@@ -489,7 +489,7 @@ public abstract class DriverBase : IDriver
                     {
                         finished = true;
                         _queueEmptySignal.Set();
-                        senderDone?.TrySetResult();
+                        senderDone?.TrySetResult(true);
                         return;
                     }
 
@@ -502,8 +502,9 @@ public abstract class DriverBase : IDriver
                 _resumeSignal.Reset(); // resets until we get an ack
 
                 await WriteAsync(currentItem);
+                if (currentItem is RawQueueItem) _resumeSignal.Set(); // no ack is awaited for raw data
 
-                await _resumeSignal.Task.WaitAsync(AbortSource?.Token ?? CancellationToken.None);
+                await _resumeSignal.WaitAsync(AbortSource?.Token ?? CancellationToken.None);
 
                 if (WriteDelay > 0)
                     await Task.Delay(WriteDelay, AbortSource?.Token ?? CancellationToken.None);
@@ -518,7 +519,7 @@ public abstract class DriverBase : IDriver
             if (!finished)
             {
                 _queueEmptySignal?.Set();
-                senderDone?.TrySetResult();
+                senderDone?.TrySetResult(true);
             }
         }
     }
@@ -550,7 +551,7 @@ public abstract class DriverBase : IDriver
                 if (!Connected)
                     break;
 
-                await _queueEmptySignal.Task.WaitAsync(AbortSource.Token);
+                await _queueEmptySignal.WaitAsync(AbortSource.Token);
                 Enqueue(item);
 
                 // since this is just a read function, we can delay between each time now rather 
@@ -681,7 +682,7 @@ public abstract class DriverBase : IDriver
         }
         try
         {
-            await _queueEmptySignal.Task.WaitAsync(ct);
+            await _queueEmptySignal.WaitAsync(ct);
         }
         catch (OperationCanceledException)
         {

@@ -27,6 +27,7 @@ public abstract class DiscoveryDriver
         {
             Working = true;
             Connect();
+            if (mTimer == null) Init(Driver); // Stop released the timer
             mTimer.Start();
         }
     }

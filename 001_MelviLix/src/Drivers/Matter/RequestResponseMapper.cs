@@ -22,7 +22,7 @@ public class RequestResponseMapper
         {
             lock (_lock)
             {
-                return _requests.GetValueOrDefault(responseId);
+                return _requests.TryGetValue(responseId, out var request) ? request : null;
 
             }
         }

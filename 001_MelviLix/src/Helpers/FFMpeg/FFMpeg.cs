@@ -200,6 +200,8 @@ namespace MelviLix.Helpers.FFMpeg
                 while (!mToken.IsCancellationRequested)
                 {
                     int numRead = await mOutputPipe.ReadAsync(bufferPipe, 0, bufferPipe.Length, mToken.Token);
+                    if (numRead == 0)
+                        break; // ffmpeg closed its output
                     if (numRead > 0)
                     {
                         ProcessFrame?.Invoke(bufferPipe, numRead);
@@ -220,6 +222,8 @@ namespace MelviLix.Helpers.FFMpeg
                 while (!mToken.IsCancellationRequested)
                 {
                     int numRead = await stream.ReadAsync(bufferPipe, 0, bufferPipe.Length, mToken.Token);
+                    if (numRead == 0)
+                        break; // ffmpeg closed its output
                     if (numRead > 0)
                     {
                         ProcessFrame?.Invoke(bufferPipe, numRead);

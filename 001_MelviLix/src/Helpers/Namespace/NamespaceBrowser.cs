@@ -521,13 +521,14 @@ public static class NamespaceBrowser
     }
 
     /// <summary>
-    /// Appends the panel and node-control types by their type strings. Both lookups return null if
-    /// the theme assembly did not register them.
+    /// Appends the panel and node-control types by their type strings; a type the theme assembly
+    /// did not register is left out.
     /// </summary>
     private static void GetAllControls(List<NodeTypeInfo> retList)
     {
-        retList.Add(GetNodeTypeInfo("NORSAVANTheme.Nodes.PanelNode, NORSAVANTheme"));
-        retList.Add(GetNodeTypeInfo("NORSAVANTheme.Nodes.NodeControlNode, NORSAVANTheme"));
+        foreach (var nti in new[] { GetNodeTypeInfo("NORSAVANTheme.Nodes.PanelNode, NORSAVANTheme"),
+                     GetNodeTypeInfo("NORSAVANTheme.Nodes.NodeControlNode, NORSAVANTheme") })
+            if (nti != null) retList.Add(nti);
     }
 
     public static List<NodeTypeInfo> GetObjects(Type hostType)

@@ -61,7 +61,7 @@ namespace MelviLix.Helpers.Serialization
         private static byte[] GenerateRandomSalt()
         {
             var salt = new byte[16];
-            RandomNumberGenerator.Fill(salt);
+            using (var rng = RandomNumberGenerator.Create()) rng.GetBytes(salt);
             return salt;
         }
 

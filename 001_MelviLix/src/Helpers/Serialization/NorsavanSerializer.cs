@@ -5,6 +5,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.Json;
 using System.Text.Json.Serialization;
+using System.Threading;
 using MelviLix.Helpers.Serialization.Converters;
 using MelviLix.Object.Namespace;
 using Timer = System.Timers.Timer;
@@ -404,7 +405,7 @@ public static class NorsavanSerializer
 
     private static void WriteDouble(Utf8JsonWriter writer, double value)
     {
-        if (double.IsFinite(value))
+        if (!double.IsNaN(value) && !double.IsInfinity(value))
         {
             writer.WriteNumberValue(value);
         }

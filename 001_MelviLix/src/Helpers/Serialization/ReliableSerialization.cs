@@ -56,7 +56,7 @@ namespace MelviLix.Helpers.Serialization
             return null;
         }
 
-        public static async Task<T?> LoadJsonAsync<[DynamicallyAccessedMembers(DynamicallyAccessedMemberTypes.All)] T>(
+        public static async Task<T?> LoadJsonAsync<T>(
             IServer server,
             string filename, string pass)
         {
@@ -68,7 +68,7 @@ namespace MelviLix.Helpers.Serialization
                 try
                 {
                     return NorsavanSerializer.Deserialize<T>(
-                        JsonEncryption.DecryptJsonString(await File.ReadAllTextAsync(file), pass));
+                        JsonEncryption.DecryptJsonString(await Task.Run(() => File.ReadAllText(file)), pass));
                 }
                 catch (Exception e)
                 {

@@ -1,7 +1,5 @@
-using MelviLix.Extensions;
 using MelviLix.Interfaces;
 using MelviLix.Object.Namespace;
-using MelviLix.Themes.Controls;
 using System;
 using System.Text.Json;
 using System.Text.Json.Serialization;

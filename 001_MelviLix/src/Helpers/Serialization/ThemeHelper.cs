@@ -1,5 +1,4 @@
 using MelviLix.Object.Namespace;
-using MelviLix.Themes.Controls;
 using System;
 using MelviLix.Interfaces;
 

@@ -1,4 +1,3 @@
-using MelviLix.Extensions;
 using MelviLix.Interfaces;
 using MelviLix.Object.Namespace;
 using System;

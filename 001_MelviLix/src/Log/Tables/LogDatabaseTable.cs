@@ -2,6 +2,7 @@ using MelviLix.Database;
 using MelviLix.Log.Common;
 using Microsoft.EntityFrameworkCore;
 using System.Collections.Immutable;
+using System.Linq.Expressions;
 
 namespace MelviLix.Log.Tables;
 
@@ -41,6 +42,25 @@ public class LogDatabaseTable<T> : DatabaseTable<T> where T : DbItemBase, IDbIte
 	{
 		var queries = searchQueries.Select(x => column + " LIKE \"%" + x?.Replace("\"", "\"\"") + "%\"").ToImmutableList();
 		return "(" + string.Join(" OR ", queries) + ")";
+	}
+
+	// Rows whose column contains one of the values (LIKE, values passed as parameters); no values: all rows.
+	protected static IQueryable<T> ApplyColumnFilters(IQueryable<T> query, List<string> values, Expression<Func<T, string>> column)
+	{
+		Expression? body = null;
+		foreach (var value in values)
+		{
+			var pattern = new LikePattern { Value = "%" + value + "%" };
+			Expression like = Expression.Call(typeof(DbFunctionsExtensions), nameof(DbFunctionsExtensions.Like), Type.EmptyTypes,
+				Expression.Constant(EF.Functions), column.Body, Expression.Field(Expression.Constant(pattern), nameof(LikePattern.Value)));
+			body = body == null ? like : Expression.OrElse(body, like);
+		}
+		return body == null ? query : query.Where(Expression.Lambda<Func<T, bool>>(body, column.Parameters));
+	}
+
+	private sealed class LikePattern
+	{
+		public string Value = string.Empty;
 	}
 
 }

@@ -3,7 +3,6 @@ using MelviLix.Log.Data;
 using MelviLix.Node;
 using MelviLix.Node.Attributes;
 using MelviLix.Node.Common;
-using MelviLix.Node.Objects;
 using System;
 
 namespace MelviLix.Log.Undo

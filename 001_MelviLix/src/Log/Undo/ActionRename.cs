@@ -2,7 +2,6 @@ using MelviLix;
 using MelviLix.Log.Data;
 using MelviLix.Node;
 using MelviLix.Node.Attributes;
-using MelviLix.Node.Objects;
 
 namespace MelviLix.Log.Undo
 {

@@ -3,9 +3,6 @@ using MelviLix.Log.Data;
 using MelviLix.Node;
 using MelviLix.Node.Attributes;
 using MelviLix.Node.Common;
-using MelviLix.Node.Objects;
-using MelviLix.Node.Objects.Device;
-using MelviLix.Node.Objects.Device.Generic;
 using System;
 
 namespace MelviLix.Log.Undo

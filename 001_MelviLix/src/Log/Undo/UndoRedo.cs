@@ -1,8 +1,5 @@
 using System;
 
-using MelviLix.Commands;
-using MelviLix.Commands.Remote;
-using MelviLix.Extensions;
 using MelviLix.Helpers;
 using MelviLix.Log.Data;
 using MelviLix.Node;

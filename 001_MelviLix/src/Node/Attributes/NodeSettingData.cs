@@ -135,7 +135,7 @@ public class NodeSettingData : NodeSettingsInfo, ISerializable
             {
                 if (value is string str)
                 {
-                    value = str.Wrap();
+                    value = TranslationBracketWrapperHelper.Wrap(str);
                 }
             }
             if ((ValueType == typeof(object) || ValueType == typeof(List<object>)))
@@ -167,7 +167,7 @@ public class NodeSettingData : NodeSettingsInfo, ISerializable
         {
             if (value is string str)
             {
-                value = str.Unwrap();
+                value = TranslationBracketWrapperHelper.Unwrap(str);
             }
         }
 

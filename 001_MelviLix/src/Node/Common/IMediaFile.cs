@@ -11,8 +11,11 @@ namespace MelviLix.Node.Common
         void MoveData(string path);
 
         string Path { get; set; }
+    }
 
-        public void UpdateMediaPath(long? id, string path)
+    public static class MediaFileExtensions
+    {
+        public static void UpdateMediaPath(this IMediaFile file, long? id, string path)
         {
             if (id != null)
             {
@@ -20,7 +23,7 @@ namespace MelviLix.Node.Common
                 try
                 {
                     Helpers.Instance.NORSAVANServerInstance.Server.UpdateMediaPathAsync(imageId, path).GetAwaiter().GetResult();
-                    Path = path;
+                    file.Path = path;
                 }
                 catch(Exception)
                 {

@@ -577,7 +577,7 @@ namespace MelviLix.Node.Common
             {
 
                 string basePath = Path.GetFullPath(Host.DataPath);
-                string baseWithSeparator = basePath.EndsWith(Path.DirectorySeparatorChar) ? basePath : basePath + Path.DirectorySeparatorChar;
+                string baseWithSeparator = basePath.EndsWith(Path.DirectorySeparatorChar.ToString()) ? basePath : basePath + Path.DirectorySeparatorChar;
                 string targetPath = Path.GetFullPath($"{Host.DataPath}{Path.DirectorySeparatorChar}{file.Name}");
                 if (!targetPath.StartsWith(baseWithSeparator, StringComparison.Ordinal))
                 {

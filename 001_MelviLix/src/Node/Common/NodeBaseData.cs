@@ -32,15 +32,16 @@ namespace MelviLix.Node.Common
                 {
                     try
                     {
-                        // Force SQLite connection pools to close so files are not locked
+                        // Release SQLite connections left unclosed (Microsoft.Data.Sqlite 3.x keeps no pool) so files are not locked
                         if (isSqliteDb)
                         {
-                            Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
                             GC.Collect();
                             GC.WaitForPendingFinalizers();
                         }
 
-                        File.Move(tempOutputPath, finalOutputPath, true);
+                        if (File.Exists(finalOutputPath))
+                            File.Delete(finalOutputPath);
+                        File.Move(tempOutputPath, finalOutputPath);
 
                         // Remove leftover -wal and -shm files that will have the wrong non-matching data
                         if (isSqliteDb)
@@ -116,7 +117,7 @@ namespace MelviLix.Node.Common
                     {
                         if (fstream != null)
                         {
-                            await fstream.DisposeAsync();
+                            fstream.Dispose();
                         }
                     }
                 }

@@ -182,7 +182,7 @@ namespace MelviLix.Node.Common
 			{
 				//Don't hold up program close for long while connecting a device
 				//is almost complete, but not yet complete. Give up after 10 seconds.
-				await _connectTask.WaitAsync(_connectShutdownWait);
+				await Task.WhenAny(_connectTask, Task.Delay(_connectShutdownWait));
 			}
 			catch (Exception)
 			{

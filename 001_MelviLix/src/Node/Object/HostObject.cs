@@ -7,7 +7,6 @@ using System.Diagnostics.CodeAnalysis;
 using MelviLix.Node.Common;
 using MelviLix.Object;
 using MelviLix.Object.Attributes;
-using MelviLix.PropertySelectors;
 using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using System.Text.Json.Serialization;

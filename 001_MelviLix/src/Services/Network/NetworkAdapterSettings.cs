@@ -1,6 +1,4 @@
 using System.Runtime.Serialization;
-using BrideRia.Managers;
-using BrideRia.Network;
 using MelviLix.Object;
 using MelviLix.Object.Attributes;
 

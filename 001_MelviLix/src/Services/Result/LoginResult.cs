@@ -2,10 +2,9 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 using BrideRia.Data;
 using MelviLix.Data;
-using MelviLix.Settings;
 using System.Text.Json.Serialization;
 using MelviLix.Helpers;
-using MelviLix.Metadata.Results.Enums;
+using Instance = MelviLix.Helpers.Instance;
 
 namespace MelviLix.Services.Result;
 

@@ -1,5 +1,4 @@
 using MelviLix.Common;
-using MelviLix.Objects.Session;
 using SIPSorcery.Net;
 using System;
 using System.Collections.Generic;

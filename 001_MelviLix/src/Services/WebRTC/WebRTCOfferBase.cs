@@ -1,6 +1,5 @@
 using System;
 using MelviLix.Data;
-using MelviLix.Settings;
 
 namespace MelviLix.Services.WebRTC;
 

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Web;
 using MelviLix.Attributes;
-using MelviLix.Enums;
 using MelviLix.Helpers.Serialization;
 
 namespace MelviLix.Services.WebRTC

@@ -1,7 +1,7 @@
 using System;
 using System.Text;
-using MelviLix.Enums;
 using MelviLix.Helpers;
+using Instance = MelviLix.Helpers.Instance;
 using MelviLix.Helpers.Serialization;
 using MelviLix.Interfaces;
 using SIPSorcery.Net;

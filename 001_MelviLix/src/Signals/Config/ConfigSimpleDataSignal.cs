@@ -4,7 +4,6 @@ using System.IO;
 using MelviLix.Object;
 using MelviLix.Object.Attributes;
 using MelviLix.Object.Namespace;
-using MelviLix.Types.Settings;
 using Newtonsoft.Json;
 
 namespace MelviLix.Signals.Config

@@ -2,7 +2,6 @@ using MelviLix.Helpers.Serialization;
 using MelviLix.Object;
 using MelviLix.Object.Attributes;
 using MelviLix.Object.Namespace;
-using MelviLix.Types.Settings;
 using Newtonsoft.Json;
 
 namespace MelviLix.Signals.Config

@@ -1,7 +1,3 @@
-using static MelviLix.NORSAVAN;
-using static MelviLix.NORSAVAN.Common;
-using static MelviLix.NORSAVAN.Common.CommonEnums;
-using static MelviLix.NORSAVAN.NodeItemManager;
 using System;
 using System.Text.Json;
 using System.Linq;

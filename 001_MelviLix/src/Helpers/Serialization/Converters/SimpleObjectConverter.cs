@@ -1,4 +1,3 @@
-using static MelviLix.NORSAVAN;
 using MelviLix.Object;
 using MelviLix.Object.Namespace;
 using System;

@@ -1,7 +1,7 @@
 /*
  * Shows the progress of a client connection for one profile and decides what happens next from
  * status reports pushed by an IConnection. InitPanel must run first: it creates two one-second
- * Windows Forms timers and subscribes SetProgressBar and SetConnectionStatus to the main
+ * Windows Forms timers and subscribes SetConnectionStatus to the main
  * connection and, when one is given, to a second install connection. SetConnectionStatus is the
  * hub: it moves to the UI thread, resets the buttons, then per state raises ConnectionComplete,
  * starts a five-second reconnect countdown, swaps in a login panel, or starts an install
@@ -9,12 +9,11 @@
  * ConnectionAbort.
  */
 using MelviLix;
-using MelviLix.Classes;
+using UICommon.Helpers;
 using MelviLix.Client.Data;
-using MelviLix.Client.Interfaces;
-using MelviLix.Config.Controls;
+using UICommon.Common;
+using UICommon.Controls;
 using MelviLix.Config.Helpers;
-using MelviLix.Properties;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -22,7 +21,7 @@ using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
 
-namespace MelviLix.Client.Panels
+namespace UICommon.Panels
 {
     public class ConnectionStatus : CMFormFullScreen
     {
@@ -103,7 +102,7 @@ namespace MelviLix.Client.Panels
             // them.
             InitializeComponent();
 
-            pictureBox1.Image = BitmapGet.GetCommonIcon("LogoC");
+            pictureBox1.Image = BitmapGet.GetCommonIcon("LogoC", pictureBox1.Height);
 
             InitCMForm();
 
@@ -135,12 +134,10 @@ namespace MelviLix.Client.Panels
             mConnectionClass = connection;
             mInstallConnectionClass = installConnection;
 
-            mConnectionClass.SetProgressBar += SetProgressBar;
             mConnectionClass.SetConnectionStatus += SetConnectionStatus;
 
             if (mInstallConnectionClass != null)
             {
-                mInstallConnectionClass.SetProgressBar += SetProgressBar;
                 mInstallConnectionClass.SetConnectionStatus += SetConnectionStatus;
             }
         }
@@ -285,7 +282,7 @@ namespace MelviLix.Client.Panels
                 cmButtonCancel.Visible = false;
                 return;
             }
-            else if (state == ConnectionStatusFormState.Idle)
+            else if (state == ConnectionStatusFormState.CancelEnabled)
             {
                 cmButtonCancel.Visible = true;
                 return;
@@ -308,12 +305,12 @@ namespace MelviLix.Client.Panels
         {
             if (mConnectionClass != null)
             {
-                mConnectionClass.Disconnect();
+                mConnectionClass.DisconnectAsync();
             }
 
             if (mInstallConnectionClass != null)
             {
-                mInstallConnectionClass.Disconnect();
+                mInstallConnectionClass.DisconnectAsync();
             }
 
             if (mAutoInstallTimer != null)
@@ -685,7 +682,7 @@ namespace MelviLix.Client.Panels
             // 
             pictureBox2.BackgroundImageLayout = ImageLayout.Zoom;
             pictureBox2.Dock = DockStyle.Fill;
-            pictureBox2.Image = Resources.Spinner;
+            pictureBox2.Image = BitmapGet.GetCommonIcon("Spinner", 32);
             pictureBox2.Location = new Point(3, 172);
             pictureBox2.Name = "pictureBox2";
             pictureBox2.Size = new Size(363, 12);

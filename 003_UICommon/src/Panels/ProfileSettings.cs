@@ -10,8 +10,8 @@
 using MelviLix.NORSAVANService;
 using MelviLix.Client.Data;
 using MelviLix.Client.Helpers;
-using MelviLix.Config.Controls;
-using MelviLix.Config.Helpers;
+using UICommon.Controls;
+using UICommon.Helpers;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Serialization;
 using System;
@@ -22,8 +22,9 @@ using System.Net.Http;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
+using UICommon.Common;
 
-namespace MelviLix.Client.Panels
+namespace UICommon.Panels
 {
     public class ProfileSettings : UserControl
     {
@@ -156,7 +157,7 @@ namespace MelviLix.Client.Panels
                         // CurrentProfile.Update copies the server details from it into the
                         // profile.
                         Controllers2 config = (Controllers2)JSSer.Deserialize(result, typeof(Controllers2));
-                        CurrentProfile.Update(config);
+                        CurrentProfile.Update(config.ServerName, config.AccessID, config.LocalAddress, config.PublicAddress, config.GatewayAddress, config.PublicKey);
                     }
                 }
                 catch (Exception)

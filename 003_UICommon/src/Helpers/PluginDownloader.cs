@@ -2,11 +2,11 @@ using System;
 using System.IO;
 using System.Reflection;
 using MelviLix.Client.Common;
-using MelviLix.Client.Panels;
+using UICommon.Common;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Namespace;
 
-namespace MelviLix.Client.Helpers
+namespace UICommon.Helpers
 {
     public static class PluginDownloader
     {

@@ -5,7 +5,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 
-namespace MelviLix.Client.Helpers
+namespace UICommon.Helpers
 {
     public class ProfileListBox : Panel
     {
@@ -76,7 +76,7 @@ namespace MelviLix.Client.Helpers
 
                 this.AutoScrollMinSize = new Size(0, mItems.Count * mHeight);
 
-                foreach (Data.ConnectionProfile item in mItems)
+                foreach (ConnectionProfile item in mItems)
                 {
                     System.Windows.Forms.Panel holder = new Panel();
                     holder.Height = mHeight;
@@ -142,8 +142,6 @@ namespace MelviLix.Client.Helpers
                 SelectedIndex = this.Controls.IndexOf((Control)sender);
 
                 SelectedItem = mItems[SelectedIndex];
-
-                Connect(SelectedItem);
 
                 Invalidate();
             }

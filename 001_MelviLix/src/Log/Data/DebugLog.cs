@@ -1,0 +1,75 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using MelviLix.Interfaces;
+using MelviLix.Log.Common;
+using MelviLix.Log.Filters;
+
+namespace MelviLix.Log.Data
+{
+    [Serializable]
+    public class DebugLog : Log.Common.LogDataCommon
+    {
+        public DebugLog(DebugLogSourceType type, string path, string name, string value) :
+            base(Common.MessageType.Event, "MelviLix", "")
+        {
+            this.SourceType = type;
+            this.Path = path;
+            this.Name = name;
+            this.Value = value;
+        }
+
+        public DebugLog()
+        {
+        }
+
+        public DebugLogSourceType SourceType
+        {
+            get;
+            set;
+        }
+        public string Path { get; set; }
+        public string Name { get; set; }
+        public string Value { get; set; }
+
+        public static string TableName { get { return "Debug"; } }
+
+        public static string CreateTable => "CREATE TABLE IF NOT EXISTS Debug (" + CommonColumns + ", SourceType INTEGER, Path TEXT, Name TEXT, Value TEXT)";
+
+        public static void LogMessage(DebugLog logData, SQLiteDatabase database)
+        {
+            var parameters = GetParameters(logData);
+            parameters.Add("@SourceType", new SQLiteDatabase.SQLiteDBParameterTypeValuePair(DbType.Int32, (int)logData.SourceType));
+            parameters.Add("@Path", StringParameter(logData.Path));
+            parameters.Add("@Name", StringParameter(logData.Name));
+            parameters.Add("@Value", StringParameter(logData.Value));
+            database.ExecuteNonQueryQueued(TableName,
+                "INSERT INTO Debug (Time, Type, Assembly, Message, SourceType, Path, Name, Value) VALUES (@Time, @Type, @Assembly, @Message, @SourceType, @Path, @Name, @Value)",
+                parameters, logData);
+        }
+
+        public static List<LogDataCommon> GetMessages(LogFilter filter, SQLiteDatabase database, IServer host)
+        {
+            var messages = new List<LogDataCommon>();
+            DataTable table = SelectMessages(database, TableName, filter, new List<string> { "path", "name", "value" }, typeof(DebugLogSourceType), host);
+            foreach (DataRow row in table.Rows)
+            {
+                var logData = new DebugLog();
+                logData.ReadCommonColumns(row);
+                logData.SourceType = (DebugLogSourceType)SQLiteDatabase.DBValueToValue(row["SourceType"], 0);
+                logData.Path = SQLiteDatabase.DBValueToValue(row["Path"], string.Empty);
+                logData.Name = SQLiteDatabase.DBValueToValue(row["Name"], string.Empty);
+                logData.Value = SQLiteDatabase.DBValueToValue(row["Value"], string.Empty);
+                messages.Add(logData);
+            }
+            return messages;
+        }
+        public static bool DebugEnabled { get; set; }
+
+        public override string ToString()
+        {
+            return TableName + " : " + Time.ToString() + " : " + SourceType.ToString() + " : " + Path + " : "
+                + Name + " : " + Value;
+        }
+    }
+}
