@@ -72,7 +72,7 @@ namespace MelviLix.Drivers
 
                 _connection = _webSocket.ConnectAsync(new Uri(mUri), connectCts.Token);
 
-                await _connection;
+                await await Task.WhenAny(_connection, Task.Delay(-1, connectCts.Token)); // Mono's handshake ignores the token
 
                 if (!_connection.IsFaulted && _webSocket.State == WebSocketState.Open)
                 {

@@ -76,7 +76,7 @@ namespace UICommon.Controls
         {
             get
             {
-                return mText;
+                return mText ?? "";
             }
             set
             {

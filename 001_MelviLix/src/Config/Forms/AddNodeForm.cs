@@ -63,8 +63,18 @@ namespace MelviLix.Config.Forms
 
         private void AddNodeForm_Load(object sender, EventArgs e)
         {
-            namespaceTreeView.ShowConfiguration(mParent.Config, mInDevelopment);
-            namespaceTreeView.SelectNodeWithType(mParent.NodeObjectType);
+            try
+            {
+                namespaceTreeView.ShowConfiguration(mParent.Config, mInDevelopment);
+                namespaceTreeView.SelectNodeWithType(mParent.NodeObjectType);
+            }
+            catch (Exception ex)
+            {
+                // Without the node catalogue (NamespaceBrowser) no type can be listed.
+                btnAdd.Enabled = false;
+                labelInfo.Text = "The node types could not be listed: " + ex.Message;
+                return;
+            }
 
             // The first type that may go below the parent is proposed.
             var first = namespaceTreeView.SelectedNode?.Nodes.Cast<TreeNode>()

@@ -251,6 +251,10 @@ namespace MelviLix.Config.Forms
             // 
             // tabNumber
             // 
+            textBoxUnit.Name = "textBoxUnit";
+            textBoxMin.Name = "textBoxMin";
+            textBoxMax.Name = "textBoxMax";
+            numericDecimals.Name = "numericDecimals";
             AddRow(tabNumber, labelUnit, textBoxUnit, "Unit", 0);
             AddRow(tabNumber, labelMin, textBoxMin, "Minimum", 1);
             AddRow(tabNumber, labelMax, textBoxMax, "Maximum", 2);
@@ -263,6 +267,8 @@ namespace MelviLix.Config.Forms
             // 
             // tabBoolean
             // 
+            textBoxFalse.Name = "textBoxFalse";
+            textBoxTrue.Name = "textBoxTrue";
             AddRow(tabBoolean, labelFalse, textBoxFalse, "Text for false", 0);
             AddRow(tabBoolean, labelTrue, textBoxTrue, "Text for true", 1);
             tabBoolean.Name = "tabBoolean";
