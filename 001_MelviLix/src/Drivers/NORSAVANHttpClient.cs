@@ -3,6 +3,7 @@ using MelviLix.Helpers.Serialization;
 using MelviLix.Log.Data;
 using MelviLix.Node.Common;
 using System;
+using System.Linq;
 using System.Collections.Specialized;
 using System.Net;
 using System.Net.Http;
@@ -53,7 +54,7 @@ namespace MelviLix.Drivers
                     httpClient.Timeout = new TimeSpan(0, 0, 0, 5);
                     if (param != null)
                     {
-                        url = url + "?" + param?.ToString();
+                        url = url + "?" + ToQuery(param);
                     }
 
                     HttpResponseMessage resp = await httpClient.GetAsync(url);
@@ -163,7 +164,7 @@ namespace MelviLix.Drivers
             {
                 if (param != null)
                 {
-                    url = url + "?" + param?.ToString();
+                    url = url + "?" + ToQuery(param);
                 }
 
                 HttpResponseMessage resp = await HttpClient.GetAsync(url);
@@ -250,6 +251,11 @@ namespace MelviLix.Drivers
                 ConnectionError("[ErrorConnecting]");
             }
             return null;
+        }
+
+        private static string ToQuery(NameValueCollection param)
+        {
+            return string.Join("&", param.AllKeys.Select(k => Uri.EscapeDataString(k) + "=" + Uri.EscapeDataString(param[k] ?? "")));
         }
 
         public string GetStatusString(System.Net.HttpStatusCode code, string type, string url)

@@ -122,7 +122,7 @@ namespace MelviLix.Drivers
         {
             try
             {
-                await _serialPort.BaseStream.WriteAsync(item.Data, 0, item.Data.Length, ct);
+                _serialPort.BaseStream.Write(item.Data, 0, item.Data.Length); // Mono's port stream runs one async call at a time: WriteAsync would wait behind the pending BeginRead
             }
             catch (Exception)
             {

@@ -121,7 +121,7 @@ namespace MelviLix.Drivers
                 if (mClient == null) return;
 
                 var stream = mClient.GetStream();
-                stream.BeginRead(mRecBuffer, 0, mRecBuffer.Length, OnDataReceivedAsync, null);
+                stream.BeginRead(mRecBuffer, 0, mRecBuffer.Length, OnDataReceivedAsync, mClient);
             }
             catch (Exception ex)
             {
@@ -133,7 +133,7 @@ namespace MelviLix.Drivers
         {
             try
             {
-                if (mClient == null) return;
+                if (mClient == null || asyn.AsyncState != mClient) return; // a read of a client closed since
                 
                 if (!mClient.Client.Connected)
                 {

@@ -141,6 +141,7 @@ namespace MelviLix.Drivers
         private async Task ReceiveAsync()
         {
             var tmpBuffer = new byte[10000];
+            var socket = _webSocket;
 
             try
             {
@@ -152,6 +153,7 @@ namespace MelviLix.Drivers
                     
                     var result = await webSocket.ReceiveAsync(
                         new ArraySegment<byte>(tmpBuffer), AbortSource.Token);
+                    if (result.MessageType == WebSocketMessageType.Close) break;
 
                     _buffer.AddRange(tmpBuffer.ToList().GetRange(0, result.Count));
 
@@ -170,6 +172,7 @@ namespace MelviLix.Drivers
             {
                 Console.WriteLine(ex);
             }
+            if (!Disconnecting && ReferenceEquals(_webSocket, socket)) Reconnect("Connection Dropped", 3000); // the server closed or the link broke
         }
     }
 }

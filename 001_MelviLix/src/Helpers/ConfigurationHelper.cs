@@ -70,8 +70,8 @@ namespace MelviLix.Helpers
                 });
             }
 
-            // find root node (the one with no parent)
-            return allNodes.FirstOrDefault(x => x.Parent == null)!;
+            // find root node (the one with no parent; records whose parent is missing are not roots)
+            return allNodes.FirstOrDefault(x => x.Parent == null && !deferredChildren.Values.Any(list => list.Contains(x)))!;
         }
 
         public static Dictionary<long, List<string>> PrepareForNewIds(NodeHost host, List<string> relativePath, Dictionary<long, List<string>> ids)

@@ -12,7 +12,7 @@ namespace MelviLix.Helpers
       
         public void GetObjectData(Object obj, SerializationInfo info, StreamingContext context)
         {
-            Region DF = (Region)obj;
+            CultureInfo DF = (CultureInfo)obj;
             info.AddValue("Name", DF.Name);
             info.AddValue("DisplayName", DF.DisplayName);
         }
@@ -27,7 +27,7 @@ namespace MelviLix.Helpers
             while (enu.MoveNext())
             {
                 SerializationEntry ent = enu.Current;
-                if (ent.Name == "m_name")
+                if (ent.Name == "m_name" || ent.Name == "Name")
                 {
                     if (ent.Value != null)
                     {
@@ -47,7 +47,7 @@ namespace MelviLix.Helpers
             }
 
             CultureInfo culture = new CultureInfo(name);
-            return new Region(name);
+            return culture;
         }
     }
 }

@@ -7,7 +7,7 @@ public static class NameCapitalizer
     public static string SplitCamelCase(string source)
     {
         // Make the first letter uppercase
-        source = source.Remove(1).ToUpper() + source.Substring(1);
+        source = source.Substring(0, 1).ToUpper() + source.Substring(1);
 
         Regex _regex = new Regex(@"
                 (?<=[A-Z])(?=[A-Z][a-z]) |

@@ -48,7 +48,7 @@ namespace MelviLix.Helpers.Serialization
         /// </summary>
         public static object GetValue2(object obj, Dictionary<string, object> info, string name, Type valueType, string oldSerName)
         {
-            if (!info.TryGetValue(name, out object value) && (string.IsNullOrEmpty(oldSerName) || !info.TryGetValue(oldSerName, out value)))
+            if (!info.TryGetValue(name, out object value) && (string.IsNullOrEmpty(oldSerName) || !oldSerName.Split(';').Any(x => info.TryGetValue(x, out value))))
             {
                 return obj.GetType().GetProperty(name)?.GetValue(obj);
             }

@@ -174,7 +174,7 @@ namespace MelviLix.References
             {
                 ImageReference i = new ImageReference();
                 if (!string.IsNullOrEmpty(s))
-                    i.ObjectName = @"General\Files\Images\" + s;
+                    i.ObjectName = s;
                 return i;
             }
 

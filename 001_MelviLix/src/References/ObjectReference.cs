@@ -6,12 +6,12 @@ using MelviLix.References.Common;
 namespace MelviLix.References
 {
     [Serializable]
-    [Editor("NORSAVANGeneral.TypeEditors.ObjectReferenceTypeEditor, NORSAVANGeneral")]
+    [Editor("General.TypeEditors.ObjectReferenceTypeEditor")]
     public class ObjectReference : ReferenceBase, ISerializable 
     {
-        public string PropertyName { get; set; }
-        public string FunctionName { get; set; }
-        public string PropertyTypeName { get; set; }
+        [SettingInfo] public string PropertyName { get; set; }
+        [SettingInfo] public string FunctionName { get; set; }
+        [SettingInfo] public string PropertyTypeName { get; set; }
 
         public ObjectReference()
         {

@@ -99,7 +99,7 @@ namespace UICommon.Controls
             set
             {
                 mFont = value;
-                base.Font = mFont;
+                if (!Equals(base.Font, mFont)) base.Font = mFont;
             }
         }
 

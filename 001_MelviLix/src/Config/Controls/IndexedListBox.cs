@@ -12,6 +12,7 @@ namespace MelviLix.Config.Controls
     {
         public IndexedListBox()
         {
+            DrawMode = DrawMode.OwnerDrawVariable;
             DrawItem += DrawItemHandler;
             MeasureItem += MeasureItemHandler;
         }

@@ -43,6 +43,7 @@ namespace MelviLix.Config.Log
 
             BackColor = Color.Transparent;
             Size = new Size(180, 22);
+            MinimumSize = Size;
         }
 
         /// <summary>

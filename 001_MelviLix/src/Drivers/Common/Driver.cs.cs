@@ -404,16 +404,6 @@ public abstract class DriverBase : IDriver
             return;
         }
 
-        if (!OneSenderAtATime)
-        {
-            _queueEmptySignal.Reset();
-            _senderQueue?.Enqueue(item);
-            if (_senderTask == null || _senderTask.IsCompleted)
-                _senderTask = SenderAsync();
-
-            return;  // multiple SenderAsync loops are OK
-        }
-
         TaskCompletionSource<bool>? tcs = null;  // created only if we need to start a new loop
         lock (_senderLock)
         {
@@ -488,8 +478,8 @@ public abstract class DriverBase : IDriver
                     if (_senderQueue == null || _senderQueue.Count <= 0)
                     {
                         finished = true;
+                        senderDone?.TrySetResult(true); // before waking waiters: one that enqueues must see this loop ended
                         _queueEmptySignal.Set();
-                        senderDone?.TrySetResult(true);
                         return;
                     }
 
@@ -579,18 +569,19 @@ public abstract class DriverBase : IDriver
             WriteDebug(DebugLogSourceType.Exception, "ProcessReadListTaskAsync was canceled.");
             return;
         }
+        var ct = AbortSource.Token; // this connection's token: the loop ends with it, not with a later one
         try
         {
-            while (!AbortSource.IsCancellationRequested)
+            while (!ct.IsCancellationRequested)
             {
                 var readItems = GetReadItems();
                 foreach (var item in readItems)
                 {
                     Enqueue(item);
-                    await WaitQueueEmptyAsync(AbortSource.Token);
-                    await Task.Delay(ReadDelay, AbortSource.Token);
+                    await WaitQueueEmptyAsync(ct);
+                    await Task.Delay(ReadDelay, ct);
                 }
-                await Task.Delay(ReadDelay, AbortSource.Token);
+                await Task.Delay(ReadDelay, ct);
             }
         }
         catch (OperationCanceledException)

@@ -473,9 +473,10 @@ public static class NorsavanSerializer
                     if (value == "NaN" || value == "NotANumber") return double.NaN;
                 }
 
-                // Use a specific converter for other types when one is registered
+                // Use a specific converter for other types when one is registered; types that are not
+                // IConvertible (TimeSpan, Version) are read by the serializer from their string form
                 if (ty != typeof(string) && ty != typeof(object) &&
-                    options.Converters.Any(converter => converter.CanConvert(ty)))
+                    (options.Converters.Any(converter => converter.CanConvert(ty)) || !typeof(IConvertible).IsAssignableFrom(ty)))
                     return JsonSerializer.Deserialize(ref reader, ty, options);
 
                 return value;

@@ -50,7 +50,7 @@ public class Devices : LogDatabaseTable<DevicesLog>
 
 		if (translatedFilters.Any() && deviceFilters.Any())
 		{
-			sql.Append(" OR ");
+			sql.Append(noColumnSearch ? " OR " : " AND ");
 		}
 
 		if (deviceFilters.Any())

@@ -148,7 +148,7 @@ namespace MelviLix.Log.Undo
 				else if ( actionRedo is ActionDrop )
 				{
 					var action = actionRedo as ActionDrop;
-					ActionDragDrop ( action.OldPath, action.NewPath, action.OldIndex );
+					ActionDragDrop ( action.OldPath, action.NewPath, -1 );
 					return action;
 				}
 			}

@@ -2,6 +2,7 @@ using MelviLix.Node.Common;
 using System.Runtime.Serialization;
 using System.Reflection;
 using System.Text.Json.Serialization;
+using MelviLix.Helpers.Serialization;
 
 namespace MelviLix.Node.Attributes;
 
@@ -16,11 +17,15 @@ public class NodeFunctionData : NodeFunctionInfo, ISerializable
     public NodeFunctionData(SerializationInfo info, StreamingContext context)
     {
         base.Name = (string)info.GetValue($"{nameof(NodeFunctionInfo)}+<{nameof(Name)}>k__BackingField", typeof(string));
+        Parameters = (ParameterTypeInfo[])SerCheck.GetValue(info, $"{nameof(NodeFunctionInfo)}+{nameof(Parameters)}", typeof(ParameterTypeInfo[]));
+        if (SerCheck.GetValue(info, $"{nameof(NodeFunctionInfo)}+{nameof(NodeFunctionAttribute)}", typeof(NodeFunctionAttribute)) is NodeFunctionAttribute attribute) Init(attribute);
     }
 
     public void GetObjectData(SerializationInfo info, StreamingContext context)
     {
         info.AddValue($"{nameof(NodeFunctionInfo)}+<{nameof(Name)}>k__BackingField", Name);
+        info.AddValue($"{nameof(NodeFunctionInfo)}+{nameof(Parameters)}", Parameters);
+        info.AddValue($"{nameof(NodeFunctionInfo)}+{nameof(NodeFunctionAttribute)}", NodeFunctionAttribute);
     }
 
     public NodeFunctionData(NodeFunctionInfo nsi, object node) : base(nsi)

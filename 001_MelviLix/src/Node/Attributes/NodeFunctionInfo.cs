@@ -19,7 +19,7 @@ public class NodeFunctionInfo
     public Action<object, object> setterFunc;
 
 
-    private NodeFunctionAttribute NodeFunctionAttribute;
+    protected NodeFunctionAttribute NodeFunctionAttribute;
 
     public NodeFunctionInfo()
     {

@@ -73,7 +73,7 @@ public class NodeSettingData : NodeSettingsInfo, ISerializable
                     UpdateValueFromPropertyInfo();
                 }
             }
-            catch (Exception) { }
+            catch (Exception) { UpdateValueFromPropertyInfo(); }
         }
 
         return Value;

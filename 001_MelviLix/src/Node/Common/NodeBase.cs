@@ -439,10 +439,10 @@ namespace MelviLix.Node.Common
             return NodeFunctions.SingleOrDefault(x => x.Name == name);
         }
 
-        public virtual void RunFunction(string name, object?[]? arguments)
+        public virtual object? RunFunction(string name, object?[]? arguments)
         {
             var funcData = GetFunctionData(name);
-            funcData?.Run(arguments);
+            return funcData?.Run(arguments);
         }
 
         public virtual void ClockSentBackInTime(DateTime currentTime)

@@ -281,7 +281,7 @@ namespace MelviLix.Node.Common
                 return value;
             }
 
-            return function?.Run(parameters);
+            return NodeObject?.RunFunction(name, parameters);
         }
 
         public ParameterTypeInfo[] GetFunctionParameters(string name)

@@ -336,6 +336,8 @@ namespace MelviLix.Node.Common
         private void OnDeserialized(StreamingContext context)
         {
             mNodes ??= new List<NodeHost>();
+            // A legacy file may name a node type no loaded plugin defines; TypeNameConverter binds it to object.
+            if (mNodeObject != null && !typeof(NodeBase).IsAssignableFrom(mNodeObject.GetType())) mNodeObject = null;
             foreach (NodeHost node in mNodes)
             {
                 node.mParent = this;

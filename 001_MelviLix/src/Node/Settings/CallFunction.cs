@@ -1,7 +1,6 @@
 /*
  * Holds a display text, a function name, an optional warning and argument values. The Editor
- * attribute resolves Common.Node.Settings.CallFunctionEditor inside NORSAVANConfig.Editors, and
- * ToString shows Text.
+ * attribute names CallFunctionEditor, and ToString shows Text.
  */
 using System;
 using MelviLix.Object.Attributes;
@@ -9,7 +8,7 @@ using MelviLix.Object.Attributes;
 namespace MelviLix.Node.Settings
 {
     [Serializable]
-    [Editor("Common.Node.Settings.CallFunctionEditor")]
+    [Editor(typeof(CallFunctionEditor))]
     public class CallFunction
     {
         public string Text { get; set; }

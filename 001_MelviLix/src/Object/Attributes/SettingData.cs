@@ -54,6 +54,7 @@ namespace MelviLix.Object.Attributes
             }
             catch (Exception)
             {
+                UpdateValueFromPropertyInfo();
             }
         }
 
