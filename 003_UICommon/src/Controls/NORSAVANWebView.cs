@@ -135,7 +135,7 @@ namespace UICommon.Controls
                 var name = nameValue[0].Trim();
                 var value = nameValue[1].Trim();
                 var path = "/";
-                var httpOnly = true;
+                var httpOnly = false;
                 var secure = uri.Scheme.Equals(Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase);
                 for (int i = 1; i < parts.Length; i++)
                 {
@@ -181,7 +181,7 @@ namespace UICommon.Controls
             }
             catch
             {
-                var temp = e.WebMessageAsJson.Substring(0, e.WebMessageAsJson.Length - 1);
+                var temp = e.WebMessageAsJson.Trim('"');
                 if (data != null)
                     data.Function = temp;
             }

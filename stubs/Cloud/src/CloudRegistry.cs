@@ -14,6 +14,8 @@ public class CloudController
     public string PublicAddress { get; set; }
     public string GatewayAddress { get; set; }
     public string PublicKey { get; set; }
+    public string UserAccount { get; set; }
+    public string Password { get; set; }
 }
 
 /// <summary>
@@ -30,6 +32,7 @@ public class CloudRegistry
     }
 
     public int Count => _controllers.Count;
+    public IEnumerable<string> AccessIds => _controllers.Keys;
 
     /// <summary>
     /// Reads a registry file: a JSON object whose property names are access ids and whose values

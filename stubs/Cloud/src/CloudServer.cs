@@ -3,6 +3,7 @@
 //   GET api/bosclient/GetServerAddresses?accessId=ID     → ServerAddresses (NorsavanSerializer, as
 //                                                           ConnectionProfile reads it)
 // An access id the registry does not hold is answered 404 Not Found with no body.
+// POST with a SOAPAction header → the SOAP 1.1 service (SoapService.cs).
 using System.Net;
 using System.Text;
 using MelviLix.Helpers.Serialization;
@@ -14,6 +15,7 @@ public class CloudServer
 {
     private readonly CloudRegistry _registry;
     private HttpListener _listener;
+    public SoapService Soap => _soap ??= new SoapService(_registry); private SoapService _soap;
 
     public CloudServer(CloudRegistry registry)
     {
@@ -98,6 +100,7 @@ public class CloudServer
             var request = context.Request;
             var path = request.Url.AbsolutePath.TrimEnd('/');
             var accessId = request.QueryString["accessId"];
+            if (SoapService.IsSoap(request)) { Soap.Serve(context); return; }
             if (request.HttpMethod != "GET")
             {
                 Answer(response, HttpStatusCode.MethodNotAllowed, null);
@@ -120,7 +123,8 @@ public class CloudServer
                     LocalAddress = controller.LocalAddress,
                     PublicAddress = controller.PublicAddress,
                     GatewayAddress = controller.GatewayAddress,
-                    PublicKey = controller.PublicKey
+                    PublicKey = controller.PublicKey,
+                    LicenseStatus = License2Status.NotRegistered // the stand-in registers no licence (the enum's default would read Valid)
                 };
                 Answer(response, HttpStatusCode.OK, JSSer.Serialize(answer));
                 return;

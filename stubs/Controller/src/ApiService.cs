@@ -12,7 +12,7 @@ using MelviLix.Services.Http.Attributes;
 
 namespace NORSAVANController;
 
-public class ApiService : ControllerServiceBase
+public partial class ApiService : ControllerServiceBase
 {
     public ApiService(ControllerHost host) : base(host)
     {

@@ -21,7 +21,7 @@ using Microsoft.AspNetCore.Mvc;
 
 namespace NORSAVANController;
 
-public class ConfigService : ControllerServiceBase
+public partial class ConfigService : ControllerServiceBase
 {
     public ConfigService(ControllerHost host) : base(host)
     {
@@ -371,8 +371,8 @@ public class ConfigService : ControllerServiceBase
         Controller.RecordAction(new ActionAdd { ParentPath = parent.Path, Path = added.Path, Object = Clone(added), Name = added.Name }, CurrentUser);
     }
 
-    /// <summary>A detached copy of a subtree as it is now (for undo), as UndoRedo copies its nodes.</summary>
-    private static NodeHost Clone(NodeHost node) => (NodeHost)ByteArrayUtil.GetObjectClone(node);
+    /// <summary>A detached copy of a subtree as it is now (for undo), through the JSON form the tree is stored in.</summary>
+    private static NodeHost Clone(NodeHost node) => NorsavanSerializer.Deserialize<NodeHost>(NorsavanSerializer.Serialize(node));
 
     #endregion
 

@@ -29,6 +29,9 @@ public class ControllerHost : HttpServerBase
 
     public ControllerServer Server { get; private set; }
 
+    /// <summary>The "api/..." service (its state: operations, blocklist, update versions).</summary>
+    public ApiService Api => _apiService;
+
     public Sessions Sessions { get; } = new();
 
     public string AccessId { get; private set; }
@@ -171,6 +174,8 @@ public class ControllerHost : HttpServerBase
         {
             if (string.Equals(request.Name, "api", StringComparison.OrdinalIgnoreCase))
             {
+                if (_apiService.AnswerAsp(request, stream))
+                    return;
                 ApiService.Route(request);
                 if (request.Name == nameof(ApiService.AccountLogin))
                     _apiService.AccountLogin(request, stream);

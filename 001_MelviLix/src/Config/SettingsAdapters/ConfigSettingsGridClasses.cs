@@ -85,7 +85,7 @@ namespace MelviLix.Config.SettingsAdapters
 
     public object GetPropertyOwner(PropertyDescriptor pd)
     {
-      return SettingList;
+      return this;
     }
 
     public AttributeCollection GetAttributes()
@@ -418,7 +418,7 @@ namespace MelviLix.Config.SettingsAdapters
 
     public object GetPropertyOwner(PropertyDescriptor pd)
     {
-      return this.SettingList;
+      return this;
     }
 
     public AttributeCollection GetAttributes()
@@ -748,7 +748,7 @@ namespace MelviLix.Config.SettingsAdapters
 
     public object GetPropertyOwner(PropertyDescriptor pd)
     {
-      return this.SettingList;
+      return this;
     }
 
     public AttributeCollection GetAttributes()

@@ -61,7 +61,7 @@ namespace MelviLix.Node.Common
             var remote = Config?.WebService;
             if (remote != null)
             {
-                remote.SetSettingConfigAsync(new SetValueParams { objectName = Path, valueName = name, value = NorsavanSerializer.Serialize(value), restart = restart }, CancellationToken.None).GetAwaiter().GetResult();
+                System.Threading.Tasks.Task.Run(() => remote.SetSettingConfigAsync(new SetValueParams { objectName = Path, valueName = name, value = NorsavanSerializer.Serialize(value), restart = restart }, CancellationToken.None)).GetAwaiter().GetResult();
             }
 
             object result = setting.SetValue(value);
@@ -146,7 +146,7 @@ namespace MelviLix.Node.Common
             var remote = Config?.WebService;
             if (remote != null)
             {
-                remote.SetValueConfigAsync(new SetValueParams { objectName = Path, valueName = name, value = NorsavanSerializer.Serialize(value) }, CancellationToken.None).GetAwaiter().GetResult();
+                System.Threading.Tasks.Task.Run(() => remote.SetValueConfigAsync(new SetValueParams { objectName = Path, valueName = name, value = NorsavanSerializer.Serialize(value) }, CancellationToken.None)).GetAwaiter().GetResult();
             }
 
             valueData.SetValueViaPropertyInfo(value);
@@ -265,7 +265,7 @@ namespace MelviLix.Node.Common
                     functionName = name,
                     value = parameters?.Select(x => NorsavanSerializer.Serialize(x)).ToArray() ?? Array.Empty<string>()
                 };
-                var result = remote.CallFunctionConfigAsync(par).GetAwaiter().GetResult();
+                var result = System.Threading.Tasks.Task.Run(() => remote.CallFunctionConfigAsync(par)).GetAwaiter().GetResult();
                 if (result?.StatusCode is int status && status != 200)
                 {
                     throw new InvalidOperationException(result.Value?.ToString());

@@ -56,7 +56,7 @@ namespace MelviLix.Node.Common
             {
                 using (var upload = new MemoryStream(MediaFile))
                 {
-                    remote.SetMediaFileAsync(Id.Value, upload).GetAwaiter().GetResult();
+                    System.Threading.Tasks.Task.Run(() => remote.SetMediaFileAsync(Id.Value, upload)).GetAwaiter().GetResult();
                 }
             }
 

@@ -116,7 +116,7 @@ namespace MelviLix.Services.Http
         }
         public void SendResponse(Stream str, Stream data = null, bool cahed = false)
         {
-            string Header = OK200;
+            string Header = CurrentContext?.KeepAlive == false ? OK200.Replace("keep-alive", "close") : OK200;
             if (data != null && data.Length > 0)
             {
                 Header += "Content-Type: " + CurrentContext.ContentType + Eol;

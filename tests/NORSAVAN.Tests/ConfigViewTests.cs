@@ -1,0 +1,139 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Windows.Forms;
+using MelviLix.Client.Data;
+using MelviLix.Helpers.Namespace;
+using MelviLix.Node.Common;
+using NORSAVANConfig;
+using NORSAVANController;
+using UICommon.Helpers;
+using Xunit;
+
+namespace NORSAVAN.Tests;
+
+/// <summary>
+/// The configuration view (issue 4) of the running program against the controller stand-in:
+/// each edit made through the program's panels must reach the controller's tree.
+/// </summary>
+[Collection("CloudUrl")]
+public sealed class ConfigViewTests : IDisposable
+{
+    private readonly string _configHome = Path.Combine(Path.GetTempPath(), "norsavan-view-" + Guid.NewGuid().ToString("N"));
+    private readonly string _oldConfigHome = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+    private readonly ControllerHost _controller = new();
+    private readonly ProgramRun _program;
+
+    public ConfigViewTests()
+    {
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _configHome);
+        TestCatalogue.Load();
+        var plugin = typeof(NORSAVANGeneral.Building).Assembly;
+        if (NamespaceBrowser.LoadedAssemblies.TryAdd("NORSAVANGeneral", plugin))
+            typeof(NamespaceBrowser).GetMethod("LoadPlugin", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { plugin, new PluginInfo(plugin), plugin.Location });
+        _controller.Start(0, -1, Path.Combine(_configHome, "controller"), "secret", "T-1");
+        var profile = new ConnectionProfile(true) { Name = "Lab", LocalAddress = _controller.Url, UserName = "admin", Password = "secret" };
+        var settings = new ConnectionPanelSettings { CurrentProfile = profile };
+        settings.ProfileList.Add(profile);
+        new ConnectionPanelSettingsStore(Path.Combine(_configHome, "RenriLia", "NORSAVAN4")).Save(settings);
+
+        _program = new ProgramRun();
+        _program.On(f => ProgramRun.Connect(f, "Lab"));
+        _program.Until(f => f.NodeTreeView != null);
+    }
+
+    public void Dispose()
+    {
+        _program.Dispose();
+        _controller.Stop();
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", _oldConfigHome);
+        for (var attempt = 0; Directory.Exists(_configHome); attempt++)
+        {
+            try { Directory.Delete(_configHome, true); }
+            catch (IOException) when (attempt < 10) { Thread.Sleep(200); }
+        }
+    }
+
+    private NodeHost ControllerNode(string path) => _controller.Server.Configuration.GetNode(path, true);
+
+    [Fact]
+    public void P6_AddRenameMoveDelete_ReachTheController()
+    {
+        var added = _program.On(f =>
+        {
+            var devices = f.Configuration.Nodes.Single(n => n.Name == "Devices");
+            f.NodeTreeView.AddSubnode(devices, "Floor 1", new NORSAVANGeneral.DevicesFolder(), null);
+            f.NodeTreeView.AddSubnode(devices, "Floor 2", new NORSAVANGeneral.DevicesFolder(), null);
+            // A second node of the same name is refused by the controller: nothing changes.
+            f.NodeTreeView.AddSubnode(devices, "Floor 2", new NORSAVANGeneral.DevicesFolder(), null);
+            f.Configuration.GetNode("Devices\\Floor 1", true).Rename("Ground floor");
+            f.NodeTreeView.SelectPath("Devices\\Floor 2");
+            f.NodeTreeView.MoveNodeToTop();
+            return string.Join(",", devices.Nodes.Select(n => n.Name));
+        });
+
+        Assert.Equal("Floor 2,Ground floor", added);
+        var devicesOnController = ControllerNode("Devices");
+        Assert.Equal(new[] { "Floor 2", "Ground floor" }, devicesOnController.Nodes.Select(n => n.Name).ToArray());
+
+        Assert.Equal("Ground floor", _program.On(f =>
+        {
+            f.NodeTreeView.SelectPath("Devices\\Floor 2");
+            f.NodeTreeView.DeleteNode();
+            return string.Join(",", f.Configuration.Nodes.Single(n => n.Name == "Devices").Nodes.Select(n => n.Name));
+        }));
+        Assert.Equal(new[] { "Ground floor" }, devicesOnController.Nodes.Select(n => n.Name).ToArray());
+    }
+
+    [Fact]
+    public void P8_ASettingChangedInTheGrid_ReachesTheController()
+    {
+        var shown = _program.On(f =>
+        {
+            f.ShowSettings(f.Configuration.GetNode("General\\Users\\admin", true));
+            // The rows the grid shows for the adapter's settings (one category, "General").
+            var row = ProgramRun.Find<PropertyGrid>(f.Split.Panel2).SelectedGridItem;
+            while (row.Parent != null) row = row.Parent;
+            var rows = row.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).ToList();
+            rows.Single(r => r.Label == "Password").PropertyDescriptor.SetValue(null, "changed");
+            return string.Join(",", rows.Select(r => r.Label).OrderBy(n => n));
+        });
+
+        Assert.Equal("Enabled,Password,Privileges", shown);
+        Assert.Equal("changed", ControllerNode("General\\Users\\admin").GetSetting("Password"));
+    }
+
+    [Fact]
+    public void P12_UndoAndRedo_ReplayTheControllersLastEditAndReloadTheTree()
+    {
+        Assert.Equal("Hall", _program.On(f =>
+        {
+            f.NodeTreeView.AddSubnode(f.Configuration.GetNode("Devices", true), "Hall", new NORSAVANGeneral.DevicesFolder(), null);
+            return string.Join(",", f.Configuration.GetNode("Devices", true).Nodes.Select(n => n.Name));
+        }));
+        Assert.Equal("", _program.On(f => { f.Undo(); return string.Join(",", f.Configuration.GetNode("Devices", true).Nodes.Select(n => n.Name)); }));
+        Assert.Empty(ControllerNode("Devices").Nodes);
+        Assert.Equal("Hall", _program.On(f => { f.Redo(); return string.Join(",", f.Configuration.GetNode("Devices", true).Nodes.Select(n => n.Name)); }));
+        Assert.Equal("Hall", ControllerNode("Devices").Nodes.Single().Name);
+    }
+
+    [Fact]
+    public void P10_HelpOfTheSelectedType_IsShownInTheWebView()
+    {
+        var html = _program.On(f =>
+        {
+            f.ShowHelp(f.Configuration.GetNode("General\\Users\\admin", true).NodeObjectType);
+            Application.DoEvents();
+            // The page the web view (WebView2 stand-in) was given.
+            var view = ProgramRun.Find<UICommon.Controls.NORSAVANWebView>(f.Split.Panel2);
+            var core = ((Microsoft.Web.WebView2.WinForms.WebView2)view.Controls[0]).CoreWebView2;
+            return (string)core.GetType().GetProperty("Html", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(core);
+        });
+
+        Assert.Contains("Password", html);
+        Assert.Contains("<html", html, StringComparison.OrdinalIgnoreCase);
+    }
+}
