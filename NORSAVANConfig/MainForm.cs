@@ -16,6 +16,7 @@ using MelviLix.Client.Data;
 using MelviLix.Config.Controls;
 using MelviLix.Config.Forms;
 using MelviLix.Config.Helpers;
+using MelviLix.Config.Log;
 using MelviLix.Config.SettingsAdapters;
 using MelviLix.Dtos;
 using MelviLix.Helpers.Help;
@@ -107,7 +108,19 @@ namespace NORSAVANConfig
             NodeTreeView = new NodeTreeView { Dock = DockStyle.Fill };
             NodeTreeView.EnableEditMode();
             Split.Panel1.Controls.Add(NodeTreeView);
-            Controls.Add(Split);
+            // The controller's logs in tabs beside the configuration; a log loads when its tab is shown.
+            Tabs = new TabControl { Dock = DockStyle.Fill };
+            Tabs.TabPages.Add("Configuration");
+            Tabs.TabPages[0].Controls.Add(Split);
+            foreach (var (title, panel) in new (string, BaseLogPanel)[] { ("Devices", new DevicesLogPanel()), ("Admin", new AdminLogPanel()), ("Users", new UsersLogPanel()), ("Monitor", new MonitorLogPanel()), ("Debug", new DebugLogPanel()) })
+            {
+                var page = new TabPage(title) { Tag = panel };
+                panel.Dock = DockStyle.Fill;
+                page.Controls.Add(panel);
+                Tabs.TabPages.Add(page);
+            }
+            Tabs.SelectedIndexChanged += (s, e) => (Tabs.SelectedTab.Tag as BaseLogPanel)?.LoadData(this);
+            Controls.Add(Tabs);
             Split.SplitterDistance = ClientSize.Width / 3;
             mConfiguration = Connection.Configuration;
             // The API client (media upload of new nodes) logs in with the profile's user.
@@ -120,6 +133,8 @@ namespace NORSAVANConfig
         }
 
         public SplitContainer Split { get; private set; }
+
+        public TabControl Tabs { get; private set; }
 
         private NodeHost mConfiguration;
 

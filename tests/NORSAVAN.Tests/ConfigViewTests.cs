@@ -136,4 +136,24 @@ public sealed class ConfigViewTests : IDisposable
         Assert.Contains("Password", html);
         Assert.Contains("<html", html, StringComparison.OrdinalIgnoreCase);
     }
+
+    [Fact]
+    public void P11_AnAdminActionTheControllerLogs_IsShownInTheAdminLogTab()
+    {
+        _controller.Server.LogConfigMessage(MelviLix.Log.Data.AdminLogSourceType.SetValue, "admin", "Lights switched by the test.");
+        var shown = "";
+        for (var attempt = 0; attempt < 20 && !shown.Contains("Lights switched by the test."); attempt++)
+        {
+            Thread.Sleep(100); // the log writes its queue in the background
+            shown = _program.On(f =>
+            {
+                f.Tabs.SelectedIndex = 0;
+                f.Tabs.SelectedTab = f.Tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "Admin");
+                var grid = ((MelviLix.Config.Log.BaseLogPanel)f.Tabs.SelectedTab.Tag).Grid;
+                return string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Message"].Value));
+            });
+        }
+
+        Assert.Contains("Lights switched by the test.", shown);
+    }
 }

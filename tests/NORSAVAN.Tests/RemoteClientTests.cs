@@ -51,7 +51,12 @@ public sealed class RemoteClientTests : IDisposable
     {
         _host.Stop();
         foreach (string folder in new[] { _data, _files })
-            if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            for (int attempt = 0; Directory.Exists(folder); attempt++)
+            {
+                // the log may still write its last queued row just after Stop
+                try { Directory.Delete(folder, true); }
+                catch (IOException) when (attempt < 20) { Thread.Sleep(100); }
+            }
     }
 
     private async Task<AspHttpClient> LoginAsync()
@@ -391,5 +396,30 @@ public sealed class RemoteClientTests : IDisposable
 
         Assert.NotNull(await client.LogoutOldAsync(CancellationToken.None));
         Assert.Null(client.GetConfigData(new GetConfigDataParams()));
+    }
+
+    // L19 further WebClient routes: users still on the default password, node files up and down on two
+    // nodes, a node restart, a fresh configuration; files for a missing node give nothing / fail.
+    [Fact]
+    public async Task NodeFilesDefaultPasswordUsers_NewConfiguration_MissingNodeGivesNothing()
+    {
+        WebClient client = await WebLoginAsync();
+        lock (_host.Server.TreeLock)
+            Node("General\\Users").AddSubnode("guest", new NORSAVANGeneral.User { Password = ConfigService.DefaultPassword });
+        Assert.Equal(new[] { "guest" }, await client.GetDefaultPassUsersAsync(CancellationToken.None));
+
+        foreach (string path in new[] { "Devices", "General\\Sun" })
+            client.UploadNodeFiles(new UploadNodeFilesParams { Path = path, Files = new List<NodeFile> { new(path.Length + ".png", new byte[] { 1, 2, (byte)path.Length }) } });
+        NodeFile file = client.DownloadNodeFiles(new NodePathParams { Path = "General\\Sun" }).Single();
+        Assert.Equal("11.png", file.Name);
+        Assert.Equal(new byte[] { 1, 2, 11 }, file.Data);
+        Assert.Equal("7.png", client.DownloadNodeFiles(new NodePathParams { Path = "Devices" }).Single().Name);
+        Assert.Null(client.DownloadNodeFiles(new NodePathParams { Path = "General\\Nothing" }));
+        Assert.ThrowsAny<Exception>(() => client.UploadNodeFiles(new UploadNodeFilesParams { Path = "General\\Nothing", Files = new List<NodeFile>() }));
+        client.RestartPanelNode(new NodePathParams { Path = "Devices" });
+
+        await client.NewConfigurationAsync(CancellationToken.None);
+        Assert.Null(Node("General\\Users\\guest"));
+        Assert.Equal(new[] { "admin" }, await client.GetDefaultPassUsersAsync(CancellationToken.None));
     }
 }

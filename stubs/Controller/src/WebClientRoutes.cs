@@ -1,7 +1,9 @@
 // STAND-IN for the controller: further legacy routes WebClient offers that no screen of the
 // configurator calls on its start path — node notes, a single value, the node object, the server
-// folders and the configuration restart — answered on the stand-in's own tree.
+// folders and the configuration restart, users with the default password, a new configuration,
+// value data, node files and a node restart — answered on the stand-in's own tree.
 using System.Linq;
+using MelviLix.Data;
 using MelviLix.Log.Data;
 using MelviLix.Node.Common;
 using MelviLix.Services.Http.Attributes;
@@ -94,5 +96,83 @@ public partial class ConfigService
         Controller.RestartConfigurationAsync().GetAwaiter().GetResult();
         Controller.LogConfigMessage(AdminLogSourceType.Info, CurrentUser, "Configuration restarted.");
         return Json(true);
+    }
+
+    /// <summary>The password a new configuration gives its administrator (as SeedConfiguration does without --password).</summary>
+    public const string DefaultPassword = "admin";
+
+    /// <summary>GET GetDefaultPassUsers → the names of the users whose password is still the default one.</summary>
+    [Authorize]
+    public Stream GetDefaultPassUsers()
+    {
+        lock (Controller.TreeLock)
+            return Json(Configuration.Where(x => x.NodeObject is NORSAVANGeneral.User user && user.Password == DefaultPassword).Select(x => x.Name).ToList());
+    }
+
+    /// <summary>GET NewConfiguration → the tree is replaced by a fresh seed tree (administrator "admin" with the default password).</summary>
+    [Authorize]
+    public Stream NewConfiguration()
+    {
+        string user = CurrentUser;
+        Controller.StopConfigurationAsync().GetAwaiter().GetResult();
+        NodeHost root;
+        lock (Controller.TreeLock)
+            root = SeedConfiguration.Create(Controller, DefaultPassword);
+        Controller.UploadConfigurationAsync(root, System.Threading.CancellationToken.None).GetAwaiter().GetResult();
+        Controller.LogConfigMessage(AdminLogSourceType.Info, user, "New configuration created.");
+        return Json(true);
+    }
+
+    /// <summary>POST GetValueData{objectName,valueName} → the NodeValueData of that value | 404.</summary>
+    [Authorize]
+    public Stream GetValueData(GetValueSettingsParams par)
+    {
+        lock (Controller.TreeLock)
+        {
+            MelviLix.Node.Attributes.NodeValueData data = Configuration.GetNode(par?.objectName ?? string.Empty, true)?.GetValueData(par.valueName);
+            return data == null ? null : Json(data);
+        }
+    }
+
+    /// <summary>POST DownloadNodeFiles{Path} → the node's files (name and content, NodeBase.GetNodeFiles) | 404.</summary>
+    [Authorize]
+    public Stream DownloadNodeFiles(NodePathParams par)
+    {
+        lock (Controller.TreeLock)
+        {
+            NodeBase node = Configuration.GetNode(par?.Path ?? string.Empty, true)?.NodeObject;
+            return node == null ? null : Json(node.GetNodeFiles());
+        }
+    }
+
+    /// <summary>POST UploadNodeFiles{Path,Files} → the files are written into the node's data folder (NodeBase.UploadNodeFiles) → true | 404.</summary>
+    [Authorize]
+    public Stream UploadNodeFiles(UploadNodeFilesParams par)
+    {
+        lock (Controller.TreeLock)
+        {
+            NodeHost node = Configuration.GetNode(par?.Path ?? string.Empty, true);
+            if (node?.NodeObject == null)
+                return null;
+            node.NodeObject.UploadNodeFiles(par.Files?.Where(x => x?.Name != null && x.Data != null).ToList() ?? new List<NodeFile>());
+            Controller.LogConfigMessage(AdminLogSourceType.ConfigChanged, CurrentUser, "Path: " + node.Path + ", node files uploaded.");
+            return Json(true);
+        }
+    }
+
+    /// <summary>POST RestartPanelNode{Path} → the node's object (with its sub objects) is stopped and started again → true | 404.</summary>
+    [Authorize]
+    public Stream RestartPanelNode(NodePathParams par)
+    {
+        lock (Controller.TreeLock)
+        {
+            NodeHost node = Configuration.GetNode(par?.Path ?? string.Empty, true);
+            if (node?.NodeObject == null)
+                return null;
+            node.NodeObject.HostStopAsync().GetAwaiter().GetResult();
+            node.NodeObject.HostStartAsync().GetAwaiter().GetResult();
+            Controller.LogConfigMessage(AdminLogSourceType.Info, CurrentUser, "Path: " + node.Path + ", restarted.");
+            return Json(true);
+        }
     }
 }
