@@ -89,6 +89,55 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
+    public void P7_ValuesOfTheSubnodes_AreEditedOnTheController()
+    {
+        var shown = _program.On(f =>
+        {
+            f.ShowValueSettings(f.Configuration.GetNode("Tasks", true));
+            var rows = ProgramRun.Find<DataGridView>(f.Split.Panel2).Rows.Cast<DataGridViewRow>().ToList();
+            DataGridViewRow Row(string path, string name) => rows.Single(r => (string)r.Cells[0].Value == path && (string)r.Cells[1].Value == name);
+            // Columns Path, Name, Type, Template, Image, Unit, Value: the cells the panel's menu and combo write.
+            Row("Tasks\\Counter", "Value").Cells[6].Value = 7.0;
+            Row("Tasks\\Setpoint", "Value").Cells[3].Value = "Temperature";
+            var setpoint = (MelviLix.Node.Attributes.NodeValueData)Row("Tasks\\Setpoint", "Value").Tag;
+            setpoint.Host.SetValueUnits("Value", new MelviLix.Services.Params.SetValueUnitsParams { Unit = "C", MinValue = 5, MaxValue = 30, DecimalPlaces = 1 });
+            return string.Join(",", rows.Select(r => r.Cells[0].Value + "/" + r.Cells[1].Value).OrderBy(n => n));
+        });
+
+        Assert.Equal("Tasks\\Counter/Active,Tasks\\Counter/Value,Tasks\\Setpoint/Active,Tasks\\Setpoint/Value", shown);
+        Assert.Equal(7.0, ControllerNode("Tasks\\Counter").GetValue("Value"));
+        Assert.Equal(true, ControllerNode("Tasks\\Counter").GetValue("Active"));
+        var onController = ControllerNode("Tasks\\Setpoint").GetValueData("Value");
+        Assert.Equal(("Temperature", "C", 30.0), (onController.Template, onController.Unit, onController.MaxValue));
+    }
+
+    [Fact]
+    public void P9_AFunctionListedForASubnode_RunsOnTheController()
+    {
+        ControllerNode("Tasks\\Counter").SetValue("Value", 5.0);
+        var listed = _program.On(f =>
+        {
+            var form = new MelviLix.Config.Forms.FunctionsForm(f.Configuration.GetNode("Tasks", true));
+            form.Show(f);
+            var filter = ProgramRun.Find<ToolStrip>(form).Items.OfType<ToolStripTextBox>().Single();
+            var grid = ProgramRun.Find<DataGridView>(form);
+            filter.Text = "no such node";
+            var none = grid.Rows.Count;
+            filter.Text = "counter";
+            var names = string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value));
+            // The user clicks the run button of Reset(), which takes no parameters.
+            var reset = grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[1].Value == "Reset()");
+            typeof(DataGridView).GetMethod("OnCellClick", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(grid, new object[] { new DataGridViewCellEventArgs(2, reset.Index) });
+            form.Close();
+            return none + ":" + names;
+        });
+
+        Assert.Equal("0:Set(value),Add(step),Reset()", listed);
+        Assert.Equal(0.0, ControllerNode("Tasks\\Counter").GetValue("Value"));
+    }
+
+    [Fact]
     public void P8_ASettingChangedInTheGrid_ReachesTheController()
     {
         var shown = _program.On(f =>
@@ -155,5 +204,38 @@ public sealed class ConfigViewTests : IDisposable
         }
 
         Assert.Contains("Lights switched by the test.", shown);
+    }
+    [Fact]
+    public void P11_RecordedValueChanges_ShowInTheMonitorTab_WhereTheSearchFilters()
+    {
+        _program.On(f =>
+        {
+            f.Tabs.SelectedTab = f.Tabs.TabPages.Cast<TabPage>().Single(p => p.Text == "Monitor");
+            var record = ProgramRun.ToolStripItems(f.Tabs.SelectedTab).Single(i => i.Text == "Record");
+            if (!((ToolStripButton)record).Checked) record.PerformClick();
+            f.SetValue(f.Configuration.GetNode("Tasks\\Counter", true), "Value", 4.0);
+            return "";
+        });
+
+        string Rows(string search) => _program.On(f =>
+        {
+            var items = ProgramRun.ToolStripItems(f.Tabs.SelectedTab).ToList();
+            items.OfType<ToolStripTextBox>().Single().Text = (string)AppDomain.CurrentDomain.GetData("search");
+            items.Single(i => i.Text == "Refresh").PerformClick();
+            var grid = ((MelviLix.Config.Log.BaseLogPanel)f.Tabs.SelectedTab.Tag).Grid;
+            return string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Name"].Value + "=" + r.Cells["Value"].Value).OrderBy(n => n));
+        }, search);
+
+        var all = "";
+        for (var attempt = 0; attempt < 20 && all != "Active=True,Value=4"; attempt++)
+        {
+            Thread.Sleep(100); // the log writes its queue in the background
+            all = Rows("");
+        }
+        Assert.Equal("Active=True,Value=4", all);
+        Assert.Equal("Active=True", Rows("active"));
+        Assert.Equal("", Rows("no such entry"));
+        _program.On(f => { ProgramRun.ToolStripItems(f.Tabs.SelectedTab).Single(i => i.Text == "Record").PerformClick(); return ""; });
+        Assert.False(MelviLix.Log.Data.MonitorLog.LoggingEnabled);
     }
 }

@@ -201,6 +201,13 @@ public sealed class ProgramRun : IDisposable
         Until(f => f.Visible);
     }
 
+    /// <summary>Runs the probe with <paramref name="data"/> at the program domain's "search" slot.</summary>
+    public T On<T>(Func<MainForm, T> probe, string data)
+    {
+        _domain.SetData("search", data);
+        return On(probe);
+    }
+
     public T On<T>(Func<MainForm, T> probe)
     {
         if (_failure != null) throw new InvalidOperationException("The program ended", _failure);
@@ -253,6 +260,9 @@ public sealed class ProgramRun : IDisposable
         typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list.Controls[index], new object[] { EventArgs.Empty });
         return "";
     }
+
+    public static IEnumerable<ToolStripItem> ToolStripItems(Control parent) =>
+        All(parent).OfType<ToolStrip>().SelectMany(s => s.Items.Cast<ToolStripItem>());
 
     private static IEnumerable<Control> All(Control parent) =>
         parent.Controls.Cast<Control>().SelectMany(c => new[] { c }.Concat(All(c)));

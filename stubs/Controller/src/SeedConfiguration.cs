@@ -1,6 +1,6 @@
 // STAND-IN for the controller: the plain configuration a new controller starts with (an empty
 // data folder), built with the plugin's node types through NodeHost.AddSubnode: the building with
-// its fixed folders and one administrator.
+// its fixed folders, value templates, one administrator and two variables.
 using MelviLix.Data;
 using MelviLix.Node.Common;
 using NORSAVANGeneral;
@@ -25,13 +25,23 @@ public static class SeedConfiguration
         Add(general, "Translations", new NORSAVANGeneral.Translations());
         NodeHost templates = Add(general, "Templates", new Templates());
         Add(templates, "Colors", new Templates());
+        // Value templates: a value of type double lists the templates in Controls\Double, and so on.
+        NodeHost controls = Add(templates, "Controls", new Templates());
+        foreach (var (type, names) in new[] { ("Double", new[] { "Temperature", "Percent" }), ("Boolean", new[] { "Switch", "Alarm" }) })
+        {
+            NodeHost controlType = Add(controls, type, new NORSAVANGeneral.Template.ControlType { Type = type });
+            foreach (string name in names)
+                Add(controlType, name, new NORSAVANGeneral.Template.ControlTemplate { Type = type });
+        }
         NodeHost files = Add(general, "Files", new Media());
         Add(files, "Images", new Media());
         Add(general, "Time", new NORSAVANGeneral.Time());
         Add(general, "Sun", new Sun());
         Add(general, "Sources", new Sources());
         Add(root, "Devices", new Devices());
-        Add(root, "Tasks", new Tasks());
+        NodeHost tasks = Add(root, "Tasks", new Tasks());
+        Add(tasks, "Setpoint", new Variable { Value = 21 });
+        Add(tasks, "Counter", new Variable());
         Add(root, "Themes", new Themes());
         return root;
     }
