@@ -269,8 +269,8 @@ namespace NORSAVANConfig
             {
                 if (dialog.ShowDialog(this) != DialogResult.OK) return;
                 NodeHost imported = NorsavanSerializer.Deserialize<NodeHost>(File.ReadAllText(dialog.FileName));
-                if (imported != null && parent.AddSubnodeCopy(imported, -1) != null)
-                    ShowTree();
+                if (imported != null)
+                    NodeTreeView.ImportNodeAdd(imported, parent);
             }
         }
 

@@ -170,6 +170,39 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
+    public void P12_AnExportedNodeImportsAsACopy_AndAnImportedPictureIsItsThumbnail()
+    {
+        var shown = _program.On(f =>
+        {
+            // Export writes the controller's copy of the node; Import reads it back below the selected node.
+            var json = MelviLix.Helpers.Serialization.NorsavanSerializer.Serialize(f.GetNodeCopy("Tasks\\Setpoint"));
+            f.NodeTreeView.ImportNodeAdd(MelviLix.Helpers.Serialization.NorsavanSerializer.Deserialize<NodeHost>(json), f.Configuration.GetNode("Tasks", true));
+            // The image editor's import: an image node with its picture, which the editor shows as a thumbnail.
+            var picture = new MemoryStream();
+            using (var red = new System.Drawing.Bitmap(8, 8))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(red)) g.Clear(System.Drawing.Color.Red);
+                red.Save(picture, System.Drawing.Imaging.ImageFormat.Png);
+            }
+            picture.Position = 0;
+            f.Configuration.GetNode("General\\Files\\Images", true).AddSubnode("red.png", new NORSAVANGeneral.ImageFile()).SetMediaFile(picture);
+            var thumbnail = MelviLix.Config.Helpers.BitmapGet.GetMedia(f.Configuration, new MelviLix.References.ImageReference("red.png"), 16);
+            // The editor draws it; the picture keeps its own size.
+            using (var shown = new System.Drawing.Bitmap(thumbnail.Width, thumbnail.Height))
+            {
+                using (var g = System.Drawing.Graphics.FromImage(shown)) g.DrawImage(thumbnail, 0, 0);
+                return thumbnail.Width + ":" + shown.GetPixel(4, 4).R;
+            }
+        });
+
+        Assert.Equal("8:255", shown);
+        var copies = ControllerNode("Tasks").Nodes.Select(n => n.Name).Where(n => n.StartsWith("Setpoint")).ToList();
+        Assert.Equal(2, copies.Count);
+        Assert.Equal(typeof(NORSAVANGeneral.Variable), ControllerNode("Tasks\\" + copies[1]).NodeObject.GetType());
+        Assert.NotNull(ControllerNode("General\\Files\\Images\\red.png").MediaFile);
+    }
+
+    [Fact]
     public void P10_HelpOfTheSelectedType_IsShownInTheWebView()
     {
         var html = _program.On(f =>

@@ -2,8 +2,11 @@
 // A plain control: setting Source or calling NavigateToString initialises the CoreWebView2 if
 // needed and navigates it; the navigation and message events of the CoreWebView2 are raised
 // here, synchronously, on the caller's thread. Only the members NORSAVANWebView calls are public.
+// With no browser engine, the control paints the current page as plain text (tags left out).
 using System;
 using System.Drawing;
+using System.Net;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Microsoft.Web.WebView2.Core;
@@ -77,13 +80,26 @@ namespace Microsoft.Web.WebView2.WinForms
             CoreWebView2?.GoForward();
         }
 
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+            string page = CoreWebView2?.Html ?? CoreWebView2?.Source;
+            if (page == null)
+                return;
+            page = Regex.Replace(page, "<(script|style)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            page = Regex.Replace(page, "<(br|/p|/h\\d|tr|/li|/div)[^>]*>", "\n", RegexOptions.IgnoreCase);
+            page = Regex.Replace(page, "</t[dh]>", " \u2003 ", RegexOptions.IgnoreCase);
+            page = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(page, "<[^>]*>", ""), "[ \t\r]*\n\\s*", "\n")).Trim();
+            TextRenderer.DrawText(e.Graphics, page, Font, ClientRectangle, ForeColor, TextFormatFlags.WordBreak);
+        }
+
         private void EnsureCore(CoreWebView2Environment environment)
         {
             if (CoreWebView2 == null)
             {
                 CoreWebView2 = new CoreWebView2(environment ?? new CoreWebView2Environment(null));
                 CoreWebView2.NavigationStarting += (s, e) => NavigationStarting?.Invoke(this, e);
-                CoreWebView2.NavigationCompleted += (s, e) => NavigationCompleted?.Invoke(this, e);
+                CoreWebView2.NavigationCompleted += (s, e) => { Invalidate(); NavigationCompleted?.Invoke(this, e); };
                 CoreWebView2.WebMessageReceived += (s, e) => WebMessageReceived?.Invoke(this, e);
             }
         }
