@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using BrideRia.Data;
@@ -421,5 +422,36 @@ public sealed class RemoteClientTests : IDisposable
         await client.NewConfigurationAsync(CancellationToken.None);
         Assert.Null(Node("General\\Users\\guest"));
         Assert.Equal(new[] { "admin" }, await client.GetDefaultPassUsersAsync(CancellationToken.None));
+    }
+    // L19 configuration uploads: the tree GetConfigData gives comes back through ImportConfiguration; a
+    // backup file uploaded in parts restores its tree; a part out of order and a file that is no backup are refused.
+    [Fact]
+    public async Task ImportConfiguration_AndABackupUploadedInParts_ReplaceTheTree_APartOutOfOrderIsRefused()
+    {
+        WebClient client = await WebLoginAsync();
+        string tree;
+        using (var reader = new StreamReader(client.GetConfigData(new GetConfigDataParams())))
+            tree = reader.ReadToEnd();
+        string backup = Path.Combine(_files, "parts.bak");
+        await (await LoginAsync()).DownloadServerBackupAsync(backup, null, CancellationToken.None);
+        lock (_host.Server.TreeLock)
+            Assert.True(Node("General\\Sun").Rename("Sun2"));
+
+        await client.ImportConfigurationAsync(new MemoryStream(Encoding.UTF8.GetBytes(tree)));
+        Assert.NotNull(Node("General\\Sun"));
+        lock (_host.Server.TreeLock)
+            Assert.True(Node("General\\Sun").Rename("Sun3"));
+
+        byte[] file = File.ReadAllBytes(backup);
+        int half = file.Length / 2;
+        Assert.Equal(200, client.UploadBackupBytes(new UploadDataParams { length = file.Length, offset = 0, bytes = file.Take(half).ToArray() }).StatusCode);
+        Assert.Equal(400, client.UploadBackupBytes(new UploadDataParams { length = file.Length, offset = half + 1, bytes = file.Skip(half + 1).ToArray() }).StatusCode);
+        Assert.NotNull(Node("General\\Sun3"));
+        Assert.Equal(200, client.UploadBackupBytes(new UploadDataParams { length = file.Length, offset = half, bytes = file.Skip(half).ToArray() }).StatusCode);
+        Assert.NotNull(Node("General\\Sun"));
+
+        byte[] notes = Encoding.UTF8.GetBytes("not a backup");
+        Assert.Equal(400, client.UploadBackupBytes(new UploadDataParams { length = notes.Length, offset = 0, bytes = notes }).StatusCode);
+        Assert.NotNull(Node("General\\Sun"));
     }
 }

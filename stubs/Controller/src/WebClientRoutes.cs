@@ -1,8 +1,14 @@
 // STAND-IN for the controller: further legacy routes WebClient offers that no screen of the
 // configurator calls on its start path — node notes, a single value, the node object, the server
 // folders and the configuration restart, users with the default password, a new configuration,
-// value data, node files and a node restart — answered on the stand-in's own tree.
+// value data, node files and a node restart, a configuration import and a backup uploaded in parts —
+// answered on the stand-in's own tree.
 using System.Linq;
+using System.Text;
+using System.Threading;
+using MelviLix.Helpers.Serialization;
+using MelviLix.Services.Http;
+using Microsoft.AspNetCore.Mvc;
 using MelviLix.Data;
 using MelviLix.Log.Data;
 using MelviLix.Node.Common;
@@ -174,5 +180,56 @@ public partial class ConfigService
             Controller.LogConfigMessage(AdminLogSourceType.Info, CurrentUser, "Path: " + node.Path + ", restarted.");
             return Json(true);
         }
+    }
+    private static readonly object BackupUploadLock = new();
+    private static MemoryStream _backupUpload;
+
+    /// <summary>PUT ImportConfiguration (body: a configuration tree as GetConfigData answers it) → it replaces the configuration.</summary>
+    [Authorize]
+    public void ImportConfiguration(Stream stream)
+    {
+        byte[] content = ReadContent(HttpServerBase.CurrentContext.Request) ?? throw new IOException("The configuration did not arrive.");
+        NodeHost tree = NorsavanSerializer.Deserialize<NodeHost>(Encoding.UTF8.GetString(content)) ?? throw new InvalidDataException("The upload holds no configuration.");
+        Controller.UploadConfigurationAsync(tree, CancellationToken.None).GetAwaiter().GetResult();
+        Controller.LogConfigMessage(AdminLogSourceType.ConfigChanged, CurrentUser, "Configuration imported.");
+    }
+
+    /// <summary>
+    /// POST UploadBackupBytes{length,offset,bytes}: the part of a backup file (as a backup operation
+    /// writes it) at offset; offset 0 starts a new file. The part that completes the file restores it.
+    /// → ObjectResult 200 with the bytes received so far | 400 (a part out of order, not a backup).
+    /// </summary>
+    [Authorize]
+    public Stream UploadBackupBytes(UploadDataParams par)
+    {
+        byte[] file;
+        lock (BackupUploadLock)
+        {
+            if (par?.bytes == null || (par.offset != 0 && par.offset != _backupUpload?.Length))
+                return Json(Fail(400, "Expected the part at offset " + (_backupUpload?.Length ?? 0) + "."));
+            if (par.offset == 0)
+                _backupUpload = new MemoryStream();
+            _backupUpload.Write(par.bytes, 0, par.bytes.Length);
+            if (_backupUpload.Length < par.length)
+                return Json(Ok(_backupUpload.Length));
+            file = _backupUpload.ToArray();
+            _backupUpload = null;
+        }
+
+        ApiService.BackupFile backup;
+        try
+        {
+            backup = NorsavanSerializer.Deserialize<ApiService.BackupFile>(Encoding.UTF8.GetString(file));
+        }
+        catch (System.Text.Json.JsonException)
+        {
+            backup = null;
+        }
+        NodeHost tree = backup?.Kind == "Backup" && backup.Configuration != null ? NorsavanSerializer.Deserialize<NodeHost>(backup.Configuration) : null;
+        if (tree == null)
+            return Json(Fail(400, "The upload is not a backup file."));
+        Controller.UploadConfigurationAsync(tree, CancellationToken.None).GetAwaiter().GetResult();
+        Controller.LogConfigMessage(AdminLogSourceType.ConfigChanged, CurrentUser, "Configuration restored from an uploaded backup.");
+        return Json(Ok((long)file.Length));
     }
 }
