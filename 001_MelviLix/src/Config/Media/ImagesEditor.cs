@@ -271,6 +271,7 @@ namespace MelviLix.Config.Media
                 }
 
                 treeViewFolders.RefreshSubNodes(folder);
+                (mConfig.GetConfigNodes() as NodeTreeView)?.RefreshSubNodes(folder);
                 ShowFolder(folder, last);
                 if (errors.Count > 0)
                 {
