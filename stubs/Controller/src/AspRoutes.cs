@@ -360,9 +360,11 @@ public partial class ApiService
         return file.ToArray();
     }
 
-    private BackupFile ReadUploadedFile(UploadInfo upload, string kind)
+    private BackupFile ReadUploadedFile(UploadInfo upload, string kind) => ReadBackupFile(TakeUpload(upload), upload.FileName, kind);
+
+    /// <summary>A backup or export file (kind "Backup" / "Export") from its bytes; InvalidDataException when it is none.</summary>
+    internal static BackupFile ReadBackupFile(byte[] data, string fileName, string kind)
     {
-        byte[] data = TakeUpload(upload);
         BackupFile file;
         try
         {
@@ -374,7 +376,7 @@ public partial class ApiService
         }
 
         if (file?.Kind != kind || file.Configuration == null)
-            throw new InvalidDataException(upload.FileName + " is not a" + (kind == "Export" ? "n export" : " backup") + " file.");
+            throw new InvalidDataException(fileName + " is not a" + (kind == "Export" ? "n export" : " backup") + " file.");
         return file;
     }
 

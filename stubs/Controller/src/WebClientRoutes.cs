@@ -216,18 +216,17 @@ public partial class ConfigService
             _backupUpload = null;
         }
 
-        ApiService.BackupFile backup;
+        NodeHost tree;
         try
         {
-            backup = NorsavanSerializer.Deserialize<ApiService.BackupFile>(Encoding.UTF8.GetString(file));
+            tree = NorsavanSerializer.Deserialize<NodeHost>(ApiService.ReadBackupFile(file, "The upload", "Backup").Configuration);
         }
-        catch (System.Text.Json.JsonException)
+        catch (InvalidDataException ex)
         {
-            backup = null;
+            return Json(Fail(400, ex.Message));
         }
-        NodeHost tree = backup?.Kind == "Backup" && backup.Configuration != null ? NorsavanSerializer.Deserialize<NodeHost>(backup.Configuration) : null;
         if (tree == null)
-            return Json(Fail(400, "The upload is not a backup file."));
+            return Json(Fail(400, "The backup holds no configuration."));
         Controller.UploadConfigurationAsync(tree, CancellationToken.None).GetAwaiter().GetResult();
         Controller.LogConfigMessage(AdminLogSourceType.ConfigChanged, CurrentUser, "Configuration restored from an uploaded backup.");
         return Json(Ok((long)file.Length));

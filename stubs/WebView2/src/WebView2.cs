@@ -80,17 +80,28 @@ namespace Microsoft.Web.WebView2.WinForms
             CoreWebView2?.GoForward();
         }
 
+        private string mPageText;
+
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            string page = CoreWebView2?.Html ?? CoreWebView2?.Source;
-            if (page == null)
-                return;
-            page = Regex.Replace(page, "<(script|style)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
-            page = Regex.Replace(page, "<(br|/p|/h\\d|tr|/li|/div)[^>]*>", "\n", RegexOptions.IgnoreCase);
-            page = Regex.Replace(page, "</t[dh]>", " \u2003 ", RegexOptions.IgnoreCase);
-            page = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(page, "<[^>]*>", ""), "[ \t\r]*\n\\s*", "\n")).Trim();
-            TextRenderer.DrawText(e.Graphics, page, Font, ClientRectangle, ForeColor, TextFormatFlags.WordBreak);
+            if (mPageText != null)
+                TextRenderer.DrawText(e.Graphics, mPageText, Font, ClientRectangle, ForeColor, TextFormatFlags.WordBreak);
+        }
+
+        /// <summary>The current page as the control paints it: its text without tags, read once per navigation.</summary>
+        private void ShowPage()
+        {
+            string page = CoreWebView2.Html ?? CoreWebView2.Source;
+            if (page != null)
+            {
+                page = Regex.Replace(page, "<(script|style)[^>]*>.*?</\\1>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+                page = Regex.Replace(page, "<(br|/p|/h\\d|tr|/table|/li|/div)[^>]*>", "\n", RegexOptions.IgnoreCase);
+                page = Regex.Replace(page, "</t[dh]>", " \u2003 ", RegexOptions.IgnoreCase);
+                page = WebUtility.HtmlDecode(Regex.Replace(Regex.Replace(page, "<[^>]*>", ""), "[ \t\r]*\n\\s*", "\n")).Trim();
+            }
+            mPageText = page;
+            Invalidate();
         }
 
         private void EnsureCore(CoreWebView2Environment environment)
@@ -99,7 +110,7 @@ namespace Microsoft.Web.WebView2.WinForms
             {
                 CoreWebView2 = new CoreWebView2(environment ?? new CoreWebView2Environment(null));
                 CoreWebView2.NavigationStarting += (s, e) => NavigationStarting?.Invoke(this, e);
-                CoreWebView2.NavigationCompleted += (s, e) => { Invalidate(); NavigationCompleted?.Invoke(this, e); };
+                CoreWebView2.NavigationCompleted += (s, e) => { ShowPage(); NavigationCompleted?.Invoke(this, e); };
                 CoreWebView2.WebMessageReceived += (s, e) => WebMessageReceived?.Invoke(this, e);
             }
         }
