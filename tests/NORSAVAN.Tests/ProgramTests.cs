@@ -223,10 +223,14 @@ public sealed class ProgramRun : IDisposable
         var end = DateTime.UtcNow.AddSeconds(60);
         while (!On(f => f != null && ((Func<MainForm, bool>)AppDomain.CurrentDomain.GetData("condition"))(f)))
         {
-            if (DateTime.UtcNow > end) throw new TimeoutException("The program did not reach the expected state.");
+            if (DateTime.UtcNow > end) throw new TimeoutException("The program did not reach the expected state; it shows: " + On(Shown));
             Thread.Sleep(100);
         }
     }
+
+    /// <summary>The open windows and the texts of their visible controls, to tell why a wait timed out.</summary>
+    private static string Shown(MainForm form) => string.Join(" | ", Application.OpenForms.Cast<Form>().Select(w =>
+        w.Text + ": " + string.Join("; ", All(w).Where(c => c.Visible && c.Text != "").Select(c => c.Text))));
 
     /// <summary>Runs in the program's domain: the probe on the main form's UI thread (null form before it exists).</summary>
     private static void RunProbe()
@@ -234,7 +238,9 @@ public sealed class ProgramRun : IDisposable
         var domain = AppDomain.CurrentDomain;
         var probe = (Delegate)domain.GetData("probe");
         var form = Application.OpenForms.OfType<MainForm>().FirstOrDefault();
-        object result = form == null || !form.IsHandleCreated
+        // While Mono makes or remakes the form's handle, InvokeRequired is false and Invoke would run the probe on this thread.
+        while (form != null && form.Created && !form.InvokeRequired) Thread.Sleep(10);
+        object result = form == null || !form.Created
             ? probe.DynamicInvoke(new object[] { null })
             : form.Invoke(new Func<object>(() => probe.DynamicInvoke(form)));
         domain.SetData("result", result);
