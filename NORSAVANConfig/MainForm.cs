@@ -30,6 +30,7 @@ using MelviLix.Services.Params;
 using UICommon.Controls;
 using NORSAVANConfig.Connection;
 using UICommon.Common;
+using UICommon.Connection;
 using UICommon.Panels;
 
 namespace NORSAVANConfig
@@ -83,11 +84,14 @@ namespace NORSAVANConfig
 
         private void ProfilePanel_OnConnect()
         {
+            // A double click on a profile raises its click and its double click: one connect runs.
+            if (mConnectionStatus != null) return;
             ConnectionProfile profile = mProfilePanel.SelectedProfile;
-            Connection = new ServerConnection();
+            var update = new InstallInfo(null, InstallInfo.AppNameEnum.NORSAVANConfig);
+            Connection = new ServerConnection { Update = update };
 
             mConnectionStatus = new ConnectionStatus();
-            mConnectionStatus.InitPanel(Connection, null, profile);
+            mConnectionStatus.InitPanel(Connection, new Install(update), profile);
             mConnectionStatus.ConnectionComplete += ConnectionStatus_ConnectionComplete;
             mConnectionStatus.ConnectionAbort += ConnectionStatus_ConnectionAbort;
 
@@ -97,11 +101,21 @@ namespace NORSAVANConfig
             mConnectionStatus.Connect(profile);
         }
 
-        private void ConnectionStatus_ConnectionComplete()
+        private async void ConnectionStatus_ConnectionComplete()
         {
             // The login panel may have changed the profile's user and password.
             mProfilePanel.SaveSettings();
             CloseConnectionStatus();
+            // The API client (media upload of new nodes) logs in with the profile's user before the tree can be edited.
+            AspClient = new AspHttpClient(new Uri(Connection.Profile.CurrentUrl));
+            try
+            {
+                await AspClient.LoginAsync(new LoginDto { UserName = Connection.Profile.UserName, Password = Connection.Profile.Password }, CancellationToken.None);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(this, ex.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Exclamation);
+            }
 
             // The tree on the left; values (F3), settings (F4) and help (F1) of the selected node on the right.
             Split = new SplitContainer { Dock = DockStyle.Fill };
@@ -123,12 +137,7 @@ namespace NORSAVANConfig
             Controls.Add(Tabs);
             Split.SplitterDistance = ClientSize.Width / 3;
             mConfiguration = Connection.Configuration;
-            // The API client (media upload of new nodes) logs in with the profile's user.
-            AspClient = new AspHttpClient(new Uri(Connection.Profile.CurrentUrl));
-            AspClient.LoginAsync(new LoginDto { UserName = Connection.Profile.UserName, Password = Connection.Profile.Password }, CancellationToken.None);
             ShowTree();
-            KeyPreview = true;
-            KeyDown += MainForm_KeyDown;
             Text = GlobalVariables.AssemblyTitle + " - " + Connection.Profile.Name;
         }
 
@@ -142,21 +151,6 @@ namespace NORSAVANConfig
         {
             mConfiguration.Init(this);
             NodeTreeView.ShowConfiguration(this, mConfiguration);
-        }
-
-        private void MainForm_KeyDown(object sender, KeyEventArgs e)
-        {
-            NodeHost host = NodeTreeView?.SelectedNode?.Tag as NodeHost;
-            if (host == null || e.Modifiers != Keys.None) return;
-            switch (e.KeyCode)
-            {
-                case Keys.F1: ShowHelp(host.NodeObjectType); break;
-                case Keys.F3: ShowValueSettings(host); break;
-                case Keys.F4: ShowSettings(host); break;
-                case Keys.F5: ShowFunctions(host); break;
-                default: return;
-            }
-            e.Handled = true;
         }
 
         private void ShowRight(Control control)

@@ -19,6 +19,7 @@ using MelviLix.Helpers.Serialization;
 using MelviLix.Node.Common;
 using MelviLix.Services.Params;
 using MelviLix.Services.Result;
+using NuGet.Versioning;
 using UICommon.Common;
 using UICommon.Helpers;
 
@@ -41,6 +42,11 @@ namespace NORSAVANConfig.Connection
         public WebClient WebService { get; private set; }
 
         public LoginResult LoginResult { get; private set; }
+
+        /// <summary>
+        /// The install connection's data: Connect stores a controller version newer than this program's in it.
+        /// </summary>
+        public InstallInfo Update { get; set; }
 
         /// <summary>
         /// Root of the controller's configuration, loaded by the last successful Connect.
@@ -93,6 +99,16 @@ namespace NORSAVANConfig.Connection
                 if (LoginResult == null)
                 {
                     WriteConnectionStatus(ConnectionStatusFormState.LoginError, mResourceManager.GetString("LoginError"));
+                    return;
+                }
+
+                // A controller with a newer version offers this program's update (ConnectionStatus's Install button).
+                SemanticVersion serverVersion = await webClient.GetServerSemanticVersionAsync(token);
+                Version own = typeof(ServerConnection).Assembly.GetName().Version;
+                if (serverVersion != null && Update != null && serverVersion > new SemanticVersion(own.Major, own.Minor, own.Build))
+                {
+                    Update.ServerVersion = serverVersion;
+                    WriteConnectionStatus(ConnectionStatusFormState.DownloadNewVersion, mResourceManager.GetString("Version") + " " + serverVersion);
                     return;
                 }
 

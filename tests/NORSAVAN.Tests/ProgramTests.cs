@@ -122,6 +122,32 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
+    public void P2_DeletingProfilesOneAfterAnother_KeepsTheProgramOpenAndTheListSaved()
+    {
+        SaveProfiles(new ConnectionProfile(true) { Name = "Alpha" }, new ConnectionProfile(true) { Name = "Beta" }, new ConnectionProfile(true) { Name = "Gamma" });
+        using (var program = new ProgramRun())
+        {
+            foreach (var name in new[] { "Gamma", "Alpha" })
+                program.On(f =>
+                {
+                    // A right click on the row selects it and opens the profile menu; its Delete removes the profile.
+                    var list = ProgramRun.Find<ProfileListBox>(f);
+                    var row = list.Controls[list.Items.FindIndex(p => p.Name == (string)AppDomain.CurrentDomain.GetData("search"))];
+                    typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(row, new object[] { new MouseEventArgs(MouseButtons.Right, 1, 0, 0, 0) });
+                    var menu = typeof(ProfilePanel).GetField("profileMenu", BindingFlags.Instance | BindingFlags.NonPublic);
+                    ((ContextMenuStrip)menu.GetValue(f.ProfilePanel)).Close();
+                    ((ToolStripItem)typeof(ProfilePanel).GetField("profileMenuDelete", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f.ProfilePanel)).PerformClick();
+                    f.Refresh();
+                    return "";
+                }, name);
+            Assert.Equal(new[] { "Beta" }, program.On(ProgramRun.ListedProfiles));
+        }
+
+        using (var program = new ProgramRun())
+            Assert.Equal(new[] { "Beta" }, program.On(ProgramRun.ListedProfiles));
+    }
+
+    [Fact]
     public void P4_AProfileByAccessId_ConnectsToTheAddressTheCloudGives()
     {
         var controllerUrl = StartController();

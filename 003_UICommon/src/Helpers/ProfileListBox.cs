@@ -72,7 +72,8 @@ namespace UICommon.Helpers
                 mItems = value.OrderBy(x => x.LastTime).ToList();
                 mSelectedIndex = -1;
 
-                this.Controls.Clear();
+                // Removed rows are disposed: left alive, they still get paint messages with no item behind them.
+                foreach (Control row in this.Controls.Cast<Control>().ToList()) row.Dispose();
 
                 this.AutoScrollMinSize = new Size(0, mItems.Count * mHeight);
 
@@ -142,6 +143,8 @@ namespace UICommon.Helpers
                 SelectedIndex = this.Controls.IndexOf((Control)sender);
 
                 SelectedItem = mItems[SelectedIndex];
+
+                Connect(SelectedItem);
 
                 Invalidate();
             }
