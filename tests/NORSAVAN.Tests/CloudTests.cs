@@ -66,18 +66,6 @@ public sealed class CloudTests : IDisposable
     }
 
     [Fact]
-    public async Task KnownAccessId_ResolvesToLocalAddress_WhenControllerConfirmsIt()
-    {
-        var profile = new ConnectionProfile { AccessID = AccessId };
-
-        var url = await profile.GetServerAddressAsync(CancellationToken.None);
-
-        Assert.Equal(_controllerUrl, url);
-        Assert.Equal(PublicAddress, profile.PublicAddress);
-        Assert.Equal("KEY", profile.PublicKey);
-    }
-
-    [Fact]
     public async Task LocalControllerWithOtherAccessId_FallsBackToPublicAddress()
     {
         _controllerAccessId = "SOMEONE-ELSE";

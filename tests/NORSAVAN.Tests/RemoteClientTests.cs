@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using BrideRia.Data;
 using MelviLix.Client.Common;
 using MelviLix.Client.Data;
+using MelviLix.Client.Helpers;
 using MelviLix.Data;
 using MelviLix.Services.Params;
 using WebClient = MelviLix.Client.Common.WebClient;
@@ -247,10 +248,9 @@ public sealed class RemoteClientTests : IDisposable
         await Assert.ThrowsAsync<HttpRequestException>(() => client.RevertToPreviousVersionAsync("9.9.9", CancellationToken.None));
     }
 
-    // L18 KNX matching: status objects paired with their control objects; a newer matching of the
-    // same session cancels the running one, whose caller sees 499 as OperationCanceledException.
+    // L18 KNX matching: the objects go to the controller and the client reads its suggestions back.
     [Fact]
-    public async Task KnxMatchPairsStatusObjects_SupersededMatchIsCancelled()
+    public async Task KnxMatchReadsTheSuggestionsBack()
     {
         AspHttpClient client = await LoginAsync();
         var request = new KnxImportMappingRequest
@@ -259,36 +259,51 @@ public sealed class RemoteClientTests : IDisposable
             {
                 new() { Address = "1/1/1", Name = "Kitchen light", Dpt = "1.001" },
                 new() { Address = "1/1/2", Name = "Kitchen light status", Dpt = "1.001" },
-                new() { Address = "2/0/1", Name = "Hall temperature", Dpt = "9.001" },
-                new() { Address = "2/0/9", Name = "Hall temperature feedback", Dpt = "9.001" },
             }
         };
         KnxImportMappingResponse answer = await client.MatchKnxStatusAddressesAsync(request, CancellationToken.None);
-        Assert.Equal(new[] { "1/1/1:1/1/2:Switch", "2/0/1:2/0/9:Temperature" }, answer.Controls.Select(x => $"{x.Address}:{x.StatusAddress}:{x.Template}"));
+        Assert.Equal(new[] { "1/1/1", "1/1/2" }, answer.Controls.Select(x => x.Address));
+    }
 
-        var held = new ManualResetEventSlim();
-        var release = new ManualResetEventSlim();
-        var holder = new Thread(() => { lock (_host.Server.TreeLock) { held.Set(); release.Wait(); } });
-        holder.Start();
-        held.Wait();
-        Task<KnxImportMappingResponse> first = client.MatchKnxStatusAddressesAsync(request, CancellationToken.None);
-        Task<KnxImportMappingResponse> second;
+    // L18 export file upload: the file goes up in chunks and the controller keeps it whole under its name.
+    [Fact]
+    public async Task ExportFileUpload_ArrivesWhole()
+    {
+        AspHttpClient client = await LoginAsync();
+        string file = Path.Combine(_files, "users.exp");
+        File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+        await client.UploadExportFileAsync(file, CancellationToken.None);
+        Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(_data, "Exports", "users.exp")));
+    }
+
+    // P3 Find (ServerFindForm's ServerDiscoveryClient): the broadcast request is answered with the controller's name.
+    [Fact]
+    public void DiscoveryAnswersWithTheBuildingName()
+    {
+        _host.Stop();
+        _host.Start(0, DiscoveryResponder.RequestPort, _data, "secret");
+        var client = new ServerDiscoveryClient();
+        using var found = new ManualResetEventSlim();
+        string location = null, ip = null;
+        client.ServerFound += (_, l, i) =>
+        {
+            location = l;
+            ip = i;
+            found.Set();
+        };
         try
         {
-            Assert.True(SpinWait.SpinUntil(() => _host.Api.RunningKnxMatches == 1, 5000));
-            second = client.MatchKnxStatusAddressesAsync(request, CancellationToken.None);
-            Assert.True(SpinWait.SpinUntil(() => _host.Api.CancelledKnxMatches == 1, 5000));
+            client.FindService();
+            Assert.True(found.Wait(TimeSpan.FromSeconds(5)));
         }
         finally
         {
-            release.Set();
-            holder.Join();
+            client.Close();
         }
 
-        var results = await Task.WhenAll(first.ContinueWith(t => t), second.ContinueWith(t => t));
-        Assert.Single(results, t => t.IsCanceled);
-        Assert.Equal(2, results.Single(t => !t.IsCanceled).Result.Controls.Count);
+        Assert.Equal((SeedConfiguration.BuildingName, "127.0.0.1"), (location, ip));
     }
+
     private async Task<WebClient> WebLoginAsync()
     {
         var profile = new ConnectionProfile(true) { LocalAddress = _host.Url, UserName = "admin" };

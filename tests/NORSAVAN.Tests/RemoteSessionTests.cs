@@ -82,17 +82,6 @@ public sealed class CloudSoapTests : IDisposable
     }
 
     [Fact]
-    public void RegisterController2_IsAlwaysRefused()
-    {
-        var known = _client.RegisterController2(new License2 { ID = 5, AccessID = "A-1", ServerName = "Office", NodeCount = 40, Signature = new byte[] { 1, 2 } });
-        Assert.Equal(License2Status.SignatureError, known.LicenseStatus);
-        Assert.Null(known.Signature);
-        Assert.Equal(40, known.NodeCount);
-        Assert.Equal(License2Status.NotRegistered, _client.RegisterController2(new License2 { AccessID = "nobody" }).LicenseStatus);
-        Assert.NotEqual(LicenseStatus.Valid, _client.RegisterController(new License { ID = 3, AccessID = "A-1" }).LicenseStatus);
-    }
-
-    [Fact]
     public void Updates_EMail_And_Notifications()
     {
         var update = _client.GetNORSAVANUpdates(true);

@@ -1,7 +1,8 @@
 // STAND-IN for the cloud directory: starts CloudServer with a registry file and runs until stopped.
-//   mono NORSAVANCloud.exe [--port N] [--registry FILE]
+//   mono NORSAVANCloud.exe [--port N] [--registry FILE] [--version V]
 // Default port: the port of NORSAVANUrls.Url (setting NORSAVAN_CLOUD_URL, else 49876); default
-// registry: registry.sample.json next to the program.
+// registry: registry.sample.json next to the program; --version: the version the SOAP service's
+// GetNORSAVANUpdates offers (default: this build's).
 using System.Threading;
 using MelviLix.Helpers;
 
@@ -13,6 +14,7 @@ public static class Program
     {
         var port = new Uri(NORSAVANUrls.Url).Port;
         var registryPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "registry.sample.json");
+        string version = null;
         for (var i = 0; i < args.Length; i++)
         {
             if (args[i] == "--port" && i + 1 < args.Length && int.TryParse(args[i + 1], out var p))
@@ -24,9 +26,13 @@ public static class Program
             {
                 registryPath = args[++i];
             }
+            else if (args[i] == "--version" && i + 1 < args.Length && NuGet.Versioning.SemanticVersion.TryParse(args[i + 1], out _))
+            {
+                version = args[++i];
+            }
             else
             {
-                Console.Error.WriteLine("usage: NORSAVANCloud.exe [--port N] [--registry FILE]");
+                Console.Error.WriteLine("usage: NORSAVANCloud.exe [--port N] [--registry FILE] [--version V]");
                 return 2;
             }
         }
@@ -43,6 +49,7 @@ public static class Program
         }
 
         var server = new CloudServer(registry);
+        server.Soap.Version = version;
         try
         {
             server.Start(port);

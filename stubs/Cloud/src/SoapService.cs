@@ -4,14 +4,17 @@
 //   GetController / GetPublicAddress / GetServerAddresses (accessID) → the registered controller
 //   (null when the access id is unknown; licence status NotRegistered); GetControllers(userName, password) → the controllers whose
 //   UserAccount/Password match; the *Json operations answer empty (they write JSON on the real
-//   service's own response, not through SOAP); GetNORSAVANUpdates(mono) → this build's version.
+//   service's own response, not through SOAP); GetNORSAVANUpdates(mono) → the version the cloud offers
+//   (Version; default this build's), Update = it is newer than this build's (the request names no
+//   version: the caller runs this same library build).
 //   RegisterController / RegisterController2 → the licence sent back REFUSED (no signature; the
 //   stand-in signs nothing). SendEmail / SendNotificationAndroid / SendNotificationiOS → kept in
 //   Outbox (the stand-in sends nothing out). Unknown operation or unreadable envelope → SOAP Fault 500.
 using System.Collections.Concurrent;
 using System.Net;
 using System.Text;
-using System.Reflection;
+using MelviLix.Helpers.Instance;
+using NuGet.Versioning;
 using System.Xml;
 using System.Xml.Linq;
 using System.Xml.Serialization;
@@ -42,6 +45,11 @@ public class SoapService
     {
         _registry = registry;
     }
+
+    /// <summary>
+    /// The version GetNORSAVANUpdates offers (a semantic version); null = this build's.
+    /// </summary>
+    public string Version { get; set; }
 
     /// <summary>
     /// The e-mails and notifications asked for, in order.
@@ -92,9 +100,10 @@ public class SoapService
                     return Answer(operation, null, null);
                 case "GetNORSAVANUpdates":
                     var mono = XmlConvert.ToBoolean(Arg("mono") ?? "false");
-                    var version = typeof(NORSAVANServiceSoap).Assembly.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion
-                                  ?? typeof(NORSAVANServiceSoap).Assembly.GetName().Version.ToString();
-                    result = new InstallerData { Name = mono ? "NORSAVAN (Mono)" : "NORSAVAN", Version = version, Description = mono ? "Mono package" : "Windows installer", Status = "OK", Update = true };
+                    var running = GlobalVariables.GetNorsavanBuildVersionString();
+                    var version = Version ?? running;
+                    result = new InstallerData { Name = mono ? "NORSAVAN (Mono)" : "NORSAVAN", Version = version, Description = mono ? "Mono package" : "Windows installer", Status = "OK",
+                        Update = SemanticVersion.Parse(version) > SemanticVersion.Parse(running) };
                     break;
                 case "RegisterController":
                     var license = Read<License>(body.Element(Tns + "license"), "license");

@@ -1,9 +1,10 @@
 // STAND-IN for the controller: the ASP.NET API routes AspHttpClient calls beyond the configurator's
 // start — login while the configuration is loading (503), backup/archive/export/restore as server
 // operations (one at a time, polled, the produced file fetched once), chunked uploads, import of an
-// exported node, data-file upload, the address blocklist, the messaging switch, the update routes
-// and the KNX address matching. Everything works on the stand-in's own tree and state; these
-// requests are answered here before ApiService's own dispatch (ControllerHost.BeginWebReceive).
+// exported node, an export file kept, data-file upload, the address blocklist, the messaging switch,
+// the update routes and the KNX address matching (each object proposed as a control of its own).
+// Everything works on the stand-in's own tree and state; these requests are answered here before
+// ApiService's own dispatch (ControllerHost.BeginWebReceive).
 using System.Collections.Concurrent;
 using System.Globalization;
 using System.Linq;
@@ -41,15 +42,6 @@ public partial class ApiService
     private long _blocklistLastId;
     private long _blocklistSeenId;
     private bool _messagingEnabled = true;
-    private readonly ConcurrentDictionary<string, CancellationTokenSource> _knxMatches = new();
-
-    /// <summary>KNX matchings still running.</summary>
-    public int RunningKnxMatches => _knxMatches.Count;
-
-    /// <summary>KNX matchings cancelled by a newer one of the same session.</summary>
-    public int CancelledKnxMatches => _cancelledKnxMatches;
-
-    private int _cancelledKnxMatches;
 
     /// <summary>The operations of this controller (tests look at their states).</summary>
     public IReadOnlyDictionary<Guid, Operation> Operations => _operations;
@@ -134,6 +126,10 @@ public partial class ApiService
                 Import(ReadBody<UploadInfo>(request) ?? throw new ArgumentException("No upload named."));
                 request.SendOK(stream);
                 return;
+            case "POST import-export/upload-upload":
+                KeepExport(ReadBody<UploadInfo>(request) ?? throw new ArgumentException("No upload named."));
+                request.SendOK(stream);
+                return;
             case "POST upload/chunk":
                 ReceiveChunk(request);
                 request.SendOK(stream);
@@ -203,7 +199,14 @@ public partial class ApiService
                     AnswerJson(stream, Host.Url + "Install/" + Uri.EscapeDataString(installer));
                 return;
             case "POST ai/match-knx-devices":
-                MatchKnx(request, stream);
+                KnxImportMappingRequest knx = NorsavanSerializer.Deserialize<KnxImportMappingRequest>(Encoding.UTF8.GetString(ReadContent(request) ?? Array.Empty<byte>()))
+                    ?? throw new ArgumentException("No objects to match.");
+                AnswerJson(stream, new KnxImportMappingResponse
+                {
+                    RequestId = Guid.NewGuid().ToString("N"),
+                    Controls = (knx.Objects ?? new List<KnxImportDto>()).Select(x => new KnxImportSuggestionDto { Address = x.Address }).ToList(),
+                    Statuses = new List<KnxImportSuggestionDto>()
+                });
                 return;
         }
 
@@ -421,6 +424,17 @@ public partial class ApiService
         }
     }
 
+    /// <summary>An uploaded export file kept under its name in the folder Exports.</summary>
+    private void KeepExport(UploadInfo upload)
+    {
+        string name = Path.GetFileName(upload.FileName ?? string.Empty);
+        if (name.Length == 0)
+            throw new ArgumentException("The export file needs a name.");
+        string folder = Path.Combine(Path.GetDirectoryName(Controller.ConfigurationFile), "Exports");
+        Directory.CreateDirectory(folder);
+        File.WriteAllBytes(Path.Combine(folder, name), TakeUpload(upload));
+    }
+
     /// <summary>A data file of a node: NodeData/&lt;guid&gt;/Name.</summary>
     private void UploadDataFile(UploadInfo upload)
     {
@@ -492,7 +506,7 @@ public partial class ApiService
 
     #endregion
 
-    #region Blocklist, KNX
+    #region Blocklist
 
     /// <summary>Puts an address on the blocklist (again: its time is renewed).</summary>
     public void Block(IPAddress address)
@@ -505,82 +519,6 @@ public partial class ApiService
             entry.LastBlockedUtc = DateTime.UtcNow;
         }
     }
-
-    /// <summary>
-    /// Matches each KNX object that looks like a status object to the control object of the same
-    /// device (same main/middle group, same name once the status words are dropped) and proposes a
-    /// template by its datapoint type. A newer match of the same session cancels the one still
-    /// running: that one is answered 499.
-    /// </summary>
-    private void MatchKnx(HttpRequest request, Stream stream)
-    {
-        string json = Encoding.UTF8.GetString(ReadContent(request) ?? Array.Empty<byte>());
-        KnxImportMappingRequest par = NorsavanSerializer.Deserialize<KnxImportMappingRequest>(json) ?? throw new ArgumentException("No objects to match.");
-        string session = CurrentSession?.Token ?? string.Empty;
-        var cancel = new CancellationTokenSource();
-        _knxMatches.AddOrUpdate(session, cancel, (_, previous) =>
-        {
-            previous.Cancel();
-            Interlocked.Increment(ref _cancelledKnxMatches);
-            return cancel;
-        });
-
-        // Objects whose path is already a node of the tree were imported before and stay out.
-        List<KnxImportDto> objects;
-        lock (Controller.TreeLock)
-            objects = (par.Objects ?? new List<KnxImportDto>()).Where(x => string.IsNullOrEmpty(x.Path) || base.Configuration.GetNode(x.Path, true) == null).ToList();
-        var statuses = objects.Where(IsStatus).ToList();
-        var controls = objects.Except(statuses).ToList();
-        var controlSuggestions = new List<KnxImportSuggestionDto>();
-        var statusSuggestions = new List<KnxImportSuggestionDto>();
-        foreach (KnxImportDto control in controls)
-        {
-            if (cancel.IsCancellationRequested)
-                break;
-            KnxImportDto status = statuses.FirstOrDefault(s => Group(s.Address) == Group(control.Address) && BaseName(s.Name) == BaseName(control.Name));
-            controlSuggestions.Add(new KnxImportSuggestionDto { Address = control.Address, StatusAddress = status?.Address, Template = TemplateOf(control.Dpt) });
-            if (status != null)
-                statusSuggestions.Add(new KnxImportSuggestionDto { Address = status.Address, StatusAddress = status.Address, Template = TemplateOf(status.Dpt) });
-        }
-
-        ((ICollection<KeyValuePair<string, CancellationTokenSource>>)_knxMatches).Remove(new KeyValuePair<string, CancellationTokenSource>(session, cancel));
-        if (cancel.IsCancellationRequested)
-        {
-            Answer(stream, 499, "Client Closed Request", Array.Empty<byte>(), "text/plain");
-            return;
-        }
-
-        AnswerJson(stream, new KnxImportMappingResponse
-        {
-            RequestId = Guid.NewGuid().ToString("N"),
-            Controls = controlSuggestions,
-            Statuses = statusSuggestions
-        });
-    }
-
-    private static readonly string[] StatusWords = { "status", "state", "feedback", "rm", "fb" };
-
-    private static bool IsStatus(KnxImportDto dto)
-        => (dto.Name ?? string.Empty).Split(' ', '_', '-').Any(x => StatusWords.Contains(x.ToLowerInvariant()));
-
-    private static string BaseName(string name)
-        => string.Join(" ", (name ?? string.Empty).Split(' ', '_', '-').Where(x => x.Length > 0 && !StatusWords.Contains(x.ToLowerInvariant())).Select(x => x.ToLowerInvariant()));
-
-    private static string Group(string address)
-    {
-        string[] parts = (address ?? string.Empty).Split('/');
-        return parts.Length == 3 ? parts[0] + "/" + parts[1] : address;
-    }
-
-    private static string TemplateOf(string dpt)
-        => (dpt ?? string.Empty).Split('.')[0] switch
-        {
-            "1" => "Switch",
-            "3" => "Dimming",
-            "5" => "Percent",
-            "9" => "Temperature",
-            _ => null
-        };
 
     #endregion
 

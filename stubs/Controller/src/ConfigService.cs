@@ -35,7 +35,7 @@ public partial class ConfigService : ControllerServiceBase
 
     public Stream GetServerVersion() => Json(Controller.Version);
 
-    public Stream GetServerSemanticVersion() => Json(Controller.Version);
+    public Stream GetServerSemanticVersion() => Json(Host.Version);
 
     public const string LoginConfigRoute = "LoginConfig";
 
@@ -378,6 +378,11 @@ public partial class ConfigService : ControllerServiceBase
 
     #region Settings, values, functions
 
+    /// <summary>
+    /// Sets a setting; the node restarts when the setting asks for it (NodeSettingAttribute.Restart),
+    /// whatever the request's restart flag (the configurator's grid always sends false), so a device
+    /// takes a changed Enabled or Demo Mode at once.
+    /// </summary>
     [Authorize]
     public Stream SetSettingConfig(SetValueParams par)
     {
@@ -391,7 +396,7 @@ public partial class ConfigService : ControllerServiceBase
             if (!TryRead(par.value, setting.ValueType, out object value, out string error))
                 return Json(Fail(400, error));
             var old = new NodeSettingData(setting, null) { Value = node.GetSetting(par.valueName) };
-            object result = node.SetSetting(par.valueName, value, par.restart);
+            object result = node.SetSetting(par.valueName, value, true);
             var changed = new NodeSettingData(setting, null) { Value = result };
             Controller.RecordAction(new ActionSettingChanged { Path = node.Path, OldSetting = old, NewSetting = changed }, CurrentUser);
             return Json(Ok(result));

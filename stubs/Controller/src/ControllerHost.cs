@@ -36,6 +36,9 @@ public class ControllerHost : HttpServerBase
 
     public string AccessId { get; private set; }
 
+    /// <summary>The version GetServerSemanticVersion answers (given at the start; default: this assembly's version).</summary>
+    public string Version { get; private set; }
+
     /// <summary>The HTTP port listened on (the free port chosen when started with 0).</summary>
     public int HttpPort { get; private set; }
 
@@ -48,14 +51,16 @@ public class ControllerHost : HttpServerBase
     /// Starts the controller on <paramref name="dataFolder"/> (a new tree is seeded there when it
     /// holds none, with the user "admin" / <paramref name="adminPassword"/>). HTTP listens on
     /// 127.0.0.1:<paramref name="httpPort"/> (0 = a free port); discovery requests are answered on
-    /// UDP <paramref name="udpPort"/> (-1 = no discovery).
+    /// UDP <paramref name="udpPort"/> (-1 = no discovery). <paramref name="version"/> is the version it
+    /// tells the configurator (null = this assembly's version).
     /// </summary>
-    public void Start(int httpPort, int udpPort, string dataFolder, string adminPassword = "admin", string accessId = DefaultAccessId)
+    public void Start(int httpPort, int udpPort, string dataFolder, string adminPassword = "admin", string accessId = DefaultAccessId, string version = null)
     {
         if (Server != null)
             throw new InvalidOperationException("The controller is already running.");
 
         AccessId = accessId;
+        Version = version ?? typeof(ControllerHost).Assembly.GetName().Version.ToString(3);
         // The catalogue is loaded once per process; one already loaded (tests load it themselves) stays.
         if (NamespaceBrowser.Languages == null)
             NamespaceBrowser.LoadNamespacesConfig();

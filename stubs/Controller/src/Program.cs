@@ -1,7 +1,8 @@
 // STAND-IN for the controller: starts ControllerHost and runs until stopped (Ctrl+C or kill).
-//   mono NORSAVANController.exe [port] [dataFolder] [--password P] [--access-id ID] [--udp N]
+//   mono NORSAVANController.exe [port] [dataFolder] [--password P] [--access-id ID] [--udp N] [--version V]
 // Defaults: port 8090, data folder ./ControllerData, password "admin" (for the user "admin" of a
-// new configuration), access id DEMO-0001, discovery on UDP 11314 (-1 = none).
+// new configuration), access id DEMO-0001, discovery on UDP 11314 (-1 = none), version: its own assembly's
+// (the one GetServerSemanticVersion tells the configurator; a newer one offers the configurator's update).
 using System.Net.Sockets;
 using System.Threading;
 
@@ -9,7 +10,7 @@ namespace NORSAVANController;
 
 public static class Program
 {
-    private const string Usage = "usage: NORSAVANController.exe [port] [dataFolder] [--password P] [--access-id ID] [--udp N]";
+    private const string Usage = "usage: NORSAVANController.exe [port] [dataFolder] [--password P] [--access-id ID] [--udp N] [--version V]";
 
     public static int Main(string[] args)
     {
@@ -18,6 +19,7 @@ public static class Program
         string dataFolder = "ControllerData";
         string password = "admin";
         string accessId = ControllerHost.DefaultAccessId;
+        string version = null;
         int positional = 0;
 
         for (int i = 0; i < args.Length; i++)
@@ -28,6 +30,8 @@ public static class Program
                 password = args[++i];
             else if (arg == "--access-id" && hasValue)
                 accessId = args[++i];
+            else if (arg == "--version" && hasValue)
+                version = args[++i];
             else if (arg == "--udp" && hasValue && int.TryParse(args[i + 1], out int udp))
             {
                 udpPort = udp;
@@ -53,7 +57,7 @@ public static class Program
         var host = new ControllerHost();
         try
         {
-            host.Start(port, udpPort, dataFolder, password, accessId);
+            host.Start(port, udpPort, dataFolder, password, accessId, version);
         }
         catch (SocketException ex)
         {
@@ -61,7 +65,7 @@ public static class Program
             return 1;
         }
 
-        Console.WriteLine($"Controller stand-in serving {host.Url} (access id {accessId}, data {Path.GetFullPath(dataFolder)}"
+        Console.WriteLine($"Controller stand-in serving {host.Url} (access id {accessId}, version {host.Version}, data {Path.GetFullPath(dataFolder)}"
             + (host.UdpPort > 0 ? $", discovery on UDP {host.UdpPort})" : ")"));
 
         var stopped = new ManualResetEvent(false);

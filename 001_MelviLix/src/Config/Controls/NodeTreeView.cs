@@ -1223,6 +1223,13 @@ namespace MelviLix.Config.Controls
             }
             else
             {
+                // The menu's own shortcut keys: Mono registers an item's ShortcutKeys only when the item has a parent then.
+                ToolStripMenuItem item = this.ContextMenuStrip?.Items.OfType<ToolStripMenuItem>().FirstOrDefault(i => i.Enabled && i.ShortcutKeys == keyData);
+                if (item != null)
+                {
+                    item.PerformClick();
+                    return true;
+                }
                 return base.ProcessCmdKey(ref msg, keyData);
             }
         }
