@@ -3,7 +3,8 @@
 # controller stand-in in the background, then the configurator (NORSAVANConfig.exe) under Mono; with
 # no DISPLAY it runs in Xvfb. The stand-ins stop when the configurator closes.
 #   CLOUD_PORT (49876), CONTROLLER_PORT (8090), CONTROLLER_DATA (~/.local/share/norsavan-controller),
-#   CONTROLLER_PASSWORD (admin, password of user "admin" in a new controller tree) can be set.
+#   CONTROLLER_PASSWORD (admin, password of user "admin" in a new controller tree), CONTROLLER_VERSION (the
+#   version the controller reports; a newer one than the configurator's offers its update) can be set.
 set -e
 cd "$(dirname "$0")"
 
@@ -39,7 +40,7 @@ start() {
 }
 
 start cloud "$(out stubs/Cloud Cloud)/NORSAVANCloud.exe" --port "$CLOUD_PORT"
-start controller "$(out stubs/Controller Controller)/NORSAVANController.exe" "$CONTROLLER_PORT" "$CONTROLLER_DATA" --password "$CONTROLLER_PASSWORD"
+start controller "$(out stubs/Controller Controller)/NORSAVANController.exe" "$CONTROLLER_PORT" "$CONTROLLER_DATA" --password "$CONTROLLER_PASSWORD" ${CONTROLLER_VERSION:+--version "$CONTROLLER_VERSION"}
 
 program="$(out NORSAVANConfig NORSAVANConfig)/NORSAVANConfig.exe"
 if [ -n "$DISPLAY" ]; then

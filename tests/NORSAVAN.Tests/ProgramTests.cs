@@ -48,7 +48,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     /// <summary>The controller stand-in (user admin / secret) with its data in the temp folder.</summary>
-    private string StartController()
+    private string StartController(string version = null)
     {
         TestCatalogue.Load();
         var plugin = typeof(NORSAVANGeneral.Building).Assembly;
@@ -56,7 +56,7 @@ public sealed class ProgramTests : IDisposable
             typeof(NamespaceBrowser).GetMethod("LoadPlugin", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { plugin, new PluginInfo(plugin), plugin.Location });
         _controller = new ControllerHost();
-        _controller.Start(0, -1, Path.Combine(_configHome, "controller"), "secret", "T-1");
+        _controller.Start(0, -1, Path.Combine(_configHome, "controller"), "secret", "T-1", version);
         return _controller.Url;
     }
 
@@ -190,6 +190,20 @@ public sealed class ProgramTests : IDisposable
         Assert.Equal("Stand-in controller", program.On(f => f.NodeTreeView.Nodes[0].Text));
         Assert.Equal(new[] { "General", "Devices", "Tasks", "Themes" }, program.On(f => f.NodeTreeView.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text).ToArray()));
         Assert.Equal("secret", program.On(f => f.ProfilePanel.Settings.ProfileList.Single().Password));
+    }
+
+    [Fact]
+    public void L20_ANewerControllerOffersTheUpdate_AndInstallRunsUntilTheInstallerStep()
+    {
+        SaveProfiles(new ConnectionProfile(true) { Name = "Lab", LocalAddress = StartController("2.1.0"), UserName = "admin", Password = "secret" });
+
+        using var program = new ProgramRun();
+        program.On(f => ProgramRun.Connect(f, "Lab"));
+        program.Until(f => ProgramRun.Find<Control>(f, "cmButtonInstall")?.Visible == true);
+        program.On(f => { ProgramRun.Click(ProgramRun.Find<Control>(f, "cmButtonInstall")); return ""; });
+        // The stand-in offers no installer bundle, so Install stops with its own message.
+        program.Until(f => ProgramRun.Find<Label>(f, "label1")?.Text == "Installer not available: norsaVan Config 2.1.0.");
+        Assert.Null(program.On(f => f.NodeTreeView));
     }
 
     private static int FreePort()
