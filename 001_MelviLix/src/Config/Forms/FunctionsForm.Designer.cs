@@ -129,6 +129,8 @@ namespace MelviLix.Config.Forms
             toolStripTextBoxSearch.Font = new System.Drawing.Font("Segoe UI", 9F);
             toolStripTextBoxSearch.Name = "toolStripTextBoxSearch";
             toolStripTextBoxSearch.Size = new System.Drawing.Size(250, 25);
+            // Mono lays a tool strip text box out as wide as its text; the minimum keeps this width.
+            toolStripTextBoxSearch.TextBox.MinimumSize = toolStripTextBoxSearch.Size;
             toolStripTextBoxSearch.TextChanged += toolStripTextBoxSearch_TextChanged;
             // 
             // functionsPanel

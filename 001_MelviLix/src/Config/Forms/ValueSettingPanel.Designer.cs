@@ -158,7 +158,6 @@ namespace MelviLix.Config.Forms
             this.contextMenuStripType.Name = "contextMenuStripType";
             this.contextMenuStripType.Size = new System.Drawing.Size(61, 4);
             this.contextMenuStripType.Opening += new System.ComponentModel.CancelEventHandler(this.contextMenuStrip1_Opening);
-            this.contextMenuStripType.ItemClicked += new System.Windows.Forms.ToolStripItemClickedEventHandler(this.contextMenuStrip1_ItemClicked);
             // 
             // dataGridViewTextBoxColumn1
             // 

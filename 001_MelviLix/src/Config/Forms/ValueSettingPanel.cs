@@ -338,12 +338,12 @@ namespace MelviLix.Config.Forms
                     }
                 }
 
-                ToolStripMenuItemSvg tsUnit = new ToolStripMenuItemSvg() { Text = "Templates" };
+                ToolStripMenuItem tsUnit = new ToolStripMenuItem() { Text = "Templates" };
                 contextMenuStripType.Items.Add(tsUnit);
 
                 // Carries the first selected row's image name, which contextMenuStrip1_ItemClicked
                 // passes to the image editor.
-                ToolStripMenuItemSvg imgTemp = new ToolStripMenuItemSvg() { Text = "Image", Tag=sv.Image };
+                ToolStripMenuItem imgTemp = new ToolStripMenuItem() { Text = "Image", Tag=sv.Image };
                 contextMenuStripType.Items.Add(imgTemp);
 
                 if (allSameType)
@@ -365,17 +365,21 @@ namespace MelviLix.Config.Forms
                 }
 
            
-                ToolStripMenuItemSvg unitTemp = new ToolStripMenuItemSvg() { Text = "Unit", Tag = sv,Enabled= allSameType };
+                ToolStripMenuItem unitTemp = new ToolStripMenuItem() { Text = "Unit", Tag = sv,Enabled= allSameType };
                 contextMenuStripType.Items.Add(unitTemp); 
 
-                ToolStripMenuItemSvg valTemp = new ToolStripMenuItemSvg() { Text = "Value", Tag = sv,Enabled= allSameType };
+                ToolStripMenuItem valTemp = new ToolStripMenuItem() { Text = "Value", Tag = sv,Enabled= allSameType };
                 contextMenuStripType.Items.Add(valTemp);
 
                 var itmSep = new ToolStripSeparator();
                 contextMenuStripType.Items.Add(itmSep);
 
-                ToolStripMenuItemSvg tsReset = new ToolStripMenuItemSvg() { Text = "Reset", Tag = sv,Enabled=true };
+                ToolStripMenuItem tsReset = new ToolStripMenuItem() { Text = "Reset", Tag = sv,Enabled=true };
                 contextMenuStripType.Items.Add(tsReset);
+                // Each item's Click, not the strip's ItemClicked, which Mono does not raise when an
+                // item is chosen with Enter.
+                foreach (ToolStripItem item in contextMenuStripType.Items)
+                    item.Click += contextMenuStrip1_ItemClicked;
             }
         }
 
@@ -407,9 +411,9 @@ namespace MelviLix.Config.Forms
         /// Dispatches on the item text, so these strings must stay equal to the texts set in
         /// contextMenuStrip1_Opening.
         /// </summary>
-        private void contextMenuStrip1_ItemClicked(object sender, ToolStripItemClickedEventArgs e)
+        private void contextMenuStrip1_ItemClicked(object sender, EventArgs e)
         {
-            ToolStripItem itm = e.ClickedItem;
+            ToolStripItem itm = (ToolStripItem)sender;
             if (itm.Text == "Image")
             {
                 // The Tag is null when the first selected row has no image; the editor then opens

@@ -522,6 +522,8 @@ namespace MelviLix.Config.Log
             // 
             this.toolStripTextBoxSearch.Name = "toolStripTextBoxSearch";
             this.toolStripTextBoxSearch.Size = new System.Drawing.Size(180, 25);
+            // Mono lays a tool strip text box out as wide as its text; the minimum keeps this width.
+            this.toolStripTextBoxSearch.TextBox.MinimumSize = this.toolStripTextBoxSearch.Size;
             this.toolStripTextBoxSearch.TextChanged += new System.EventHandler(this.toolStripTextBox1_TextChanged);
             // 
             // toolStripButtonClearSearch
