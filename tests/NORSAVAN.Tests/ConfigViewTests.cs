@@ -89,6 +89,58 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
+    public void P6_TheMenusDeleteKey_OnTheTree_DeletesTheSelectedNodeOnTheController()
+    {
+        _program.On(f =>
+        {
+            var devices = f.Configuration.GetNode("Devices", true);
+            f.NodeTreeView.AddSubnode(devices, "Hall", new NORSAVANGeneral.DevicesFolder(), null);
+            f.NodeTreeView.AddSubnode(devices, "Stairs", new NORSAVANGeneral.DevicesFolder(), null);
+            f.NodeTreeView.SelectPath("Devices\\Hall");
+            // The Delete key down (WM_KEYDOWN) as the message loop hands it to the focused tree.
+            var key = Message.Create(f.NodeTreeView.Handle, 0x100, (IntPtr)Keys.Delete, IntPtr.Zero);
+            return f.NodeTreeView.PreProcessMessage(ref key);
+        });
+
+        Assert.Equal(new[] { "Stairs" }, ControllerNode("Devices").Nodes.Select(n => n.Name).ToArray());
+    }
+
+    [Fact]
+    public void P6_DeletingAReferencedNode_WarnsOfItsUsage_AndLeavesTheReferenceInError()
+    {
+        _program.On(f =>
+        {
+            f.NodeTreeView.AddSubnode(f.Configuration.GetNode("Tasks", true), "Link", new NORSAVANGeneral.ReferenceTask(), null);
+            f.ShowSettings(f.Configuration.GetNode("Tasks\\Link", true));
+            // The value the grid's reference editor gives for Tasks\Setpoint.Value.
+            var row = ProgramRun.Find<PropertyGrid>(f.Split.Panel2).SelectedGridItem;
+            while (row.Parent != null) row = row.Parent;
+            row.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).Single(r => r.Label == "Value").PropertyDescriptor
+                .SetValue(null, new MelviLix.References.ValueReference { ObjectName = "Tasks\\Setpoint", PropertyName = "Value" });
+            f.NodeTreeView.SelectPath("Tasks\\Setpoint");
+            f.BeginInvoke(new Action(f.NodeTreeView.DeleteNode));
+            return "";
+        });
+        _program.Until(f => Application.OpenForms.OfType<MelviLix.Config.Forms.AdvancedMessageBox>().Any());
+        var usages = _program.On(f =>
+        {
+            var box = Application.OpenForms.OfType<MelviLix.Config.Forms.AdvancedMessageBox>().Single();
+            ProgramRun.Click(ProgramRun.Find<Button>(box, "btnYes"));
+            return ProgramRun.Find<TextBox>(box, "textBoxDetails").Text.Trim();
+        });
+        _program.Until(f => f.Configuration.GetNode("Tasks\\Setpoint", true) == null);
+
+        Assert.Equal("Tasks\\Link (1 usage)", usages);
+        Assert.Equal("1:[Error]Tasks\\Setpoint.Value", _program.On(f =>
+        {
+            f.NodeTreeView.SelectPath("Tasks\\Link");
+            var link = (NodeHost)f.NodeTreeView.SelectedNode.Tag;
+            return link.GetErrorNotificationCount() + ":" + link.GetSetting("Value");
+        }));
+        Assert.Single(ControllerNode("Tasks\\Link").ReferencesInError);
+    }
+
+    [Fact]
     public void P7_ValuesOfTheSubnodes_AreEditedOnTheController()
     {
         var shown = _program.On(f =>
@@ -112,6 +164,51 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
+    public void P7_TheRowMenusValueUnitAndReset_ReachTheController()
+    {
+        _program.On(f => { f.ShowValueSettings(f.Configuration.GetNode("Tasks", true)); return ChooseInRowMenu(f, "Value"); });
+        _program.On(f => ChooseInRowMenu(f, "Unit"));
+        var onController = ControllerNode("Tasks\\Setpoint").GetValueData("Value");
+        Assert.Equal((12.0, "K"), (onController.Value, onController.Unit));
+        _program.On(f => ChooseInRowMenu(f, "Reset"));
+        Assert.Equal("", ControllerNode("Tasks\\Setpoint").GetValueData("Value").Unit);
+    }
+
+    /// <summary>
+    /// On the row Tasks\Setpoint/Value, opens the values panel's row menu and clicks the middle of the
+    /// item's text; the dialog it opens gets 12 (SetValueForm) or the unit K (ValueDataEditor) and OK.
+    /// </summary>
+    private static string ChooseInRowMenu(MainForm f, string text)
+    {
+        var grid = ProgramRun.Find<DataGridView>(f.Split.Panel2);
+        grid.ClearSelection();
+        grid.Rows.Cast<DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "Tasks\\Setpoint" && (string)r.Cells[1].Value == "Value").Selected = true;
+        var menu = grid.ContextMenuStrip;
+        menu.Show(grid, 0, 0);
+        var item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == text);
+        EventHandler answer = null;
+        answer = (s, e) =>
+        {
+            var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(w => w.Modal);
+            if (dialog == null) return;
+            Application.Idle -= answer;
+            ProgramRun.Find<TextBox>(dialog, dialog is MelviLix.Config.Forms.SetValueForm ? null : "textBoxUnit").Text = dialog is MelviLix.Config.Forms.SetValueForm ? "12" : "K";
+            ProgramRun.Find<Button>(dialog, "btnOK").PerformClick();
+        };
+        Application.Idle += answer;
+        menu.GetItemAt(menu.Width / 2, item.Bounds.Top + item.Height / 2)?.PerformClick();
+        Application.Idle -= answer;
+        return "";
+    }
+
+    /// <summary>The item the user clicks just right of the "Filter" label: the search box.</summary>
+    private static ToolStripTextBox SearchBox(System.Collections.Generic.IEnumerable<ToolStripItem> items)
+    {
+        var label = items.Single(i => i.Text == "Filter");
+        return (ToolStripTextBox)label.Owner.GetItemAt(label.Bounds.Right + 20, label.Bounds.Top + label.Height / 2);
+    }
+
+    [Fact]
     public void P9_AFunctionListedForASubnode_RunsOnTheController()
     {
         ControllerNode("Tasks\\Counter").SetValue("Value", 5.0);
@@ -119,7 +216,7 @@ public sealed class ConfigViewTests : IDisposable
         {
             var form = new MelviLix.Config.Forms.FunctionsForm(f.Configuration.GetNode("Tasks", true));
             form.Show(f);
-            var filter = ProgramRun.Find<ToolStrip>(form).Items.OfType<ToolStripTextBox>().Single();
+            var filter = SearchBox(ProgramRun.Find<ToolStrip>(form).Items.Cast<ToolStripItem>());
             var grid = ProgramRun.Find<DataGridView>(form);
             filter.Text = "no such node";
             var none = grid.Rows.Count;
@@ -153,6 +250,31 @@ public sealed class ConfigViewTests : IDisposable
 
         Assert.Equal("Enabled,Password,Privileges", shown);
         Assert.Equal("changed", ControllerNode("General\\Users\\admin").GetSetting("Password"));
+    }
+
+    [Fact]
+    public void P8_ADeviceAddedUnderDevices_ShowsItsFilteredSettings_AndItsDemoModeRunsOnTheController()
+    {
+        var shown = _program.On(f =>
+        {
+            f.NodeTreeView.AddSubnode(f.Configuration.GetNode("Devices", true), "Door", new NORSAVANGeneral.TcpDevice(), null);
+            f.ShowSettings(f.Configuration.GetNode("Devices\\Door", true));
+            // Driver category: Discovery only while DiscoverySupported (hidden) is on.
+            var row = ProgramRun.Find<PropertyGrid>(f.Split.Panel2).SelectedGridItem;
+            while (row.Parent != null) row = row.Parent;
+            var rows = row.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).ToList();
+            rows.Single(r => r.Label == "Demo Mode").PropertyDescriptor.SetValue(null, true);
+            return string.Join(",", rows.Select(r => r.Label).OrderBy(n => n));
+        });
+
+        Assert.Equal("Address,Demo Mode,Discovery,Enabled,Port", shown);
+        var logged = "";
+        for (var attempt = 0; attempt < 20 && !logged.Contains("Demo mode"); attempt++)
+        {
+            Thread.Sleep(100); // the log writes its queue in the background
+            logged = string.Join(",", _controller.Server.GetDeviceLogMessages(new MelviLix.Log.Filters.LogFilter()).Where(m => m.Device == "Devices\\Door").Select(m => m.Message));
+        }
+        Assert.Contains("Demo mode", logged);
     }
 
     [Fact]
@@ -253,7 +375,7 @@ public sealed class ConfigViewTests : IDisposable
         string Rows(string search) => _program.On(f =>
         {
             var items = ProgramRun.ToolStripItems(f.Tabs.SelectedTab).ToList();
-            items.OfType<ToolStripTextBox>().Single().Text = (string)AppDomain.CurrentDomain.GetData("search");
+            SearchBox(items).Text = (string)AppDomain.CurrentDomain.GetData("search");
             items.Single(i => i.Text == "Refresh").PerformClick();
             var grid = ((MelviLix.Config.Log.BaseLogPanel)f.Tabs.SelectedTab.Tag).Grid;
             return string.Join(",", grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Name"].Value + "=" + r.Cells["Value"].Value).OrderBy(n => n));

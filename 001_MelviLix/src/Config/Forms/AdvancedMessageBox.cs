@@ -51,7 +51,7 @@ namespace MelviLix.Config.Forms
                 CancelButton = btnNo;
             }
 
-            if (!textBoxDetails.Visible)
+            if (string.IsNullOrEmpty(details))
             {
                 ClientSize = new Size(ClientSize.Width, 150);
             }

@@ -8,6 +8,7 @@ using MelviLix.Helpers.Serialization;
 using MelviLix.Interfaces;
 using MelviLix.Log.Common;
 using MelviLix.Node.Attributes;
+using MelviLix.Node.Object;
 using MelviLix.Services.Params;
 
 namespace MelviLix.Node.Common
@@ -64,8 +65,21 @@ namespace MelviLix.Node.Common
                 System.Threading.Tasks.Task.Run(() => remote.SetSettingConfigAsync(new SetValueParams { objectName = Path, valueName = name, value = NorsavanSerializer.Serialize(value), restart = restart }, CancellationToken.None)).GetAwaiter().GetResult();
             }
 
+            // A reference set here belongs to this node and counts as a use of its target, as the
+            // node's own references do once it is in the tree.
+            if (value is HostObject)
+            {
+                ReleaseReferences();
+            }
+
             object result = setting.SetValue(value);
             LastSettingChange = DateTime.Now;
+
+            if (result is HostObject hostObject)
+            {
+                hostObject.Init(this, NodeObject);
+                RegisterOwnReferences();
+            }
 
             if (restart && Server != null && setting.Attribute?.Restart == true)
             {
