@@ -3,7 +3,6 @@ using MelviLix.Helpers.Serialization;
 using MelviLix.Log.Data;
 using MelviLix.Node.Common;
 using System;
-using System.Linq;
 using System.Collections.Specialized;
 using System.Net;
 using System.Net.Http;

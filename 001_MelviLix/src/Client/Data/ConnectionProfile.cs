@@ -228,8 +228,8 @@ namespace MelviLix.Client.Data
                 {
                     // compare the hosts IP to the target IP taking into
                     // account the address class
-                    byte[] hostIPAddr = hostIP.GetAddressBytes();
-                    byte[] targetIPAddr = targetIP.GetAddressBytes();
+                    byte[] hostIPAddr = targetIP.GetAddressBytes();
+                    byte[] targetIPAddr = hostIP.GetAddressBytes();
 
                     var first8bit = hostIPAddr[0];
 

@@ -404,6 +404,17 @@ public abstract class DriverBase : IDriver
             return;
         }
 
+        if (!OneSenderAtATime)
+        {
+            var idle = _queueEmptySignal.Task.IsCompleted; // set when a loop found the queue empty; that loop may not have completed yet
+            _queueEmptySignal.Reset();
+            _senderQueue?.Enqueue(item);
+            if (_senderTask == null || _senderTask.IsCompleted || idle)
+                _senderTask = SenderAsync();
+
+            return;  // multiple SenderAsync loops are OK
+        }
+
         TaskCompletionSource<bool>? tcs = null;  // created only if we need to start a new loop
         lock (_senderLock)
         {

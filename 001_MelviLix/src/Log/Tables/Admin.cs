@@ -29,7 +29,7 @@ namespace MelviLix.Log.Tables
                 });
 
                 List<string> userColumnFilters = filter.ColumnFilters.Where(x => x.ColumnName == "user").Select(x => x.ColumnValue).ToList();
-                List<AdminLogSourceType> typeColumnFilters = filter.ColumnFilters.Where(x => x.ColumnName == "type").Select(x => Enum.TryParse(x.ColumnValue, true, out AdminLogSourceType type) ? type : (AdminLogSourceType)(-1)).ToList();
+                List<AdminLogSourceType> typeColumnFilters = filter.ColumnFilters.Where(x => x.ColumnName == "type").Select(x => (AdminLogSourceType)Enum.Parse(typeof(AdminLogSourceType), x.ColumnValue, true)).ToList();
                 List<string> messageColumnFilters = filter.ColumnFilters.Where(x => x.ColumnName == "message").Select(x => x.ColumnValue).ToList();
 
                 bool filterPopup = userColumnFilters.Any() == false && typeColumnFilters.Any() == false && messageColumnFilters.Any() == false;

@@ -17,7 +17,7 @@ public class Debug : LogDatabaseTable<DebugLog>
 
 		filter.SetSearchCriteria(filter.SearchText, new List<string> { "path", "type", "name", "value" });
 
-		var sourceTypeFilters = filter.ColumnFilters.Where(x => x.ColumnName == "type").Select(x => Enum.TryParse(x.ColumnValue, true, out DebugLogSourceType type) ? type : (DebugLogSourceType)(-1)).ToList();
+		var sourceTypeFilters = filter.ColumnFilters.Where(x => x.ColumnName == "type").Select(x => (DebugLogSourceType)Enum.Parse(typeof(DebugLogSourceType), x.ColumnValue, true)).ToList();
 		var pathFilters = filter.ColumnFilters.Where(x => x.ColumnName == "path").Select(x => x.ColumnValue).ToList();
 		var nameFilters = filter.ColumnFilters.Where(x => x.ColumnName == "name").Select(x => x.ColumnValue).ToList();
 		var valueFilters = filter.ColumnFilters.Where(x => x.ColumnName == "value").Select(x => x.ColumnValue).ToList();

@@ -50,7 +50,7 @@ public class Devices : LogDatabaseTable<DevicesLog>
 
 		if (translatedFilters.Any() && deviceFilters.Any())
 		{
-			sql.Append(noColumnSearch ? " OR " : " AND ");
+			sql.Append(" OR ");
 		}
 
 		if (deviceFilters.Any())

@@ -22,7 +22,7 @@ namespace MelviLix.Log.Undo
 
         public string ToShortString()
         {
-            string data = this.NewSetting.Value?.ToString();
+            string data = this.NewSetting.Value.ToString();
             if (this.NewSetting.Attribute.PasswordField)
             {
                 data = "***";

@@ -32,7 +32,7 @@ namespace MelviLix.Node.Common
                 {
                     try
                     {
-                        // Release SQLite connections left unclosed (Microsoft.Data.Sqlite 3.x keeps no pool) so files are not locked
+                        // Force SQLite connection pools to close so files are not locked
                         if (isSqliteDb)
                         {
                             GC.Collect();
