@@ -31,7 +31,7 @@ start() {
     mono "$@" >"$log/$name.log" 2>&1 &
     pids="$pids $!"
     i=0
-    until grep -q "serving" "$log/$name.log"; do
+    until grep -qs "serving" "$log/$name.log"; do
         i=$((i + 1))
         if [ $i -gt 150 ] || ! kill -0 $! 2>/dev/null; then cat "$log/$name.log"; echo "$name did not start" >&2; exit 1; fi
         sleep 0.2

@@ -82,7 +82,12 @@ public sealed class ConfigViewTests : IDisposable
         Assert.Equal("Ground floor", _program.On(f =>
         {
             f.NodeTreeView.SelectPath("Devices\\Floor 2");
-            f.NodeTreeView.DeleteNode();
+            // The tree's menu item Delete, clicked right of its name (where its shortcut is shown).
+            var menu = f.NodeTreeView.ContextMenuStrip;
+            menu.Show(f.NodeTreeView, 0, 0);
+            var delete = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Delete");
+            menu.GetItemAt(menu.Width - 20, delete.Bounds.Top + delete.Height / 2)?.PerformClick();
+            menu.Close();
             return string.Join(",", f.Configuration.Nodes.Single(n => n.Name == "Devices").Nodes.Select(n => n.Name));
         }));
         Assert.Equal(new[] { "Ground floor" }, devicesOnController.Nodes.Select(n => n.Name).ToArray());
@@ -150,17 +155,19 @@ public sealed class ConfigViewTests : IDisposable
             DataGridViewRow Row(string path, string name) => rows.Single(r => (string)r.Cells[0].Value == path && (string)r.Cells[1].Value == name);
             // Columns Path, Name, Type, Template, Image, Unit, Value: the cells the panel's menu and combo write.
             Row("Tasks\\Counter", "Value").Cells[6].Value = 7.0;
-            Row("Tasks\\Setpoint", "Value").Cells[3].Value = "Temperature";
+            Row("Tasks\\Setpoint", "Value").Cells[3].Value = "Percent";
+            var unit = Row("Tasks\\Setpoint", "Value").Cells[5].Value;
             var setpoint = (MelviLix.Node.Attributes.NodeValueData)Row("Tasks\\Setpoint", "Value").Tag;
             setpoint.Host.SetValueUnits("Value", new MelviLix.Services.Params.SetValueUnitsParams { Unit = "C", MinValue = 5, MaxValue = 30, DecimalPlaces = 1 });
-            return string.Join(",", rows.Select(r => r.Cells[0].Value + "/" + r.Cells[1].Value).OrderBy(n => n));
+            return string.Join(",", rows.Select(r => r.Cells[0].Value + "/" + r.Cells[1].Value).OrderBy(n => n)) + " " + unit;
         });
 
-        Assert.Equal("Tasks\\Counter/Active,Tasks\\Counter/Value,Tasks\\Setpoint/Active,Tasks\\Setpoint/Value", shown);
+        // The Unit cell shows the template's unit, range and decimal places.
+        Assert.Equal("Tasks\\Counter/Active,Tasks\\Counter/Value,Tasks\\Setpoint/Active,Tasks\\Setpoint/Value % [0,100] (.0)", shown);
         Assert.Equal(7.0, ControllerNode("Tasks\\Counter").GetValue("Value"));
         Assert.Equal(true, ControllerNode("Tasks\\Counter").GetValue("Active"));
         var onController = ControllerNode("Tasks\\Setpoint").GetValueData("Value");
-        Assert.Equal(("Temperature", "C", 30.0), (onController.Template, onController.Unit, onController.MaxValue));
+        Assert.Equal(("Percent", "C", 30.0), (onController.Template, onController.Unit, onController.MaxValue));
     }
 
     [Fact]

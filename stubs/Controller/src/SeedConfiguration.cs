@@ -27,12 +27,12 @@ public static class SeedConfiguration
         Add(templates, "Colors", new Templates());
         // Value templates: a value of type double lists the templates in Controls\Double, and so on.
         NodeHost controls = Add(templates, "Controls", new Templates());
-        foreach (var (type, names) in new[] { ("Double", new[] { "Temperature", "Percent" }), ("Boolean", new[] { "Switch", "Alarm" }) })
-        {
-            NodeHost controlType = Add(controls, type, new NORSAVANGeneral.Template.ControlType { Type = type });
-            foreach (string name in names)
-                Add(controlType, name, new NORSAVANGeneral.Template.ControlTemplate { Type = type });
-        }
+        NodeHost doubles = Add(controls, "Double", new NORSAVANGeneral.Template.ControlType { Type = "Double" });
+        Add(doubles, "Temperature", new NORSAVANGeneral.Template.DoubleTemplate { Type = "Double", Unit = "°C", MinValue = -20, MaxValue = 40 });
+        Add(doubles, "Percent", new NORSAVANGeneral.Template.DoubleTemplate { Type = "Double", Unit = "%", MaxValue = 100, DecimalPlaces = 0 });
+        NodeHost booleans = Add(controls, "Boolean", new NORSAVANGeneral.Template.ControlType { Type = "Boolean" });
+        foreach (string name in new[] { "Switch", "Alarm" })
+            Add(booleans, name, new NORSAVANGeneral.Template.ControlTemplate { Type = "Boolean" });
         NodeHost files = Add(general, "Files", new Media());
         Add(files, "Images", new Media());
         Add(general, "Time", new NORSAVANGeneral.Time());

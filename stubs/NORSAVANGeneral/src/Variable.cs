@@ -18,7 +18,7 @@ public class Variable : NodeBase
     public Variable() { }
     public Variable(SerializationInfo info, StreamingContext ctxt) : base(info, ctxt) { }
 
-    [NodeValue(DisplayName = "Value", Description = "The variable's number.", MinValue = -1000000, MaxValue = 1000000)]
+    [NodeValue(DisplayName = "Value", Description = "The variable's number.", MinValue = -1000000, MaxValue = 1000000, Template = "Temperature")]
     public double Value
     {
         get => _value;

@@ -1,7 +1,7 @@
 /*
  * Three tool strip items, a button, a drop-down button and a menu item, take their image from an
  * SVG resource name in place of a bitmap. Setting ImageSvg calls RefreshImage, and so does any
- * change of bounds. RefreshImage asks BitmapGet for an icon four pixels shorter than the item's
+ * change of bounds (of height, for the menu item). RefreshImage asks BitmapGet for an icon four pixels shorter than the item's
  * current height, so the icon is rebuilt to fit whenever the item is resized. Each class repeats
  * the same members.
  */
@@ -103,11 +103,19 @@ namespace MelviLix.Config.Controls
     {
         private string mImageSvg;
         private Image mImage;
+        private int mIconHeight = -1;
 
+        // Mono sizes a menu item to its preferred size whenever Image is set, so the icon is rebuilt
+        // only when the height it is sized from changes, and the item keeps the bounds it was laid out to.
         protected override void OnBoundsChanged()
         {
             base.OnBoundsChanged();
+            if (Height == mIconHeight)
+                return;
+            mIconHeight = Height;
+            var bounds = Bounds;
             RefreshImage();
+            SetBounds(bounds);
         }
 
         /// <summary>
