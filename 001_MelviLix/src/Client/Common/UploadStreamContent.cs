@@ -14,7 +14,7 @@ internal class UploadStreamContent : HttpContent
     public UploadStreamContent(Stream actionOfStream)
     {
         mUploadStream = actionOfStream;
-        mLength = mUploadStream.Length;
+        mLength = mUploadStream.CanSeek ? mUploadStream.Length : 0;
 
         Headers.ContentType = new MediaTypeHeaderValue("application/octet-stream");
 
