@@ -84,7 +84,7 @@ public class WebClient
     /// <returns></returns>
     public Stream Demo(string user, string pass)
     {
-        return HttpClient.GetStream("Demo?user=" + user + "&pass=" + pass);
+        return HttpClient.GetStream("Demo?user=" + Uri.EscapeDataString(user) + "&pass=" + Uri.EscapeDataString(pass));
     }
 
 
@@ -196,7 +196,7 @@ public class WebClient
     /// <returns></returns>
     public Stream Files(string name)
     {
-        return HttpClient.GetStream("Files?name=" + name);
+        return HttpClient.GetStream("Files?name=" + Uri.EscapeDataString(name));
     }
 
     /// <summary>
@@ -208,7 +208,7 @@ public class WebClient
     /// <returns></returns>
     public Stream DataFiles(string path, string name, string display)
     {
-        return HttpClient.GetStream("DataFiles?path=" + path + "&name=" + name + "&display=" + display);
+        return HttpClient.GetStream("DataFiles?path=" + Uri.EscapeDataString(path) + "&name=" + Uri.EscapeDataString(name) + "&display=" + Uri.EscapeDataString(display));
     }
 
 
