@@ -303,7 +303,7 @@ public sealed class ProgramRun : IDisposable
     {
         var list = Find<ProfileListBox>(form);
         var index = list.Items.FindIndex(p => p.Name == profile);
-        typeof(Control).GetMethod("OnDoubleClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list.Controls[index], new object[] { EventArgs.Empty });
+        typeof(Control).GetMethod("OnMouseClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list.Controls[index], new object[] { new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0) });
         return "";
     }
 

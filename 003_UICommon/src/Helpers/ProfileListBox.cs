@@ -155,8 +155,6 @@ namespace UICommon.Helpers
             SelectedIndex = this.Controls.IndexOf((Control)sender);
 
             SelectedItem = mItems[SelectedIndex];
-
-            Connect(SelectedItem);
         }
 
         void pan_Paint(object sender, PaintEventArgs e)
