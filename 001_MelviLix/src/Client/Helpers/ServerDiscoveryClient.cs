@@ -42,7 +42,7 @@ namespace MelviLix.Client.Helpers
                 {
                     try
                     {
-                        var ini =
+                        using var ini =
                             new Socket(
                                 AddressFamily.InterNetwork,
                                 SocketType.Dgram, ProtocolType.Udp);
@@ -114,6 +114,7 @@ namespace MelviLix.Client.Helpers
 
                     if (verify != ServerDiscoveryCommon.RESPONSEIDENTIFIER)
                     {
+                        state.ListenForResponses();
                         return;
                     }
 
