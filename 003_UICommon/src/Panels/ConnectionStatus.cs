@@ -335,6 +335,10 @@ namespace UICommon.Panels
 
         private void cmButtonConfirm_Click(object sender, EventArgs e)
         {
+            mReconnectTimer.Stop();
+            mReconnectTimer.Enabled = false;
+            cmButtonConfirm.Text = mResourceManager.GetString("Connect");
+
             mConnectionClass.Connect(mProfile);
 
             cmButtonConfirm.Visible = false;
@@ -356,7 +360,14 @@ namespace UICommon.Panels
                 // UseShellExecute set to true.
                 startInfo.Verb = "runas";
                 startInfo.UseShellExecute = true;
-                System.Diagnostics.Process.Start(startInfo);
+                try
+                {
+                    System.Diagnostics.Process.Start(startInfo);
+                }
+                catch (Win32Exception)
+                {
+                    return;
+                }
 
                 // The application shuts down right after launching the updater, through the
                 // owner's handler when one is attached, otherwise through Application.Exit.
