@@ -14,7 +14,7 @@ public sealed record CertificateData
 		if (certificate != null)
 		{
 			_certificate = DotNetUtilities.FromX509Certificate(certificate);
-			var key = certificate.GetRSAPrivateKey() ?? throw new InvalidOperationException("Certificate does not contain an RSA private key.");
+			using var key = certificate.GetRSAPrivateKey() ?? throw new InvalidOperationException("Certificate does not contain an RSA private key.");
 			var rSAParameters = key.ExportParameters(includePrivateParameters: true);
 			var keyPair = DotNetUtilities.GetRsaKeyPair(rSAParameters);
 			_privateKey = keyPair.Private;
