@@ -12,6 +12,7 @@ namespace UICommon.Controls
     {
         private string mText;
         private Font mFont;
+        private Font mPaintFont;
         private Image mIcon;
         private Color mBackColorOn;
         private Color mBackColor;
@@ -134,11 +135,25 @@ namespace UICommon.Controls
             }
             set
             {
+                if(currentlyAnimating)
+                {
+                    ImageAnimator.StopAnimate(mIcon, this.OnFrameChanged);
+                    currentlyAnimating = false;
+                }
                 mIcon = value;
                 Invalidate(true);
             }
         }
 
+
+        private void SetPaintFont(Font font)
+        {
+            Font old = mFont;
+            Font = font;
+            if(old != null && !ReferenceEquals(old, font) && ReferenceEquals(old, mPaintFont) && !ReferenceEquals(old, base.Font))
+                old.Dispose();
+            mPaintFont = font;
+        }
 
         public void AnimateImage()
         {
@@ -902,7 +917,7 @@ namespace UICommon.Controls
                     //Determines the size of the font
                     textSize = (float)(Math.Pow(textLayout.Height, 0.25) * 6);
 
-                    Font = new Font("Helvetica", (int)textSize, GraphicsUnit.Pixel);
+                    SetPaintFont(new Font("Helvetica", (int)textSize, GraphicsUnit.Pixel));
 
                     //Measures the width of the layout
                     if(!string.IsNullOrEmpty(mText))
@@ -915,7 +930,7 @@ namespace UICommon.Controls
                             {
                                 //Reduces the font size
                                 textSize = (float)(textSize * textLayout.Width / textMeasure.Width * 0.9);
-                                Font = new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel);
+                                SetPaintFont(new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel));
                             }
                         }
                         else
@@ -935,7 +950,7 @@ namespace UICommon.Controls
                             {
                                 //Reduces the font size
                                 textSize = (float)(textSize * textLayout.Width / textMeasure.Width * 0.9);
-                                Font = new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel);
+                                SetPaintFont(new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel));
                             }
                         }
                     }
@@ -964,8 +979,12 @@ namespace UICommon.Controls
 
                     if(mIcon != null || ((!string.IsNullOrEmpty(ImageSvg)) && iconHeight > 0))
                     {
-                        mIcon = BitmapGet.GetCommonIcon(ImageSvg, iconHeight);
-                        Invalidate();
+                        if(!string.IsNullOrEmpty(ImageSvg) && mIcon == null && iconHeight > 0)
+                        {
+                            mIcon = BitmapGet.GetCommonIcon(ImageSvg, iconHeight);
+                            Invalidate();
+                        }
+                        g.DrawImage(mIcon, iconLeft, iconTop, iconWidth, iconHeight);
                     }
                 }
                 //Orientation is VERTICAL         
@@ -1100,7 +1119,7 @@ namespace UICommon.Controls
                     {
                         textSize = 1;
                     }
-                    Font = new Font("Helvetica", (int)textSize, GraphicsUnit.Pixel);
+                    SetPaintFont(new Font("Helvetica", (int)textSize, GraphicsUnit.Pixel));
 
                     //Resize text to fit correctly the available space
                     if(!string.IsNullOrEmpty(mText))
@@ -1110,7 +1129,7 @@ namespace UICommon.Controls
                         {
                             //Reduces the font size
                             textSize = (float)(textSize * textLayout.Width / textMeasure.Width);
-                            Font = new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel);
+                            SetPaintFont(new Font(Font.FontFamily, (int)textSize, GraphicsUnit.Pixel));
                         }
                     }
 
@@ -1143,6 +1162,8 @@ namespace UICommon.Controls
                     }
                 }
                 foreBrush.Dispose();
+                sLeft.Dispose();
+                sRight.Dispose();
 
                 if(Paint != null)
                 {

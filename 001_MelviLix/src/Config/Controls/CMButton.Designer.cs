@@ -26,6 +26,7 @@ namespace MelviLix.Config.Controls
 		private bool mMouseDown;
 		private CMButtonOrientation mOrientation;
 		private bool currentlyAnimating;
+		private System.Drawing.Font mPaintFont;
 
 		public event System.Windows.Forms.PaintEventHandler Paint;
 
@@ -112,6 +113,11 @@ namespace MelviLix.Config.Controls
 			}
 			set
 			{
+				if (currentlyAnimating)
+				{
+					System.Drawing.ImageAnimator.StopAnimate(mIcon, new System.EventHandler(OnFrameChanged));
+					currentlyAnimating = false;
+				}
 				mIcon = value;
 				Invalidate(true);
 			}
@@ -129,6 +135,15 @@ namespace MelviLix.Config.Controls
 		private void OnFrameChanged(object o, System.EventArgs e)
 		{
 			Invalidate();
+		}
+
+		private void SetPaintFont(System.Drawing.Font font)
+		{
+			System.Drawing.Font old = mFont;
+			Font = font;
+			if (old != null && !object.ReferenceEquals(old, font) && object.ReferenceEquals(old, mPaintFont) && !object.ReferenceEquals(old, base.Font))
+				old.Dispose();
+			mPaintFont = font;
 		}
 
 		public System.Drawing.Color BackColorOn
@@ -576,6 +591,7 @@ namespace MelviLix.Config.Controls
 					}
 
 					detailPath.Dispose();
+					borderPath.Dispose();
 					black.Dispose();
 					backBrush.Dispose();
 				}
@@ -745,7 +761,7 @@ namespace MelviLix.Config.Controls
 					}
 
 					fontSize = (float)(System.Math.Pow(nameRectangle.Height, 0.25) * 6);
-					this.Font = new System.Drawing.Font("Helvetica", (int)fontSize, System.Drawing.GraphicsUnit.Pixel);
+					SetPaintFont(new System.Drawing.Font("Helvetica", (int)fontSize, System.Drawing.GraphicsUnit.Pixel));
 					if (!string.IsNullOrEmpty(mText))
 					{
 						if (!mText.Contains(" "))
@@ -755,7 +771,7 @@ namespace MelviLix.Config.Controls
 							if (mesSize.Width > nameRectangle.Width)
 							{
 								fontSize *= (nameRectangle.Width / (float)mesSize.Width) * 0.9f;
-								Font = new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel);
+								SetPaintFont(new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel));
 							}
 						}
 						else
@@ -773,7 +789,7 @@ namespace MelviLix.Config.Controls
 							if (mesSize.Width > nameRectangle.Width)
 							{
 								fontSize *= (nameRectangle.Width / (float)mesSize.Width) * 0.9f;
-								Font = new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel);
+								SetPaintFont(new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel));
 							}
 						}
 					}
@@ -797,8 +813,13 @@ namespace MelviLix.Config.Controls
 					// Icon
 					if (mIcon != null || (!string.IsNullOrEmpty(ImageSvg) && iconHeight > 0))
 					{
-						mIcon = MelviLix.Config.Helpers.BitmapGet.GetCommonIcon(ImageSvg, iconHeight);
-						Invalidate();
+						if (!string.IsNullOrEmpty(ImageSvg) && mIcon == null && iconHeight > 0)
+						{
+							mIcon = MelviLix.Config.Helpers.BitmapGet.GetCommonIcon(ImageSvg, iconHeight);
+							Invalidate();
+						}
+
+						graph.DrawImage(mIcon, iconX, iconY, iconWidth, iconHeight);
 					}
 				}
 				else
@@ -910,7 +931,7 @@ namespace MelviLix.Config.Controls
 
 					if (fontSize == 0)
 						fontSize = 1;
-					this.Font = new System.Drawing.Font("Helvetica", (int)fontSize, System.Drawing.GraphicsUnit.Pixel);
+					SetPaintFont(new System.Drawing.Font("Helvetica", (int)fontSize, System.Drawing.GraphicsUnit.Pixel));
 					if (!string.IsNullOrEmpty(mText))
 					{
 						System.Drawing.Size mesSize = System.Windows.Forms.TextRenderer.MeasureText(mText, Font);
@@ -918,7 +939,7 @@ namespace MelviLix.Config.Controls
 						if (mesSize.Width > nameRectangle.Width)
 						{
 							fontSize *= (nameRectangle.Width / (float)mesSize.Width);
-							Font = new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel);
+							SetPaintFont(new System.Drawing.Font(Font.FontFamily, (int)fontSize, System.Drawing.GraphicsUnit.Pixel));
 						}
 					}
 
@@ -944,6 +965,8 @@ namespace MelviLix.Config.Controls
 				}
 
 				fontBrushColor.Dispose();
+				strFormatName.Dispose();
+				strFormatState.Dispose();
 
 				if (Paint != null)
 					Paint(this, e);
