@@ -40,10 +40,12 @@ namespace MelviLix.Config.Controls
             }
             if ((e.State & DrawItemState.Selected) == DrawItemState.Selected)
             {
-                e.Graphics.DrawString(e.Index + ": " + Items[e.Index], new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Regular), Brushes.White, e.Bounds);
+                using (Font font = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Regular))
+                    e.Graphics.DrawString(e.Index + ": " + Items[e.Index], font, Brushes.White, e.Bounds);
                 return;
             }
-            e.Graphics.DrawString(e.Index + ": " + Items[e.Index], new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Regular), Brushes.Black, e.Bounds);
+            using (Font font = new Font(FontFamily.GenericSansSerif, 8f, FontStyle.Regular))
+                e.Graphics.DrawString(e.Index + ": " + Items[e.Index], font, Brushes.Black, e.Bounds);
         }
 
         private void InitializeComponent()
