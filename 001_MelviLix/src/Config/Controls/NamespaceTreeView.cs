@@ -250,8 +250,23 @@ namespace MelviLix.Config.Controls
                 else
                 {
                     SelectSubNodeWithObject(subNode, type);
+                    if (IsMatchSelectedUnder(subNode, type))
+                        return;
                 }
             }
+        }
+
+        private bool IsMatchSelectedUnder(TreeNode node, string type)
+        {
+            if (SelectedNode == null)
+                return false;
+            var selectedType = SelectedNode.Tag is NameSpace.NodeTypeInfo nti ? nti.Type : (SelectedNode.Tag as NameSpace.ControlTypeInfo)?.Type;
+            if (selectedType != type)
+                return false;
+            for (var n = SelectedNode.Parent; n != null; n = n.Parent)
+                if (n == node)
+                    return true;
+            return false;
         }
     }
 }
