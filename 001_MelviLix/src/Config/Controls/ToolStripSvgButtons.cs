@@ -17,6 +17,11 @@ namespace MelviLix.Config.Controls
         private string mImageSvg;
         private Image mImage;
 
+        public ToolStripButtonSvg()
+        {
+            base.ImageScaling = ToolStripItemImageScaling.None;
+        }
+
         protected override void OnBoundsChanged()
         {
             base.OnBoundsChanged();
@@ -60,6 +65,11 @@ namespace MelviLix.Config.Controls
     {
         private string mImageSvg;
         private Image mImage;
+
+        public ToolStripDropDownButtonSvg()
+        {
+            base.ImageScaling = ToolStripItemImageScaling.None;
+        }
 
         protected override void OnBoundsChanged()
         {
