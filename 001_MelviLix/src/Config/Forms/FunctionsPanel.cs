@@ -188,15 +188,17 @@ namespace MelviLix.Config.Forms
 
                 // The array is taken from the list only on OK; Cancel returns without calling the
                 // function.
-                FunctionRunForm form = new FunctionRunForm();
-                form.Init(null, null, functionData.Parameters, parameterList);
-                if (form.ShowDialog() == DialogResult.OK)
+                using (FunctionRunForm form = new FunctionRunForm())
                 {
-                    parameters = parameterList.ToArray();
-                }
-                else
-                {
-                    return;
+                    form.Init(null, null, functionData.Parameters, parameterList);
+                    if (form.ShowDialog() == DialogResult.OK)
+                    {
+                        parameters = parameterList.ToArray();
+                    }
+                    else
+                    {
+                        return;
+                    }
                 }
             }
 
