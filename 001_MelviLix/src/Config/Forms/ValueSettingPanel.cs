@@ -484,6 +484,7 @@ namespace MelviLix.Config.Forms
                     }
                 }
             }
+            ie.Dispose();
         }
 
         /// <summary>
@@ -509,7 +510,8 @@ namespace MelviLix.Config.Forms
 
             DataGridViewImageCell cb = (DataGridViewImageCell)row.Cells[dgvObjects.Columns.IndexOf(Image)];
 
-            Image ic = Host.MainNode.GetNode(sv.GetImage()).GetIcon(20);
+            var icNode = Host.MainNode.GetNode(sv.GetImage());
+            Image ic = icNode != Host.MainNode ? icNode.GetIcon(20) : new Bitmap(1, 1);
             cb.Value = ic;
 
             DataGridViewTextBoxCell ct = (DataGridViewTextBoxCell)row.Cells[dgvObjects.Columns.IndexOf(Unit)];
@@ -529,6 +531,7 @@ namespace MelviLix.Config.Forms
             ValueDataEditor ve = new ValueDataEditor();
             ve.ShowData((NodeValueData)ir.Tag);
             ve.ShowDialog();
+            ve.Dispose();
             NodeValueData sv = UpdateValueData(ir);
 
             foreach (DataGridViewRow dgvr in dgvObjects.SelectedRows)
@@ -544,7 +547,7 @@ namespace MelviLix.Config.Forms
                 sps.TextFalse = sv.TextFalse;
                 sps.TextTrue = sv.TextTrue;
                 sps.Unit = sv.Unit;
-                sv2.Host.SetValueUnits(sv.Name, sps);
+                sv2.Host.SetValueUnits(sv2.Name, sps);
                 UpdateValueData(dgvr);
             }
         }
@@ -625,6 +628,7 @@ namespace MelviLix.Config.Forms
                     ((DataGridViewRow)ss).Cells[dgvObjects.Columns.IndexOf(Value)].Value = sf.Value;
                 }
             }
+            sf.Dispose();
         }
 
         /// <summary>
