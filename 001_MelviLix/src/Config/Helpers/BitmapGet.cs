@@ -82,7 +82,10 @@ namespace MelviLix.Config.Helpers
 							return bmp;
 						}
 
-						var bmp2 = new Bitmap(stream);
+						var buffer = new MemoryStream();
+						stream.CopyTo(buffer);
+						buffer.Position = 0;
+						var bmp2 = new Bitmap(buffer);
 
 						AddIconBuffer(icon, size, bmp2);
 
@@ -291,7 +294,10 @@ namespace MelviLix.Config.Helpers
 				return SvgDocument.Open<SvgDocument>(stream).Draw();
 			}
 
-			return new Bitmap(stream);
+			var buffer = new MemoryStream();
+			stream.CopyTo(buffer);
+			buffer.Position = 0;
+			return new Bitmap(buffer);
 		}
 
 		public static Bitmap GetImageFromBytes(byte[] bytes, string name, int size)
