@@ -317,6 +317,7 @@ namespace MelviLix.Config.Log
         private void toolStripTextBox1_TextChanged(object sender, EventArgs e)
         {
             dataGridViewEvents.Rows.Clear();
+            CurrentPage = 1;
 
             GetData();
         }
@@ -324,6 +325,7 @@ namespace MelviLix.Config.Log
         private void CheckedDayTime_CheckedChanged(object sender, EventArgs e)
         {
             dataGridViewEvents.Rows.Clear();
+            CurrentPage = 1;
 
             GetData();
         }
@@ -332,6 +334,7 @@ namespace MelviLix.Config.Log
         {
             if (toolStripDateTimePicker1.CheckedDayTime.Checked)
             {
+                CurrentPage = 1;
                 CurrentFilter = new LogFilter(toolStripDateTimePicker1.CheckedDayTime.Checked, toolStripDateTimePicker1.CheckedDayTime.Value, toolStripTextBoxSearch.Text, CurrentPage);
 
                 dataGridViewEvents.Rows.Clear();
