@@ -573,7 +573,6 @@ namespace MelviLix.Config.SettingsAdapters
             {
               value = autocorrect.GetCorrectedValue(value);
             }
-            else 
             {
               if (o is IValidationAttribute validate)
               {
@@ -812,7 +811,7 @@ namespace MelviLix.Config.SettingsAdapters
             PropertyInfo filterProperty = this.Object.GetType().GetProperty(si.FilterPropertyName);
             if (filterProperty != null)
             {
-              if (filterProperty.GetValue(this.Object, null).ToString() == si.FilterPropertyValue.ToString())
+              if (filterProperty.GetValue(this.Object, null)?.ToString() == si.FilterPropertyValue.ToString())
               {
                 properties.Add(thisProp);
               }
