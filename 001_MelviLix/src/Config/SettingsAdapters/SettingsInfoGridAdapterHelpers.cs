@@ -67,7 +67,10 @@ namespace MelviLix.Config.SettingsAdapters
             {
                 foreach(SettingsInfoGridAdapter setting in themeSettingAdapter)
                 {
-                    config.Add(setting.ThemePanel);
+                    if(setting.ThemePanel != null)
+                        config.Add(setting.ThemePanel);
+                    else
+                        config.Add(setting.Host);
                 }
             }
             SettingsInfoGridAdapter themeSettingAdapterSingle = context.Instance as SettingsInfoGridAdapter;
