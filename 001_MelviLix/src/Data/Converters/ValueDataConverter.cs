@@ -156,7 +156,7 @@ namespace MelviLix.Data.Converters
         {
             if (destinationType == typeof(string))
             {
-                return value.ToString();
+                return value?.ToString() ?? string.Empty;
             }
 
             return base.ConvertTo(context, culture, value, destinationType);
