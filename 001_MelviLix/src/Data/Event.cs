@@ -68,7 +68,7 @@ namespace MelviLix.Data
             To = "";
         }
 
-        public Event(SerializationInfo info, StreamingContext ctxt)
+        public Event(SerializationInfo info, StreamingContext ctxt) : this()
         {
             try
             {
@@ -95,6 +95,9 @@ namespace MelviLix.Data
 
                 if (SerCheck.HasValue(info, nameof(FromEmail), typeof(string)))
                     FromEmail = (string)info.GetValue(nameof(FromEmail), typeof(string));
+
+                if (SerCheck.HasValue(info, nameof(To), typeof(string)))
+                    To = (string)info.GetValue(nameof(To), typeof(string));
             }
             catch (Exception) { }
         }
