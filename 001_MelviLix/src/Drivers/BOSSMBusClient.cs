@@ -115,7 +115,7 @@ namespace MelviLix.Drivers
                 if (mNumberOfRetries > 5)
                 {
                     mDevice.WriteDebug(DebugLogSourceType.Exception, "Number of retries exceeded 5.");
-                    return;
+                    throw new System.Exception("Number of retries exceeded 5.");
                 }
 
                 mNumberOfRetries += 1;
