@@ -108,7 +108,14 @@ public abstract class ParserBase
     public bool IsCommandStart(byte[] buffer, int length)
     {
         if (length < StartBytes.Length)
+        {
+            for (var j = 0; j < length; j++)
+            {
+                if (buffer[j] != StartBytes[j])
+                    return false;
+            }
             return true;
+        }
 
         var count = 0;
         for (var i = 0; i < StartBytes.Length; i++)
