@@ -118,11 +118,11 @@ public abstract class QueueItemAck : QueueItem
 
     protected void StopTimer()
     {
-        if (mAckTimer == null) return;
-        mAckTimer.Elapsed -= AckTimerElapsedAsync;
-        mAckTimer.Stop();
-        mAckTimer.Dispose();
-        mAckTimer = null;
+        var timer = System.Threading.Interlocked.Exchange(ref mAckTimer, null);
+        if (timer == null) return;
+        timer.Elapsed -= AckTimerElapsedAsync;
+        timer.Stop();
+        timer.Dispose();
     }
 
     public virtual async Task ResendAsync(int waitTime = 0)
@@ -167,11 +167,11 @@ public abstract class QueueItemAckQuery : QueueItemAck
 
     private void StopResponseTimer()
     {
-        if (mResponseTimer == null) return;
-        mResponseTimer.Elapsed -= ResponseTimerElapsedAsync;
-        mResponseTimer.Stop();
-        mResponseTimer.Dispose();
-        mResponseTimer = null;
+        var timer = System.Threading.Interlocked.Exchange(ref mResponseTimer, null);
+        if (timer == null) return;
+        timer.Elapsed -= ResponseTimerElapsedAsync;
+        timer.Stop();
+        timer.Dispose();
     }
 
     /// <summary>
