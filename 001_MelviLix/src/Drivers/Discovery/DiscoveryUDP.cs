@@ -91,7 +91,15 @@ public abstract class DiscoveryUDP : DiscoveryDriver
             var receivedData = mUdpClient.EndReceive(ar, ref remoteEndPoint);
 
             if (receivedData.Length > 0)
-                OnResponse(receivedData, remoteEndPoint);
+            {
+                try
+                {
+                    OnResponse(receivedData, remoteEndPoint);
+                }
+                catch (Exception)
+                {
+                }
+            }
 
             mUdpClient.BeginReceive(OnDataReceived, null);
         }
