@@ -22,6 +22,11 @@ public static class CIE1931Converter
         var z = (r * RGBtoXYZMatrix[2, 0]) + (g * RGBtoXYZMatrix[2, 1]) + (b * RGBtoXYZMatrix[2, 2]);
 
         var sum = x + y + z;
+        if (sum == 0)
+        {
+            // Black has no chromaticity; use the white point of the same illuminant
+            return RGBToCIE1931XY(255.0, 255.0, 255.0);
+        }
         var xNorm = x / sum;
         var yNorm = y / sum;
 
