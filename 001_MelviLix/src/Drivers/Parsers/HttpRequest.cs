@@ -29,7 +29,12 @@ namespace MelviLix.Drivers.Parsers
                 {
                     if (header.ToLower().Contains("content-length"))
                     {
-                        ContentLength = int.Parse(header.Split(' ')[1]);
+                        var colon = header.IndexOf(':');
+                        int value;
+                        if (colon >= 0 && int.TryParse(header.Substring(colon + 1).Trim(), out value))
+                        {
+                            ContentLength = value;
+                        }
                     }
                 }
             }
