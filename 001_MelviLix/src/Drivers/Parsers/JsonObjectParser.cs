@@ -8,9 +8,15 @@ namespace MelviLix.Drivers.Parsers
         {
             var open = 0;
             var close = 0;
+            var inString = false;
+            var escape = false;
             for (var i = 0; i < length; i++)
             {
                 var el = buffer[i];
+                if (escape) { escape = false; continue; }
+                if (inString && el == '\\') { escape = true; continue; }
+                if (el == '"') { inString = !inString; continue; }
+                if (inString) continue;
                 if (el == '{') open++;
                 if (el == '}') close++;
             }
