@@ -22,13 +22,13 @@ namespace MelviLix.Helpers
             Type typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
 
             if(typeName.Contains("System.Drawing.Color"))
-                typeToDeserialize = ChangeNameSpace("System.Drawing.Color", typeName, "MelviLix.Drawing.Color", "MelviLix");
+                typeToDeserialize = ChangeNameSpace("System.Drawing.Color", typeName, "MelviLix.Drawing.Color", "MelviLix") ?? typeToDeserialize;
 
             if (typeName.Contains("System.Drawing.Size"))
-                typeToDeserialize = ChangeNameSpace("System.Drawing.Size", typeName, "MelviLix.Drawing.Size", "MelviLix");
+                typeToDeserialize = ChangeNameSpace("System.Drawing.Size", typeName, "MelviLix.Drawing.Size", "MelviLix") ?? typeToDeserialize;
 
             if (typeName.Contains("System.Drawing.Point"))
-                typeToDeserialize = ChangeNameSpace("System.Drawing.Point", typeName, "MelviLix.Drawing.Point", "MelviLix");
+                typeToDeserialize = ChangeNameSpace("System.Drawing.Point", typeName, "MelviLix.Drawing.Point", "MelviLix") ?? typeToDeserialize;
 
             if (typeToDeserialize == null)
             {
