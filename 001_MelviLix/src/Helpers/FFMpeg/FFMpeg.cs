@@ -12,6 +12,7 @@ namespace MelviLix.Helpers.FFMpeg
     public class FFMpeg
     {
         public const int PipeBufferSize = 1024 * 100;
+        private static readonly object StreamerLock = new object();
 
         public delegate void DataReceivedDelegate(byte[] data, int length);
         public delegate void StatusReceivedDelegate(string line);
@@ -54,13 +55,18 @@ namespace MelviLix.Helpers.FFMpeg
         {
             if (!mRunning)
             {
-                if (FFMpegLimit.Streamers >= FFMpegLimit.Limit)
+                int streamerNumber;
+                lock (StreamerLock)
                 {
-                    return;
+                    if (FFMpegLimit.Streamers >= FFMpegLimit.Limit)
+                    {
+                        return;
+                    }
+                    FFMpegLimit.Streamers += 1;
+                    streamerNumber = FFMpegLimit.Streamers;
                 }
-                FFMpegLimit.Streamers += 1;
                 mRunning = true;
-                var pipeName = processName + FFMpegLimit.Streamers.ToString();
+                var pipeName = processName + streamerNumber.ToString();
                 var pipePath = "\\\\.\\pipe\\" + pipeName;
                 mArguments = "-y " + arguments + " " + pipePath;
                 mFolder = folder;
@@ -75,11 +81,14 @@ namespace MelviLix.Helpers.FFMpeg
         {
             if (!mRunning)
             {
-                if (FFMpegLimit.Streamers >= FFMpegLimit.Limit)
+                lock (StreamerLock)
                 {
-                    return;
+                    if (FFMpegLimit.Streamers >= FFMpegLimit.Limit)
+                    {
+                        return;
+                    }
+                    FFMpegLimit.Streamers += 1;
                 }
-                FFMpegLimit.Streamers += 1;
                 mRunning = true;
                 var pipePath = "pipe:1";
                 mArguments = "-y " + arguments + " " + pipePath;
@@ -165,8 +174,10 @@ namespace MelviLix.Helpers.FFMpeg
                         ProcessStatus?.Invoke(line);
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Console.WriteLine("ffmpeg error: " + ex.Message);
+                    ProcessStatus?.Invoke(ex.Message);
                 }
                 finally
                 {
@@ -186,7 +197,10 @@ namespace MelviLix.Helpers.FFMpeg
                     mOutputPipe?.Dispose();
                     mInputPipe?.Close();
                     mInputPipe?.Dispose();
-                    FFMpegLimit.Streamers--;
+                    lock (StreamerLock)
+                    {
+                        FFMpegLimit.Streamers--;
+                    }
                     Console.WriteLine("Streamers: " + FFMpegLimit.Streamers);
                 }
             }
