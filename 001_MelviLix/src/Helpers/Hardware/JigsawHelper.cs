@@ -95,6 +95,7 @@ namespace MelviLix.Helpers.Hardware
             catch (Exception e)
             {
                 Console.WriteLine(e);
+                throw;
             }
         }
     }
