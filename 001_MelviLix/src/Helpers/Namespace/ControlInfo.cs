@@ -57,6 +57,7 @@ namespace MelviLix.Helpers.Namespace
             this.Parents = car.Parents;
             this.InDevelopment = car.InDevelopment;
             this.MultipleObjectControl = car.MultipleObjectControl;
+            this.HasTemplates = car.HasTemplates;
         }
 
         /// <summary>
