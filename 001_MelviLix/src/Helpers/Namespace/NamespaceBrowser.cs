@@ -179,7 +179,7 @@ public static class NamespaceBrowser
             catch (ReflectionTypeLoadException re)
             {
                 types = re.Types;
-                throw;
+                Console.WriteLine($"Error loading some types from {asm.GetName().Name}. {re}");
             }
 
             foreach (var type in types)
