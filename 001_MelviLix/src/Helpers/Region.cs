@@ -92,8 +92,9 @@ namespace MelviLix.Helpers
             {
                 DisplayName = new System.Globalization.CultureInfo(Name).DisplayName;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                DisplayName = Name;
             }
         }
 
@@ -119,8 +120,9 @@ namespace MelviLix.Helpers
             {
                 DisplayName = new System.Globalization.CultureInfo(Name).DisplayName;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
+                DisplayName = Name;
             }
         }
     }
