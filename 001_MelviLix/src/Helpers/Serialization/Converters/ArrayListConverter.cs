@@ -13,7 +13,7 @@ namespace MelviLix.Helpers.Serialization.Converters
             ArrayList values = new ArrayList();
             try
             {
-                var doc = JsonDocument.ParseValue(ref reader);
+                using var doc = JsonDocument.ParseValue(ref reader);
                 JsonElement docRoot = doc.RootElement;
                 var docArray = docRoot.EnumerateArray();
                 while (docArray.MoveNext())
@@ -32,8 +32,9 @@ namespace MelviLix.Helpers.Serialization.Converters
                     values.Add(ob);
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                NorsavanSerializer.ReportDeserializationError(nameof(ArrayListConverter), ex);
             }
             return values;
         }
