@@ -58,6 +58,7 @@ namespace MelviLix.Helpers.Serialization.Converters
             catch (Exception ex)
             {
                 Console.WriteLine(ex);
+                throw;
             }
             return null;
         }
