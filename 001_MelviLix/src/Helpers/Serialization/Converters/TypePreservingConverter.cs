@@ -103,6 +103,12 @@ namespace MelviLix.Helpers.Serialization.Converters
 
                 foreach (var item in (System.Collections.IEnumerable)value)
                 {
+                    if (item == null)
+                    {
+                        writer.WriteNullValue();
+                        continue;
+                    }
+
                     writer.WriteStartObject();
                     writer.WriteString("$type", Reflector.GetTypeString(item.GetType()));
                     writer.WritePropertyName("$value");
