@@ -22,8 +22,7 @@ namespace MelviLix.Helpers.Serialization
         public static DateTime TimeFromTicks(long ticks)
         {
             var date = new DateTime(1970, 1, 1);
-            date = date.ToLocalTime();
-            return date.AddSeconds(ticks);
+            return date.AddMilliseconds(ticks);
         }
         public static string Serialize(object obj)
         {
@@ -34,8 +33,8 @@ namespace MelviLix.Helpers.Serialization
             catch (Exception exc)
             {
                 Console.WriteLine(exc.Message);
+                throw;
             }
-            return "";
         }
         public static object Deserialize(string json, Type type)
         {
