@@ -318,7 +318,7 @@ public static class NorsavanSerializer
         switch (objectValue)
         {
             case Enum value:
-                writer.WriteNumberValue(Convert.ToInt32(value));
+                writer.WriteNumberValue(Convert.ToDecimal(value));
                 break;
             case Guid guid:
                 writer.WriteStringValue(guid.ToString());
@@ -468,9 +468,9 @@ public static class NorsavanSerializer
                 var value = reader.GetString();
                 if ((ty == typeof(double) || ty == typeof(float) || ty == typeof(object)))
                 {
-                    if (value == "-Infinity") return double.NegativeInfinity;
-                    if (value == "Infinity") return double.PositiveInfinity;
-                    if (value == "NaN" || value == "NotANumber") return double.NaN;
+                    if (value == "-Infinity") return ty == typeof(float) ? (object)float.NegativeInfinity : double.NegativeInfinity;
+                    if (value == "Infinity") return ty == typeof(float) ? (object)float.PositiveInfinity : double.PositiveInfinity;
+                    if (value == "NaN" || value == "NotANumber") return ty == typeof(float) ? (object)float.NaN : double.NaN;
                 }
 
                 // Use a specific converter for other types when one is registered; types that are not
@@ -556,7 +556,7 @@ public static class NorsavanSerializer
                     else
                     {
                         var arrayListOptions = options;
-                        var curType = ty.GetGenericArguments().SingleOrDefault();
+                        var curType = ty.GetGenericArguments().SingleOrDefault() ?? typeof(object);
                         if (curType == typeof(object))
                         {
                             // Use the TypePreservingConverter for object lists
@@ -592,7 +592,8 @@ public static class NorsavanSerializer
     {
         switch (reader.TokenType)
         {
-            case JsonTokenType.StartObject or JsonTokenType.String or JsonTokenType.Number:
+            case JsonTokenType.StartObject or JsonTokenType.String or JsonTokenType.Number
+                or JsonTokenType.True or JsonTokenType.False or JsonTokenType.StartArray:
             {
                 return JsonSerializer.Deserialize(ref reader, ot, options);
             }
