@@ -75,8 +75,7 @@ namespace MelviLix.Helpers.Serialization
             }
             catch (Exception)
             {
-
-                /*don't need this here for now reflection exceptions super high*/
+                throw;
             }
 
         }
