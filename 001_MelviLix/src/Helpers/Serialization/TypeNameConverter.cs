@@ -47,11 +47,11 @@ namespace MelviLix.Helpers.Serialization
             {
                 type = ChangeNameSpace("System.Drawing.Color", typeName, "MelviLix.Drawing.Color", "MelviLix");
             }
-            else if (typeName.Contains("System.Drawing.Size"))
+            else if (typeName.Contains("System.Drawing.Size") && !typeName.Contains("System.Drawing.SizeF"))
             {
                 type = ChangeNameSpace("System.Drawing.Size", typeName, "MelviLix.Drawing.Size", "MelviLix");
             }
-            else if (typeName.Contains("System.Drawing.Point"))
+            else if (typeName.Contains("System.Drawing.Point") && !typeName.Contains("System.Drawing.PointF"))
             {
                 type = ChangeNameSpace("System.Drawing.Point", typeName, "MelviLix.Drawing.Point", "MelviLix");
             }
