@@ -17,15 +17,15 @@ public static class AssemblyTranslationsHelper
             {
                 if (ci.TwoLetterISOLanguageName == "en")
                 {
-                    using (ResourceSet resourceSet = resources.GetResourceSet(CultureInfo.InvariantCulture, true, false))
                     {
+                        ResourceSet resourceSet = resources.GetResourceSet(CultureInfo.InvariantCulture, true, false);
                         if (resourceSet != null)
                             translations.Add(new TranslationTable(ci.TwoLetterISOLanguageName, resourceSet));
                     }
                     continue;
                 }
-                using (ResourceSet resourceSet = resources.GetResourceSet(ci, true, false))
                 {
+                    ResourceSet resourceSet = resources.GetResourceSet(ci, true, false);
                     if (resourceSet != null)
                         translations.Add(new TranslationTable(ci.TwoLetterISOLanguageName, resourceSet));
                 }
