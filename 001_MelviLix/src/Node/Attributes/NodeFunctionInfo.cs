@@ -43,6 +43,7 @@ public class NodeFunctionInfo
         Name = car.Name;
         Parameters = car.Parameters;
         Controls = car.Controls;
+        FunctionTaskRun = car.FunctionTaskRun;
         MethodInfo = car.MethodInfo;
         setterFunc = car.setterFunc;
     }
