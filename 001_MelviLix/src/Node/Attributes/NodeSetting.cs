@@ -35,6 +35,7 @@ namespace MelviLix.Node.Attributes
             TemplateIgnore = car.TemplateIgnore;
             TemplateSettable = car.TemplateSettable;
             Translate = car.Translate;
+            NoRestart = car.NoRestart;
         }
 
         public string DisplayName { get; set; }
