@@ -98,7 +98,7 @@ namespace MelviLix.Node.Attributes
                     mOldTemplate = (ValueTemplateReference)info.GetValue(nameof(Template), typeof(ValueTemplateReference));
                 else if (SerCheck.HasValue(info, nameof(Template), typeof(string)))
                     Template = (string)info.GetValue(nameof(Template), typeof(string));
-                if (SerCheck.HasValue(info, "Icon", typeof(ValueTemplateReference)))
+                if (SerCheck.HasValue(info, "Icon", typeof(ImageReference)))
                     mOldImage = (ImageReference)info.GetValue("Icon", typeof(ImageReference));
                 else if (SerCheck.HasValue(info, nameof(Image), typeof(string)))
                     Image = (string)info.GetValue(nameof(Image), typeof(string));
@@ -616,7 +616,7 @@ namespace MelviLix.Node.Attributes
             }
             else
             {
-                Host.SetValueSetting(Name, key, value);
+                Host.SetValueSetting(name, key, value);
             }
             var _newnvdata = Host.GetValueData(name);
             Image = _newnvdata.Image;
