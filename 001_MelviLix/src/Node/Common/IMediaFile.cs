@@ -25,9 +25,9 @@ namespace MelviLix.Node.Common
                     Helpers.Instance.NORSAVANServerInstance.Server.UpdateMediaPathAsync(imageId, path).GetAwaiter().GetResult();
                     file.Path = path;
                 }
-                catch(Exception)
+                catch(Exception ex)
                 {
-
+                    Helpers.Instance.NORSAVANServerInstance.Server?.Exception(ex, "Error updating media path " + path);
                 }
             }
         }
