@@ -92,12 +92,26 @@ namespace MelviLix.Node.Common
                         NodeSettingData? ns = _serializationNodeSettings.FirstOrDefault(x => x?.Name == settingData.Name);
                         if (ns != null)
                         {
-                            settingData.Overwrite(ns);
+                            try
+                            {
+                                settingData.Overwrite(ns);
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine(ex.ToString());
+                            }
                         }
                     }
                     _serializationNodeSettings = null;
                 }
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(ex.ToString());
+            }
 
+            try
+            {
                 if (NodeValues != null && _serializationNodeValues != null)
                 {
                     if (this is IConvertValues iCons)
@@ -110,7 +124,14 @@ namespace MelviLix.Node.Common
                         NodeValueData? ns = _serializationNodeValues.FirstOrDefault(x => x?.Name == valueData.Name);
                         if (ns != null)
                         {
-                            valueData.Overwrite(ns);
+                            try
+                            {
+                                valueData.Overwrite(ns);
+                            }
+                            catch (Exception ex)
+                            {
+                                Console.WriteLine(ex.ToString());
+                            }
                         }
                     }
                     _serializationNodeValues = null;
@@ -118,8 +139,9 @@ namespace MelviLix.Node.Common
 
          
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine(ex.ToString());
             }
       
            
@@ -336,7 +358,7 @@ namespace MelviLix.Node.Common
         {
             foreach (var item in NodeSettings)
             {
-                if (item.Attribute.Translate)
+                if (item.Attribute.Translate && item.Value != null)
                 {
                     Host.RegisterTranslationString(item.Value.ToString());
                 }
