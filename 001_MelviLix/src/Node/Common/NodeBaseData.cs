@@ -90,8 +90,9 @@ namespace MelviLix.Node.Common
                 
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                Console.WriteLine("Error getting data file " + path + ": " + ex.Message);
             }
             return null;
         }
