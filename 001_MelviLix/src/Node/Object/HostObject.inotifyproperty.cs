@@ -51,13 +51,13 @@ namespace MelviLix.Node.Object
 
                     OnPropertyChangedExtension(id, obj, propertyName);
                 }
-
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Console.WriteLine("OnPropertyChanged '" + propertyName + "' failed: " + ex);
             }
+
+            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
         protected virtual void OnPropertyChangedExtension(long hostId, NodeBase nodeObject, string propertyName)
