@@ -109,6 +109,8 @@ namespace MelviLix.References
                     return new List<object>();
                 }
 
+                if (parameters == null) parameters = new List<object>();
+
                 for (var i = 0; i < types.Length; i++)
                 {
                     var t = Type.GetType(types[i].Type);
@@ -160,8 +162,9 @@ namespace MelviLix.References
                 else
                     parameters = new List<object>();
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Host?.Server?.LogDeviceMessage(Log.Common.MessageType.Error, "MelviLix", Host.Path, "[ErrorRunning] " + ObjectName + "." + FunctionName + ". " + e, null);
             }
 
             return parameters;
