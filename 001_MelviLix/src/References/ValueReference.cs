@@ -157,7 +157,7 @@ namespace MelviLix.References
             }
             else if (Value is bool)
             {
-                Value = (bool)value;
+                Value = Convert.ToBoolean(value);
             }
             else
             {
