@@ -136,6 +136,7 @@ namespace MelviLix.References
                 return;
             }
 
+            ObjectName = GetControlTemplates(defaultName);
             Init(host, null);
         }
 
