@@ -10,7 +10,7 @@ public partial class ConfigService
     /// <summary>GET Install/{name} (no login: a program of another version cannot log in): an installer file of the data folder's "Install" folder; 404 for any other name.</summary>
     public Stream Install(string name)
     {
-        string file = InstallerFiles(Controller).FirstOrDefault(x => Path.GetFileName(x) == Uri.UnescapeDataString(name ?? string.Empty));
+        string file = InstallerFiles(Controller).FirstOrDefault(x => Path.GetFileName(x) == name);
         return file == null ? null : Bytes(new MemoryStream(File.ReadAllBytes(file)));
     }
 

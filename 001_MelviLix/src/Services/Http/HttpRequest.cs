@@ -62,7 +62,7 @@ namespace MelviLix.Services.Http
                     {
                         for (int i = indx; i < spl.Length; i++)
                         {
-                            Parameters.Add(spl[i]);
+                            Parameters.Add(Uri.UnescapeDataString(spl[i]));
                         }
                     }
                     else
@@ -80,8 +80,10 @@ namespace MelviLix.Services.Http
                 {
                     for (int i = 1; i < inputs.Length; i++)
                     {
-                        string[] ss = inputs[i].Split(HeaderSplit, StringSplitOptions.None);
-                        Headers.Add(ss[0].ToLower(), ss[1]);
+                        string[] ss = inputs[i].Split(HeaderSplit, 2, StringSplitOptions.None);
+                        if (ss.Length < 2)
+                            continue;
+                        Headers[ss[0].ToLower()] = ss[1];
                         if (ss[0].ToLower() == "content-length")
                             ContentLength = int.Parse(ss[1]);
                         if (ss[0].ToLower() == "content-type")
