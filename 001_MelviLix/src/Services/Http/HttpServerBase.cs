@@ -77,9 +77,10 @@ namespace MelviLix.Services.Http
         }
         public void HttpListener()
         {
+            var token = AbortSource.Token;
             try
             {
-                while (AbortSource.IsCancellationRequested == false)
+                while (token.IsCancellationRequested == false)
                 {
                     var client = mHttpListener.AcceptTcpClient();
                     try
@@ -103,7 +104,8 @@ namespace MelviLix.Services.Http
             catch (Exception ex)
             {
                 Console.WriteLine("Exception HttpListener AcceptTcpClient " + ex.Message);
-                Restart();
+                if (!token.IsCancellationRequested)
+                    Restart();
             }
 
         }
@@ -125,9 +127,10 @@ namespace MelviLix.Services.Http
 
         public void HttpsListener()
         {
+            var token = AbortSource.Token;
             try
             {
-                while (AbortSource.IsCancellationRequested == false)
+                while (token.IsCancellationRequested == false)
                 {
                     var client = mHttpsListener.AcceptTcpClient();
                     try
@@ -151,7 +154,8 @@ namespace MelviLix.Services.Http
             catch (Exception ex)
             {
                 Console.WriteLine("Exception HttpListener AcceptTcpClient " + ex.Message);
-                Restart();
+                if (!token.IsCancellationRequested)
+                    Restart();
             }
 
         }
@@ -175,8 +179,8 @@ namespace MelviLix.Services.Http
 
         public void BeginRec(Stream stream, IPAddress address)
         {
-            ThreadCount++;
-            CurrentContext = new HttpContext { IP = address, Index = ThreadCount, KeepAlive = true };
+            int index = Interlocked.Increment(ref ThreadCount);
+            CurrentContext = new HttpContext { IP = address, Index = index, KeepAlive = true };
             try
             {
                 while (CurrentContext.KeepAlive)
@@ -211,7 +215,7 @@ namespace MelviLix.Services.Http
             }
             CurrentContext?.Tag?.Complete?.Set();
 
-            ThreadCount--;
+            Interlocked.Decrement(ref ThreadCount);
         }
     }
 }
