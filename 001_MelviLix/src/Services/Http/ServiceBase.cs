@@ -69,7 +69,7 @@ namespace MelviLix.Services.Http
                 }
 
                 var buff = request.ReadContent();
-                if (buff != null && buff.Length > 0)
+                if (buff != null && buff.Length > 0 && pars.Length > 0)
                 {
                     string content = Encoding.UTF8.GetString(buff);
                     var dataObject = JSSer.Deserialize(content, pars[0].ParameterType);
