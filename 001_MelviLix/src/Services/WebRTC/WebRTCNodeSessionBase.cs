@@ -137,12 +137,12 @@ namespace MelviLix.Services.WebRTC
         }
 
         /// <summary>
-        /// Starts setting the remote session description (SDP answer) for an existing WebRTC session
-        /// without waiting for it to complete. Wrapper around SetAnswerAsync.
+        /// Synchronously sets the remote session description (SDP answer) for an existing WebRTC session.
+        /// This is a blocking wrapper around SetAnswerAsync for non-async contexts.
         /// </summary>
         /// <param name="par">WebRTC offer containing the SDP answer from the remote peer</param>
         public void SetAnswer(WebRTCOffer par)
-            => SetAnswerAsync(par);
+            => SetAnswerAsync(par).GetAwaiter().GetResult();
         /// <summary>
         /// Handles session failure by closing the session and removing it from the active sessions list.
         /// </summary>
