@@ -201,10 +201,13 @@ namespace MelviLix.Services.WebRTC
                             break;
                         }
                     }
-                    stream.Dispose();
                 }
                 catch (Exception)
                 {
+                }
+                finally
+                {
+                    stream.Dispose();
                 }
             });
         }
