@@ -123,7 +123,7 @@ namespace SIPSorcery.Net
             return Task.CompletedTask;
         }
 
-        public void SetRemoteDescription(SdpType type, SDP sessionDescription)
+        public SetDescriptionResultEnum SetRemoteDescription(SdpType type, SDP sessionDescription)
         {
             if (sessionDescription == null)
                 throw new ArgumentNullException(nameof(sessionDescription));
@@ -140,6 +140,7 @@ namespace SIPSorcery.Net
                 }
             }
             TryConnect();
+            return _remoteUfrag == null || _remotePwd == null ? SetDescriptionResultEnum.NoRemoteIceCredentials : SetDescriptionResultEnum.OK;
         }
 
         public void addIceCandidate(RTCIceCandidateInit candidateInit)

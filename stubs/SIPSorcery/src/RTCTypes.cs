@@ -1,6 +1,6 @@
 // STAND-IN for the SIPSorcery.Net WebRTC value types (SIPSorcery is not served on NuGet):
 // configuration, certificate, ICE server and candidate, session description, options, the
-// connection states and the data-channel payload kinds. Only the members MelviLix calls.
+// connection states, the remote-description result and the data-channel payload kinds. Only the members MelviLix calls.
 using System.Collections.Generic;
 using System.Net;
 using System.Security.Cryptography.X509Certificates;
@@ -68,6 +68,13 @@ namespace SIPSorcery.Net
         disconnected,
         failed,
         closed
+    }
+
+    /// <summary>Outcome of applying a remote description.</summary>
+    public enum SetDescriptionResultEnum
+    {
+        OK,
+        NoRemoteIceCredentials
     }
 
     public enum DataChannelPayloadProtocols

@@ -121,7 +121,12 @@ namespace MelviLix.Services.WebRTC
             if (RTCPeer != null && par != null && !string.IsNullOrEmpty(par.SDPAnswer))
             {
                 var answer = SIPSorcery.Net.SDP.ParseSDPDescription(par.SDPAnswer);
-                RTCPeer.SetRemoteDescription(SIPSorcery.SIP.App.SdpType.answer, answer);
+                var setResult = RTCPeer.SetRemoteDescription(SIPSorcery.SIP.App.SdpType.answer, answer);
+                if (setResult != SetDescriptionResultEnum.OK)
+                {
+                    OnError?.Invoke(this);
+                    return;
+                }
 
 
                 // Add ICE candidates from SDP answer explicitly
@@ -170,12 +175,12 @@ namespace MelviLix.Services.WebRTC
         }
 
         /// <summary>
-        /// Starts applying the remote peer's SDP answer without waiting for it to complete.
-        /// Wrapper around SetAnswerAsync.
+        /// Applies the remote peer's SDP answer and waits for it to complete.
+        /// Blocking wrapper around SetAnswerAsync for non-async contexts.
         /// </summary>
         /// <param name="par">The WebRTC offer containing the SDP answer from the remote peer.</param>
         public void SetAnswer(WebRTCOfferBase par)
-            => SetAnswerAsync(par);
+            => SetAnswerAsync(par).GetAwaiter().GetResult();
 
         /// <summary>
         /// Closes and disposes the WebRTC peer connection.
