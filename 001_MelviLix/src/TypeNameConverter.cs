@@ -14,10 +14,13 @@ public class TypeNameConverter : SerializationBinder
     [Obsolete("Leftover from binary serialization.")]
     public override Type BindToType(string assemblyName, string typeName)
     {
-        return TypeCache.GetOrAdd((assemblyName, typeName), key =>
-        {
-            return ResolveType(key.Item1, key.Item2);
-        });
+        if (TypeCache.TryGetValue((assemblyName, typeName), out var cached))
+            return cached;
+        string previousReport = ErrorReport;
+        Type type = ResolveType(assemblyName, typeName);
+        if (ErrorReport == previousReport)
+            TypeCache.TryAdd((assemblyName, typeName), type);
+        return type;
     }
 
     private Type ResolveType(string assemblyName, string typeName)
