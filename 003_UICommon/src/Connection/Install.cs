@@ -131,8 +131,7 @@ namespace UICommon.Connection
 
                 if (inputStream == null)
                 {
-                    System.Windows.Forms.MessageBox.Show($"Error getting {mInstallInfo.AppName} version {mInstallInfo.ServerVersion}.");
-                    return;
+                    throw new HttpRequestException($"Error getting {mInstallInfo.AppName} version {mInstallInfo.ServerVersion}.");
                 }
 
                 using (Stream outputStream = File.Create(localApplicationPath + "\\" + name))
