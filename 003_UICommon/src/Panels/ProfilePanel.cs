@@ -398,9 +398,13 @@ namespace UICommon.Panels
             {
                 // Saves immediately. CurrentProfile is left as it was even if it was the deleted
                 // profile.
-                Settings.ProfileList.Remove(profileListView.SelectedItem);
+                ConnectionProfile lDeleted = profileListView.SelectedItem;
+                Settings.ProfileList.Remove(lDeleted);
                 SaveSettings();
-                profileListView.Items = Settings.ProfileList;
+                if (panelSearch.Visible && !string.IsNullOrEmpty(textBox1.Text))
+                    profileListView.Items = profileListView.Items.Where(p => p != lDeleted).ToList();
+                else
+                    profileListView.Items = Settings.ProfileList;
                 profileListView.Refresh();
             }
         }
@@ -474,7 +478,7 @@ namespace UICommon.Panels
             // Opens the menu above the button when its height would cross the primary screen's
             // working-area bottom, and otherwise below it, right-aligned. For a 146-wide menu and
             // a 47-wide button, x is -99, so the right edges line up.
-            if (cmButton1.PointToScreen(new Point(cmButton1.Left,cmButton1.Bottom)).Y + contextMenuStrip1.Size.Height > Screen.PrimaryScreen.WorkingArea.Height)
+            if (cmButton1.PointToScreen(new Point(0, cmButton1.Height)).Y + contextMenuStrip1.Size.Height > Screen.PrimaryScreen.WorkingArea.Height)
                 contextMenuStrip1.Show(cmButton1, new Point(0, -1 * contextMenuStrip1.Size.Height));
             else
                 contextMenuStrip1.Show(cmButton1, new Point(-(contextMenuStrip1.Width - cmButton1.Width), cmButton1.Height));
@@ -530,23 +534,31 @@ namespace UICommon.Panels
         /// </summary>
         private async void SearchTimerCallback(object state)
         {
-            mSearchTokenSource.Cancel();
-            await Task.Delay(300);
-            if (string.IsNullOrEmpty(textBox1.Text))
+            try
             {
-                UpdateList(mFullList);
-                return;
-            }
-
-            List<ConnectionProfile> lNewList = new List<ConnectionProfile>();
-            foreach (ConnectionProfile lProfile in mFullList)
-            {
-                if ($"{lProfile} {lProfile.GetInfoText()}".ToLower().Contains(textBox1.Text.ToLower()))
+                mSearchTokenSource.Cancel();
+                await Task.Delay(300);
+                string lQuery = (string)Invoke(new Func<string>(() => textBox1.Text));
+                if (string.IsNullOrEmpty(lQuery))
                 {
-                    lNewList.Add(lProfile);
+                    UpdateList(mFullList);
+                    return;
                 }
+
+                List<ConnectionProfile> lFullCopy = (List<ConnectionProfile>)Invoke(new Func<List<ConnectionProfile>>(() => new List<ConnectionProfile>(mFullList)));
+                List<ConnectionProfile> lNewList = new List<ConnectionProfile>();
+                foreach (ConnectionProfile lProfile in lFullCopy)
+                {
+                    if ($"{lProfile} {lProfile.GetInfoText()}".ToLower().Contains(lQuery.ToLower()))
+                    {
+                        lNewList.Add(lProfile);
+                    }
+                }
+                UpdateList(lNewList);
             }
-            UpdateList(lNewList);
+            catch (Exception)
+            {
+            }
         }
 
         public delegate void UpdateListInvoker(List<ConnectionProfile> newList);
