@@ -181,6 +181,38 @@ public sealed class ConfigViewTests : IDisposable
         Assert.Equal("", ControllerNode("Tasks\\Setpoint").GetValueData("Value").Unit);
     }
 
+    [Fact]
+    public void P7_AUnitEditedOnTwoSelectedRows_ReachesEachRowsOwnValue()
+    {
+        _program.On(f =>
+        {
+            f.NodeTreeView.AddSubnode(f.Configuration.GetNode("Devices", true), "Door", new NORSAVANGeneral.TcpDevice(), null);
+            f.ShowValueSettings(f.Configuration.GetNode("", true));
+            var grid = ProgramRun.Find<DataGridView>(f.Split.Panel2);
+            grid.ClearSelection();
+            // Two boolean values with different names on different nodes.
+            foreach (var row in grid.Rows.Cast<DataGridViewRow>().Where(r => (string)r.Cells[0].Value + "/" + r.Cells[1].Value is "Devices\\Door/Connected" or "Tasks\\Setpoint/Active"))
+                row.Selected = true;
+            var menu = grid.ContextMenuStrip;
+            menu.Show(grid, 0, 0);
+            var item = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == "Unit");
+            EventHandler answer = null;
+            answer = (s, e) =>
+            {
+                var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(w => w.Modal);
+                if (dialog == null) return;
+                Application.Idle -= answer;
+                ProgramRun.Find<TextBox>(dialog, "textBoxTrue").Text = "Yes";
+                ProgramRun.Find<Button>(dialog, "btnOK").PerformClick();
+            };
+            Application.Idle += answer;
+            menu.GetItemAt(menu.Width / 2, item.Bounds.Top + item.Height / 2)?.PerformClick();
+            Application.Idle -= answer;
+            return "";
+        });
+        Assert.Equal(("Yes", "Yes"), (ControllerNode("Devices\\Door").GetValueData("Connected").TextTrue, ControllerNode("Tasks\\Setpoint").GetValueData("Active").TextTrue));
+    }
+
     /// <summary>
     /// On the row Tasks\Setpoint/Value, opens the values panel's row menu and clicks the middle of the
     /// item's text; the dialog it opens gets 12 (SetValueForm) or the unit K (ValueDataEditor) and OK.

@@ -69,7 +69,7 @@ public class ControlsHelpersTests
         return (T)formatter.Deserialize(stream);
     }
 
-    // L26: the owner-drawn controls paint under Mono/Xvfb, and a CMButton does not starve the others.
+    // L26: the owner-drawn controls paint under Mono/Xvfb, and a CMButton, upright or wide, does not starve the others.
     [Fact]
     public void OwnerDrawnControlsPaintOnAForm()
     {
@@ -84,6 +84,7 @@ public class ControlsHelpersTests
             {
                 using var form = new Form { Size = new Drawing.Size(700, 400), StartPosition = FormStartPosition.Manual, Location = new Drawing.Point(0, 0) };
                 var button = new CMButton { Text = "Connect", Location = new Drawing.Point(10, 40), Size = new Drawing.Size(140, 60), ImageSvg = "Connect" };
+                var wide = new CMButton { Text = "Add", Location = new Drawing.Point(10, 300), Size = new Drawing.Size(300, 40), ImageSvg = "Add" };
                 var frame = new CMFrame { Location = new Drawing.Point(160, 40), Size = new Drawing.Size(150, 60), BackgroundColor = Drawing.Color.LightYellow };
                 var list = new IndexedListBox { Location = new Drawing.Point(320, 40), Size = new Drawing.Size(150, 80) };
                 list.Items.AddRange(new object[] { "alpha", "beta", "gamma" });
@@ -95,8 +96,9 @@ public class ControlsHelpersTests
                 var date = new ToolStripDateTimePicker();
                 strip.Items.AddRange(new ToolStripItem[] { new ToolStripButtonSvg { Text = "Add", ImageSvg = "Add" }, date });
                 var plain = new Panel { Location = new Drawing.Point(10, 260), Size = new Drawing.Size(100, 30) };
-                form.Controls.AddRange(new Control[] { button, frame, list, profiles, wizard, plain, strip });
+                form.Controls.AddRange(new Control[] { button, wide, frame, list, profiles, wizard, plain, strip });
                 button.Paint += (s, e) => buttonPaints++;
+                wide.Paint += (s, e) => buttonPaints++;
                 plain.Paint += (s, e) => plainPaints++;
                 profiles.Controls[0].Paint += (s, e) => profilePaints++;
                 list.DrawItem += (s, e) => drawnRows.Add(e.Index);
@@ -132,6 +134,30 @@ public class ControlsHelpersTests
         Assert.InRange(buttonPaints, 1, paintsSoFar + 5); // painted, and again only for the refresh
         Assert.Equal(Drawing.Color.LightYellow.ToArgb(), frameCentre);
         Assert.True(dateWidth >= 180, "date picker width " + dateWidth);
+    }
+
+    [Fact]
+    public void ProfileRowDoubleClickConnectsOnce()
+    {
+        var list = new ProfileListBox();
+        list.Items = new List<ConnectionProfile> { new(false) };
+        int connects = 0;
+        list.Connect += _ => connects++;
+        Control row = list.Controls[0];
+        typeof(Control).GetMethod("OnMouseClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(row, new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+        typeof(Control).GetMethod("OnDoubleClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(row, new object[] { EventArgs.Empty });
+        Assert.Equal(1, connects);
+    }
+
+    [Fact]
+    public void NamespaceTreeView_SelectsTheFirstNodeOfAType()
+    {
+        TreeNode Node(string text, string type, params TreeNode[] children) =>
+            new TreeNode(text, children) { Tag = new MelviLix.NameSpace.NodeTypeInfo(typeof(object)) { Type = type } };
+        using var tree = new NamespaceTreeView();
+        tree.Nodes.Add(Node("Building", "Building", Node("A", "A", Node("first", "T")), Node("B", "B", Node("second", "T"))));
+        tree.SelectNodeWithType("T");
+        Assert.Equal("first", tree.SelectedNode?.Text);
     }
 
     [Fact]

@@ -145,6 +145,14 @@ public class CoreSerializationTests : IDisposable
     }
 
     [Fact]
+    public void ABooleanListReadsBackWhole()
+    {
+        var reader = new System.Text.Json.Utf8JsonReader(System.Text.Encoding.UTF8.GetBytes("[true,false,true]"));
+        reader.Read();
+        Assert.Equal(new List<bool> { true, false, true }, (List<bool>)NorsavanSerializer.ReadValue(typeof(List<bool>), ref reader, NorsavanSerializer.DefaultOptions));
+    }
+
+    [Fact]
     public void PolymorphicSettingsKeepTheirTypesAndAnUnknownTypeReadsAsNull()
     {
         var sample = new CoreSample { Any = 5L, Inner = new CoreSample { First = "inner" }, Part = new CorePart { A = "p", B = 7 } };

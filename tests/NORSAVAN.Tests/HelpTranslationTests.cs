@@ -68,6 +68,7 @@ public class HelpTranslationTests
         Assert.Equal(new[] { "Hall", "Kitchen" }, en.Items.Select(i => i.Name));
         Assert.Equal(new[] { "Kitchen" }, de.Items.Select(i => i.Name));
         Assert.Equal(new[] { "Küche", "Hall", "Attic" }, new[] { "Kitchen", "Hall", "Attic" }.Select(n => de.Translate(n, en)));
+        Assert.Equal("Küche", manager.GetString("Kitchen", CultureInfo.GetCultureInfo("de"))); // the manager still reads its sets
 
         // The catalogue's tables (NORSAVANTranslations): a language without a table gets the English texts.
         Assert.Equal("Import", NamespaceBrowser.GetTranslations(CultureInfo.GetCultureInfo("fr"))["Import"]);

@@ -176,6 +176,7 @@ public class NodeModelTests
         Assert.Equal("1/1/1", lamp.GetSettingData("Address").Value);
         Assert.Equal(new[] { "Level", "Hours", "Raw" }, lamp.NodeValues.Select(v => v.Name));
         Assert.Equal("Toggle it", lamp.GetFunctionData("Toggle").DisplayName);
+        Assert.True(lamp.GetFunctionData("Toggle").FunctionTaskRun);
     }
 
     [Fact]

@@ -304,6 +304,36 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Equal((SeedConfiguration.BuildingName, "127.0.0.1"), (location, ip));
     }
 
+    [Fact]
+    public void DiscoveryKeepsListeningAfterADatagramThatIsNoAnswer()
+    {
+        var client = new ServerDiscoveryClient();
+        using var found = new ManualResetEventSlim();
+        string location = null;
+        client.ServerFound += (_, l, _) => { location = l; found.Set(); };
+        client.ResponseSocket = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
+        client.ResponseSocket.Bind(new IPEndPoint(IPAddress.Loopback, 0));
+        client.ListenForResponses();
+        var target = (IPEndPoint)client.ResponseSocket.LocalEndPoint;
+        try
+        {
+            using var sender = new System.Net.Sockets.UdpClient();
+            sender.Send(new byte[] { 1, 2, 3, 4 }, 4, target);
+            Thread.Sleep(200);
+            byte[] text = ServerDiscoveryCommon.ObjectToByteArray("user\tHall");
+            var answer = new byte[4 + text.Length];
+            ServerDiscoveryCommon.WriteIntToByteArray(answer, 0, ServerDiscoveryCommon.RESPONSEIDENTIFIER);
+            Array.Copy(text, 0, answer, 4, text.Length);
+            sender.Send(answer, answer.Length, target);
+            Assert.True(found.Wait(TimeSpan.FromSeconds(5)));
+            Assert.Equal("Hall", location);
+        }
+        finally
+        {
+            client.Close();
+        }
+    }
+
     private async Task<WebClient> WebLoginAsync()
     {
         var profile = new ConnectionProfile(true) { LocalAddress = _host.Url, UserName = "admin" };

@@ -195,6 +195,8 @@ public class ServerDiscoveryTests
             Assert.StartsWith("HTTP/1.1 200 OK", hello);
             Assert.Contains("Content-Type: application/json", hello);
             Assert.EndsWith("\r\n\r\n\"Hello World\"", hello);
+            Assert.EndsWith("\r\n\r\n\"Hello a b\"", await HttpAsync(httpPort, Get("/API/test/Hello/a%20b")));
+            Assert.EndsWith("\r\n\r\n\"svg\"", await HttpAsync(httpPort, "POST /API/test/Logo HTTP/1.1\r\nHost: x\r\nContent-Length: 2\r\n\r\n{}"));
 
             Assert.EndsWith("\r\n\r\n5", await HttpAsync(httpPort, Get("/API/test/Sum?a=2&b=3&_=123")));
 
@@ -380,19 +382,19 @@ public class ServerDiscoveryTests
         Assert.Equal(new[] { "ON\r\n", "OFF\r\n", "LEVEL 5\r\n" }, line.Packets);
 
         var json = new ParserDriver(new JsonObjectParser());
-        await json.FeedAsync("{\"a\":{\"b\":1}", ",\"c\":2}", "{\"d\":3}");
-        Assert.Equal(new[] { "{\"a\":{\"b\":1},\"c\":2}", "{\"d\":3}" }, json.Packets);
+        await json.FeedAsync("{\"a\":{\"b\":1}", ",\"c\":2}", "{\"d\":3}", "{\"t\":\"}\"}");
+        Assert.Equal(new[] { "{\"a\":{\"b\":1},\"c\":2}", "{\"d\":3}", "{\"t\":\"}\"}" }, json.Packets);
 
         var simple = new ParserDriver(new SimpleParser());
         await simple.FeedAsync("abc", "de");
         Assert.Equal(new[] { "abc", "de" }, simple.Packets);
 
         var http = new ParserDriver(new HttpFraming());
-        await http.FeedAsync("HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nhel", "lo", "HTTP/1.1 204 No Content\r\n\r\n");
-        Assert.Equal(new[] { "HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nhello", "HTTP/1.1 204 No Content\r\n\r\n" }, http.Packets);
+        await http.FeedAsync("HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nhel", "lo", "HTTP/1.1 204 No Content\r\n\r\n", "HTTP/1.1 200 OK\r\nContent-Length:2\r\n\r\nhi");
+        Assert.Equal(new[] { "HTTP/1.1 200 OK\r\nContent-Length: 5\r\n\r\nhello", "HTTP/1.1 204 No Content\r\n\r\n", "HTTP/1.1 200 OK\r\nContent-Length:2\r\n\r\nhi" }, http.Packets);
 
         var start = new ParserDriver(new StartBytesParser());
-        await start.FeedAsync("xx@>A;", "@x@>B;");
-        Assert.Equal(new[] { "@>A;", "@>B;" }, start.Packets);
+        await start.FeedAsync("xx@>A;", "@x@>B;", "x@>C;");
+        Assert.Equal(new[] { "@>A;", "@>B;", "@>C;" }, start.Packets);
     }
 }
