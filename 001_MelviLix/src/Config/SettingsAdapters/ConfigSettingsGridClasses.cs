@@ -573,14 +573,13 @@ namespace MelviLix.Config.SettingsAdapters
             {
               value = autocorrect.GetCorrectedValue(value);
             }
+
+            if (o is IValidationAttribute validate)
             {
-              if (o is IValidationAttribute validate)
+              if (!validate.Validate(this.mParent.Host, value))
               {
-                if (!validate.Validate(this.mParent.Host, value))
-                {
-                  MessageBox.Show(validate.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                  return;
-                }
+                MessageBox.Show(validate.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                return;
               }
             }
           }
