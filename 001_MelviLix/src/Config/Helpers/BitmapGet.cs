@@ -167,7 +167,7 @@ namespace MelviLix.Config.Helpers
 							}
 						}
 
-						var bmp = BimapFromStream(stream, name, size);
+						var bmp = BitmapFromStream(stream, name, size);
 
 						AddMediaBuffer(image, size, bmp);
 
@@ -178,7 +178,7 @@ namespace MelviLix.Config.Helpers
 				{
 					using (var stream = mainNode.Config.GetDataFile(image.ObjectName, image.InternalImageName))
 					{
-						var bmp = BimapFromStream(stream, image.ToString(), size);
+						var bmp = BitmapFromStream(stream, image.ToString(), size);
 
 						AddMediaBuffer(image, size, bmp);
 
@@ -263,7 +263,7 @@ namespace MelviLix.Config.Helpers
 			_indexedMediaBufferCount = MediaBuffer.Count;
 		}
 
-		private static Bitmap BimapFromStream(Stream stream, string name, int size)
+		private static Bitmap BitmapFromStream(Stream stream, string name, int size)
 		{
 			if (stream == null)
 			{
@@ -304,7 +304,7 @@ namespace MelviLix.Config.Helpers
 		{
 			using (var stream = new MemoryStream(bytes))
 			{
-				return BimapFromStream(stream, name, size);
+				return BitmapFromStream(stream, name, size);
 			}
 		}
 	}
