@@ -21,7 +21,7 @@ public class CloudUrlCollection
 }
 
 /// <summary>
-/// P3/P4: the profile editor and the address resolution against the cloud stand-in, started in
+/// The profile editor and the address resolution against the cloud stand-in, started in
 /// process on a free loopback port; a small listener plays the controller's GetAccessID.
 /// </summary>
 [Collection("CloudUrl")]

@@ -15,7 +15,7 @@ using Xunit;
 namespace NORSAVAN.Tests;
 
 /// <summary>
-/// The configuration view (issue 4) of the running program against the controller stand-in:
+/// The configuration view of the running program against the controller stand-in:
 /// each edit made through the program's panels must reach the controller's tree.
 /// </summary>
 [Collection("CloudUrl")]
@@ -60,7 +60,7 @@ public sealed class ConfigViewTests : IDisposable
     private NodeHost ControllerNode(string path) => _controller.Server.Configuration.GetNode(path, true);
 
     [Fact]
-    public void P6_AddRenameMoveDelete_ReachTheController()
+    public void AddRenameMoveDelete_ReachTheController()
     {
         var added = _program.On(f =>
         {
@@ -94,7 +94,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P6_TheMenusDeleteKey_OnTheTree_DeletesTheSelectedNodeOnTheController()
+    public void TheMenusDeleteKey_OnTheTree_DeletesTheSelectedNodeOnTheController()
     {
         _program.On(f =>
         {
@@ -111,7 +111,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P6_DeletingAReferencedNode_WarnsOfItsUsage_AndLeavesTheReferenceInError()
+    public void DeletingAReferencedNode_WarnsOfItsUsage_AndLeavesTheReferenceInError()
     {
         _program.On(f =>
         {
@@ -146,7 +146,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P7_ValuesOfTheSubnodes_AreEditedOnTheController()
+    public void ValuesOfTheSubnodes_AreEditedOnTheController()
     {
         var shown = _program.On(f =>
         {
@@ -171,7 +171,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P7_TheRowMenusValueUnitAndReset_ReachTheController()
+    public void TheRowMenusValueUnitAndReset_ReachTheController()
     {
         _program.On(f => { f.ShowValueSettings(f.Configuration.GetNode("Tasks", true)); return ChooseInRowMenu(f, "Value"); });
         _program.On(f => ChooseInRowMenu(f, "Unit"));
@@ -182,7 +182,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P7_AUnitEditedOnTwoSelectedRows_ReachesEachRowsOwnValue()
+    public void AUnitEditedOnTwoSelectedRows_ReachesEachRowsOwnValue()
     {
         _program.On(f =>
         {
@@ -248,7 +248,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P9_AFunctionListedForASubnode_RunsOnTheController()
+    public void AFunctionListedForASubnode_RunsOnTheController()
     {
         ControllerNode("Tasks\\Counter").SetValue("Value", 5.0);
         var listed = _program.On(f =>
@@ -274,7 +274,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P8_ASettingChangedInTheGrid_ReachesTheController()
+    public void ASettingChangedInTheGrid_ReachesTheController()
     {
         var shown = _program.On(f =>
         {
@@ -292,7 +292,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P8_ADeviceAddedUnderDevices_ShowsItsFilteredSettings_AndItsDemoModeRunsOnTheController()
+    public void ADeviceAddedUnderDevices_ShowsItsFilteredSettings_AndItsDemoModeRunsOnTheController()
     {
         var shown = _program.On(f =>
         {
@@ -317,7 +317,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P12_UndoAndRedo_ReplayTheControllersLastEditAndReloadTheTree()
+    public void UndoAndRedo_ReplayTheControllersLastEditAndReloadTheTree()
     {
         Assert.Equal("Hall", _program.On(f =>
         {
@@ -331,7 +331,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P12_AnExportedNodeImportsAsACopy_AndAnImportedPictureIsItsThumbnail()
+    public void AnExportedNodeImportsAsACopy_AndAnImportedPictureIsItsThumbnail()
     {
         var shown = _program.On(f =>
         {
@@ -364,7 +364,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P10_HelpOfTheSelectedType_IsShownInTheWebView()
+    public void HelpOfTheSelectedType_IsShownInTheWebView()
     {
         var html = _program.On(f =>
         {
@@ -381,7 +381,7 @@ public sealed class ConfigViewTests : IDisposable
     }
 
     [Fact]
-    public void P11_AnAdminActionTheControllerLogs_IsShownInTheAdminLogTab()
+    public void AnAdminActionTheControllerLogs_IsShownInTheAdminLogTab()
     {
         _controller.Server.LogConfigMessage(MelviLix.Log.Data.AdminLogSourceType.SetValue, "admin", "Lights switched by the test.");
         var shown = "";
@@ -400,7 +400,7 @@ public sealed class ConfigViewTests : IDisposable
         Assert.Contains("Lights switched by the test.", shown);
     }
     [Fact]
-    public void P11_RecordedValueChanges_ShowInTheMonitorTab_WhereTheSearchFilters()
+    public void RecordedValueChanges_ShowInTheMonitorTab_WhereTheSearchFilters()
     {
         _program.On(f =>
         {

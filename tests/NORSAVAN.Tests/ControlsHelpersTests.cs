@@ -69,7 +69,7 @@ public class ControlsHelpersTests
         return (T)formatter.Deserialize(stream);
     }
 
-    // L26: the owner-drawn controls paint under Mono/Xvfb, and a CMButton, upright or wide, does not starve the others.
+    // The owner-drawn controls paint under Mono/Xvfb, and a CMButton, upright or wide, does not starve the others.
     [Fact]
     public void OwnerDrawnControlsPaintOnAForm()
     {
@@ -259,7 +259,7 @@ public class ControlsHelpersTests
         return new X509Certificate2(pfx.ToArray(), "pw", X509KeyStorageFlags.Exportable);
     }
 
-    // L27: client action data and cloud data round-trip with the serializer they are made for.
+    // Client action data and cloud data round-trip with the serializer they are made for.
     [Fact]
     public void ClientActionsRoundTripThroughBinaryAndClientJson()
     {

@@ -101,7 +101,7 @@ public class CoreSerializationTests : IDisposable
 
     private static string Show(NodeHost root) => string.Join(" ", root.Select(n => n.Path + "=" + (n.NodeObject as CoreRoom)?.Label));
 
-    // L1: a configuration tree through the JSON serializer, as text, stream and base64.
+    // A configuration tree through the JSON serializer, as text, stream and base64.
     [Fact]
     public void NodeTreeRoundTripsThroughJsonStreamAndBase64()
     {
@@ -200,7 +200,7 @@ public class CoreSerializationTests : IDisposable
         Assert.Null(missing.First);
         Assert.Throws<System.Text.Json.JsonException>(() => NorsavanSerializer.Deserialize<CoreSample>("{\"First\":"));
     }
-    // L2: encrypted save and load of a configuration file.
+    // Encrypted save and load of a configuration file.
     [Fact]
     public void ReliableSaveEncryptsAndLoadFallsBackToTheTmpFile()
     {
@@ -261,7 +261,7 @@ public class CoreSerializationTests : IDisposable
         }
     }
 
-    // L3: a legacy binary building file with renamed types.
+    // A legacy binary building file with renamed types.
     [Fact]
     public void LegacyBinaryBuildingLoadsUnderTheNewTypeNames()
     {
@@ -330,7 +330,7 @@ public class CoreSerializationTests : IDisposable
         Assert.StartsWith("LogDeviceMessage:Error|MelviLix|Server|Error loading file " + file, Assert.Single(log.Calls));
     }
 
-    // L4: settings found by reflection, bound by SettingData, copied by a binary clone.
+    // Settings found by reflection, bound by SettingData, copied by a binary clone.
     [Fact]
     public void SettingsAreFoundBaseFirstBoundBySettingDataAndCloned()
     {

@@ -17,7 +17,7 @@ using CMColor = MelviLix.Drawing.Color;
 namespace NORSAVAN.Tests;
 
 /// <summary>
-/// P8's editors: the [Editor] names of the library resolve to the program's NORSAVANConfig.Editors,
+/// The editors: the [Editor] names of the library resolve to the program's NORSAVANConfig.Editors,
 /// and editing through them changes the setting.
 /// </summary>
 public class EditorsTests
@@ -46,7 +46,7 @@ public class EditorsTests
         public bool OnComponentChanging() => true;
     }
 
-    // P8: a colour setting in the settings grid gets CMColorEditor through its type's [Editor] name;
+    // A colour setting in the settings grid gets CMColorEditor through its type's [Editor] name;
     // picking a named colour of the colours folder sets the setting to a reference to that colour.
     [Fact]
     public void ColourSettingIsEditedThroughCMColorEditor()

@@ -26,7 +26,7 @@ public class HelpTranslationTests
 {
     public HelpTranslationTests() => TestCatalogue.Load();
 
-    // L24: the help page of a catalogued node type.
+    // The help page of a catalogued node type.
     [Fact]
     public void HelpPageShowsSettingsVisibleValuesAndTaskFunctions()
     {

@@ -16,7 +16,7 @@ using DevicesTable = MelviLix.Log.Tables.Devices;
 
 namespace NORSAVAN.Tests;
 
-/// <summary>L11: the controller's SQLite event log (SQLiteServerLog over SQLiteDatabase, Mono.Data.Sqlite under Mono).</summary>
+/// <summary>The controller's SQLite event log (SQLiteServerLog over SQLiteDatabase, Mono.Data.Sqlite under Mono).</summary>
 public sealed class LogStorageSqliteTests : IDisposable
 {
     private readonly string _dir = Path.Combine(Path.GetTempPath(), "norsavan-log-" + Guid.NewGuid().ToString("N"));
@@ -55,7 +55,7 @@ public sealed class LogStorageSqliteTests : IDisposable
         }
     }
 
-    // L11: each row type goes through the queued writer into its table and reads back as its class, newest first.
+    // Each row type goes through the queued writer into its table and reads back as its class, newest first.
     [Fact]
     public void LogsEachRowTypeReadsItBackAndClearsOneTable()
     {
@@ -142,7 +142,7 @@ public sealed class LogStorageSqliteTests : IDisposable
     }
 }
 
-/// <summary>L12 and L13: the EF Core tables in the controller's data folder (Server.AppDir), run under Mono.</summary>
+/// <summary>The EF Core tables in the controller's data folder (Server.AppDir), run under Mono.</summary>
 [Collection("ServerInstance")]
 public class LogStorageEfTests
 {
@@ -150,7 +150,7 @@ public class LogStorageEfTests
 
     private static readonly DateTime Day = new(2024, 3, 1);
 
-    // L12: add one and many (also async), read pages newest first, delete past a row count by time, clear.
+    // Add one and many (also async), read pages newest first, delete past a row count by time, clear.
     [Fact]
     public async Task DevicesTableAddsPagesDeletesByTimeAndClears()
     {
@@ -237,7 +237,7 @@ public class LogStorageEfTests
         Assert.Equal("state", Names("path:Lamp2"));
     }
 
-    // L13: the attempt record lives in Security.db of the data folder; a new address is added, a known one updated.
+    // The attempt record lives in Security.db of the data folder; a new address is added, a known one updated.
     [Fact]
     public async Task SecurityRecordsLastAttemptPerAddress()
     {

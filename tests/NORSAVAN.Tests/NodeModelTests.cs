@@ -157,7 +157,7 @@ public class NodeModelTests
         return host;
     }
 
-    // L5: the catalogue describes a scanned node type, and a new node object gets its data from it.
+    // The catalogue describes a scanned node type, and a new node object gets its data from it.
     [Fact]
     public void CatalogueDescribesNodeTypeAndBuildsItsData()
     {
@@ -207,7 +207,7 @@ public class NodeModelTests
         Assert.Equal(new[] { "Toggle" }, info.GetTaskFunctions().Select(f => f.Name));
     }
 
-    // L6: settings, values and functions of a node by name.
+    // Settings, values and functions of a node by name.
     [Fact]
     public void SettingsValuesAndFunctionsByName()
     {
@@ -242,7 +242,7 @@ public class NodeModelTests
         Assert.Equal(new[] { "System.Int32, mscorlib", "System.Int32, mscorlib" }, copy.Parameters.Select(p => p.Type));
     }
 
-    // L7: references resolve, count their usages and follow renames and removals.
+    // References resolve, count their usages and follow renames and removals.
     [Fact]
     public void ReferencesResolveCountUsagesAndFollowRenameAndRemoval()
     {
@@ -321,7 +321,7 @@ public class NodeModelTests
         Assert.Equal("logo.png", back.Picture.ObjectName);
     }
 
-    // L9: the node tree from database records and the rules for node names.
+    // The node tree from database records and the rules for node names.
     [Fact]
     public void TreeFromDatabaseRecordsOrdersChildrenAndKeepsUnknownTypes()
     {
@@ -365,7 +365,7 @@ public class NodeModelTests
     }
 }
 
-/// <summary>L6 on a controller: the tests set NORSAVANServerInstance.Server, so they run in the ServerInstance collection.</summary>
+/// <summary>Settings, values and functions of a node on a controller: the tests set NORSAVANServerInstance.Server, so they run in the ServerInstance collection.</summary>
 [Collection("ServerInstance")]
 public class NodeModelServerTests
 {

@@ -17,7 +17,7 @@ using Xunit;
 namespace NORSAVAN.Tests;
 
 /// <summary>
-/// P1–P5 through the program as its user starts it: NORSAVANConfig.exe (Program.Main) runs in an
+/// Profiles, connecting and logging in through the program as its user starts it: NORSAVANConfig.exe (Program.Main) runs in an
 /// AppDomain of its own, so it has its entry assembly (GlobalVariables reads its attributes,
 /// NamespaceBrowser its deps file), with its data folder (XDG_CONFIG_HOME) in a temp folder. The
 /// controller and cloud stand-ins run in this process on free loopback ports.
@@ -71,7 +71,7 @@ public sealed class ProgramTests : IDisposable
     private string SettingsFile => Path.Combine(_configHome, "RenriLia", "NORSAVAN4", "ConnectionPanelSettings3.bin");
 
     [Fact]
-    public void P1_StartsToTheProfileList()
+    public void StartsToTheProfileList()
     {
         using var program = new ProgramRun();
 
@@ -81,7 +81,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void P2_MergesTheLegacyFileIntoSettings3_AndKeepsItOverARestart()
+    public void MergesTheLegacyFileIntoSettings3_AndKeepsItOverARestart()
     {
         var legacyFolder = Path.Combine(_configHome, "RenriLia", "NORSAVANClient");
         var legacy = new ConnectionPanelSettings();
@@ -98,7 +98,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void P3_AddsAProfileByHand_ThatSurvivesARestart()
+    public void AddsAProfileByHand_ThatSurvivesARestart()
     {
         using (var program = new ProgramRun())
         {
@@ -122,7 +122,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void P2_DeletingProfilesOneAfterAnother_KeepsTheProgramOpenAndTheListSaved()
+    public void DeletingProfilesOneAfterAnother_KeepsTheProgramOpenAndTheListSaved()
     {
         SaveProfiles(new ConnectionProfile(true) { Name = "Alpha" }, new ConnectionProfile(true) { Name = "Beta" }, new ConnectionProfile(true) { Name = "Gamma" });
         using (var program = new ProgramRun())
@@ -148,7 +148,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void P4_AProfileByAccessId_ConnectsToTheAddressTheCloudGives()
+    public void AProfileByAccessId_ConnectsToTheAddressTheCloudGives()
     {
         var controllerUrl = StartController();
         _cloud = new CloudServer(new CloudRegistry(new Dictionary<string, CloudController>
@@ -171,7 +171,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void P5_AWrongPasswordBringsTheLoginPanel_TheRightOneLoadsTheTree()
+    public void AWrongPasswordBringsTheLoginPanel_TheRightOneLoadsTheTree()
     {
         SaveProfiles(new ConnectionProfile(true) { Name = "Lab", LocalAddress = StartController(), UserName = "admin", Password = "wrong" });
 
@@ -193,7 +193,7 @@ public sealed class ProgramTests : IDisposable
     }
 
     [Fact]
-    public void L20_ANewerControllerOffersTheUpdate_AndInstallRunsUntilTheInstallerStep()
+    public void ANewerControllerOffersTheUpdate_AndInstallRunsUntilTheInstallerStep()
     {
         SaveProfiles(new ConnectionProfile(true) { Name = "Lab", LocalAddress = StartController("2.1.0"), UserName = "admin", Password = "secret" });
 

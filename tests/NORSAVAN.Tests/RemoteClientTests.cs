@@ -80,7 +80,7 @@ public sealed class RemoteClientTests : IDisposable
         public void Report(int value) { lock (Values) Values.Add(value); }
     }
 
-    // L18 login: 401 for a wrong password, 503 with the server's message while it loads, then the configuration stream.
+    // Login: 401 for a wrong password, 503 with the server's message while it loads, then the configuration stream.
     [Fact]
     public async Task AspLogin_RefusesWrongPassword_ReportsLoading_ThenStreamsTheConfiguration()
     {
@@ -99,7 +99,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.NotNull(root.GetNode("General\\Users\\admin", true));
     }
 
-    // L18 backup/restore: a backup operation reports progress and downloads the file; a restore
+    // Backup/restore: a backup operation reports progress and downloads the file; a restore
     // uploads it in chunks and brings the tree back; a file that is no backup fails the operation.
     [Fact]
     public async Task BackupIsDownloaded_RestoreBringsTheTreeBack_NonBackupFails()
@@ -160,7 +160,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.True(File.Exists(Path.Combine(_files, "a.bak")));
     }
 
-    // L18 export/import: a node exported to a file and imported (chunked upload) below another node; an unknown node id fails.
+    // Export/import: a node exported to a file and imported (chunked upload) below another node; an unknown node id fails.
     [Fact]
     public async Task ExportedNodeIsImportedBelowAnotherNode_UnknownIdFails()
     {
@@ -205,7 +205,7 @@ public sealed class RemoteClientTests : IDisposable
         File.WriteAllBytes(small, new byte[] { 1 });
         await Assert.ThrowsAsync<System.Web.HttpException>(() => client.UploadDataFileAsync(small, "General\\NoSuchNode", "x.bin"));
     }
-    // L18 media: a node's media file set and read back; an unknown node id fails.
+    // Media: a node's media file set and read back; an unknown node id fails.
     [Fact]
     public async Task MediaFileIsSetAndReadBack_UnknownNodeFails()
     {
@@ -221,7 +221,7 @@ public sealed class RemoteClientTests : IDisposable
         await Assert.ThrowsAsync<HttpRequestException>(() => client.GetMediaFileAsync(999999));
     }
 
-    // L18 blocklist, messaging switch and updates on the controller's own state.
+    // Blocklist, messaging switch and updates on the controller's own state.
     [Fact]
     public async Task Blocklist_Messaging_Updates()
     {
@@ -248,7 +248,7 @@ public sealed class RemoteClientTests : IDisposable
         await Assert.ThrowsAsync<HttpRequestException>(() => client.RevertToPreviousVersionAsync("9.9.9", CancellationToken.None));
     }
 
-    // L18 KNX matching: the objects go to the controller and the client reads its suggestions back.
+    // KNX matching: the objects go to the controller and the client reads its suggestions back.
     [Fact]
     public async Task KnxMatchReadsTheSuggestionsBack()
     {
@@ -265,7 +265,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Equal(new[] { "1/1/1", "1/1/2" }, answer.Controls.Select(x => x.Address));
     }
 
-    // L18 export file upload: the file goes up in chunks and the controller keeps it whole under its name.
+    // Export file upload: the file goes up in chunks and the controller keeps it whole under its name.
     [Fact]
     public async Task ExportFileUpload_ArrivesWhole()
     {
@@ -276,7 +276,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(_data, "Exports", "users.exp")));
     }
 
-    // P3 Find (ServerFindForm's ServerDiscoveryClient): the broadcast request is answered with the controller's name.
+    // Find (ServerFindForm's ServerDiscoveryClient): the broadcast request is answered with the controller's name.
     [Fact]
     public void DiscoveryAnswersWithTheBuildingName()
     {
@@ -353,7 +353,7 @@ public sealed class RemoteClientTests : IDisposable
         public void WriteConnectionStatus(ConnectionStatusFormState state, string message) { lock (Messages) Messages.Add(state + ": " + message); }
     }
 
-    // L20 plugin sync: the controller lists its plugins and sends each file whole; plugins the program
+    // Plugin sync: the controller lists its plugins and sends each file whole; plugins the program
     // folder holds at the same time are not downloaded again; a path outside the list gives nothing.
     [Fact]
     public async Task PluginListAndFiles_UpToDatePluginsStay_UnlistedPathGivesNothing()
@@ -377,7 +377,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Null(client.GetPlugin(typeof(RemoteClientTests).Assembly.Location + ".missing"));
     }
 
-    // L20 install: the installer URLs the controller names (before any login) and the installer download of both paths
+    // Install: the installer URLs the controller names (before any login) and the installer download of both paths
     // (bundle URL for 4.12+, WebClient.Install before); no installer → no URL (Install reports InstallerNotAvailable).
     [Fact]
     public async Task InstallerUrlsAndDownloads_NoInstallerGivesNoUrl()
@@ -405,7 +405,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.EndsWith("NORSAVANClientSetup.msi", clientUrl.ToString());
         Assert.Null(client.Install("../Configuration.cfg"));
     }
-    // L19 WebClient routes beyond the configurator's start: versions, node notes (kept over a restart of
+    // WebClient routes beyond the configurator's start: versions, node notes (kept over a restart of
     // the configuration), node object, server folders, logout; a missing value / node gives nothing.
     [Fact]
     public async Task WebClientRoutes_NotesKeptOverRestart_MissingNodeGivesNothing()
@@ -444,7 +444,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Null(client.GetConfigData(new GetConfigDataParams()));
     }
 
-    // L19 further WebClient routes: users still on the default password, node files up and down on two
+    // Further WebClient routes: users still on the default password, node files up and down on two
     // nodes, a node restart, a fresh configuration; files for a missing node give nothing / fail.
     [Fact]
     public async Task NodeFilesDefaultPasswordUsers_NewConfiguration_MissingNodeGivesNothing()
@@ -468,7 +468,7 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Null(Node("General\\Users\\guest"));
         Assert.Equal(new[] { "admin" }, await client.GetDefaultPassUsersAsync(CancellationToken.None));
     }
-    // L19 configuration uploads: the tree GetConfigData gives comes back through ImportConfiguration; a
+    // Configuration uploads: the tree GetConfigData gives comes back through ImportConfiguration; a
     // backup file uploaded in parts restores its tree; a part out of order and a file that is no backup are refused.
     [Fact]
     public async Task ImportConfiguration_AndABackupUploadedInParts_ReplaceTheTree_APartOutOfOrderIsRefused()

@@ -25,7 +25,7 @@ using Xunit;
 namespace NORSAVAN.Tests;
 
 /// <summary>
-/// L21: NORSAVANServiceSoapClient (Binding, EndpointAddress) against the cloud stand-in's SOAP
+/// NORSAVANServiceSoapClient (Binding, EndpointAddress) against the cloud stand-in's SOAP
 /// service, started in process on a free loopback port.
 /// </summary>
 public sealed class CloudSoapTests : IDisposable
@@ -98,7 +98,7 @@ public sealed class CloudSoapTests : IDisposable
 }
 
 /// <summary>
-/// L22: node sessions — WebRTCNodeSessionBase offers, WebRTCNodeClient answers, in one process
+/// Node sessions — WebRTCNodeSessionBase offers, WebRTCNodeClient answers, in one process
 /// on the SIPSorcery stand-in; candidates that come before the remote description are queued.
 /// </summary>
 public sealed class WebRTCNodeTests
@@ -200,7 +200,7 @@ public sealed class WebRTCNodeTests
 }
 
 /// <summary>
-/// L22: WebRTCSession answers a peer's offer and dispatches the peer's channel messages to a
+/// WebRTCSession answers a peer's offer and dispatches the peer's channel messages to a
 /// WebRTCServiceBase subclass; results longer than one 64 KiB chunk go on only after "Resume".
 /// </summary>
 [Collection("ServerInstance")]
@@ -376,7 +376,7 @@ public sealed class WebRTCSessionTests : IDisposable
 }
 
 /// <summary>
-/// L23: NORSAVANWebView on the WebView2 stand-in: pages, cookies, scripts, and page messages
+/// NORSAVANWebView on the WebView2 stand-in: pages, cookies, scripts, and page messages
 /// handed to IWebViewCaller as InvokeData. Sets XDG_CONFIG_HOME (process-wide) for the view's
 /// cache folder, so it runs in a non-parallel collection.
 /// </summary>

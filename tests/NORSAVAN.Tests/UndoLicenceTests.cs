@@ -34,7 +34,7 @@ public class UndoLicenceTests
 
     private static string Show(NodeHost root) => string.Join(" ", root.Skip(1).Select(n => n.Path));
 
-    // L8: the configurator's edits undone and redone.
+    // The configurator's edits undone and redone.
     [Fact]
     public void UndoAndRedoReplayRenameMoveDeleteAndAdd()
     {
@@ -103,7 +103,7 @@ public class UndoLicenceTests
         Assert.Equal("Move (Path: 4, Index: 0).", buffer.GetUndoText());
     }
 
-    // L10: the licence status of a controller's configuration.
+    // The licence status of a controller's configuration.
     [Fact]
     public void AnUnregisteredLicenceCountsTheTreeAndAsksForRegistration()
     {
