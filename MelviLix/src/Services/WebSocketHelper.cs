@@ -43,20 +43,20 @@ namespace MelviLix.Services
 
             response = new byte[indexStartRawData + length];
 
-            int i, reponseIdx = 0;
+            int i, responseIdx = 0;
 
             //Add the frame bytes to the reponse
             for (i = 0; i < indexStartRawData; i++)
             {
-                response[reponseIdx] = frame[i];
-                reponseIdx++;
+                response[responseIdx] = frame[i];
+                responseIdx++;
             }
 
             //Add the data bytes to the response
             for (i = 0; i < length; i++)
             {
-                response[reponseIdx] = bytesRaw[i];
-                reponseIdx++;
+                response[responseIdx] = bytesRaw[i];
+                responseIdx++;
             }
 
             return response;

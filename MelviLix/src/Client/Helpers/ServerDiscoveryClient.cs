@@ -36,13 +36,13 @@ namespace MelviLix.Client.Helpers
             ServerDiscoveryCommon.WriteIntToByteArray(temp, 0, ServerDiscoveryCommon.REQUESTIDENTIFIER);
 
             //Broadcast on all network cards available
-            foreach (var iAddress in NetworkInterface.GetAllNetworkInterfaces())
+            foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
             {
-                foreach (var ipInfo in iAddress.GetIPProperties().UnicastAddresses)
+                foreach (var ipInfo in networkInterface.GetIPProperties().UnicastAddresses)
                 {
                     try
                     {
-                        using var ini =
+                        using var broadcastSocket =
                             new Socket(
                                 AddressFamily.InterNetwork,
                                 SocketType.Dgram, ProtocolType.Udp);
@@ -51,20 +51,20 @@ namespace MelviLix.Client.Helpers
                             new IPEndPoint(IPAddress.Broadcast,
                                 11314);
 
-                        ini.SetSocketOption(SocketOptionLevel.Socket,
+                        broadcastSocket.SetSocketOption(SocketOptionLevel.Socket,
                             SocketOptionName.Broadcast, 1);
 
 
                         EndPoint ip =
                             new IPEndPoint(ipInfo.Address, 0);
 
-                        ini.Bind(ip);
+                        broadcastSocket.Bind(ip);
 
                         // Send request message
-                        ini.SendTo(mRequestBuffer, temp.Length,
+                        broadcastSocket.SendTo(mRequestBuffer, temp.Length,
                             SocketFlags.None, ep);
 
-                        ini.Close();
+                        broadcastSocket.Close();
                     }
                     catch (Exception)
                     {

@@ -1145,17 +1145,17 @@ namespace MelviLix.Config.Controls
 			this.Font = new System.Drawing.Font(this.Font.FontFamily, 10, System.Drawing.GraphicsUnit.Pixel);
 			System.Drawing.Size mesSize = System.Windows.Forms.TextRenderer.MeasureText(s, Font);
 
-			float diferMult;
+			float diffMult;
 			if (Horizontal)
 			{
-				diferMult = 0.4f;
+				diffMult = 0.4f;
 				if (mesSize.Width < layoutSize.Width)
 					mesSize.Width = (int)(mesSize.Width * 1.50f);
 			}
 			else
-				diferMult = 0.8f;
+				diffMult = 0.8f;
 
-			float diffH = (float)layoutSize.Height / (float)mesSize.Height * diferMult;
+			float diffH = (float)layoutSize.Height / (float)mesSize.Height * diffMult;
 			float diffW = (float)layoutSize.Width / (float)mesSize.Width * 1f;
 
 			float fontDiff = diffH < diffW ? diffH : diffW;

@@ -661,9 +661,9 @@ namespace MelviLix.Config.Controls
             }
         }
 
-        public bool TreeNodeContainsCompatibleType(NodeHost cmoh, List<string> compatibleTypes)
+        public bool TreeNodeContainsCompatibleType(NodeHost nodeHost, List<string> compatibleTypes)
         {
-            NodeTypeInfo nodeTypeData = NamespaceBrowser.GetNodeTypeInfo(cmoh.NodeObjectType);
+            NodeTypeInfo nodeTypeData = NamespaceBrowser.GetNodeTypeInfo(nodeHost.NodeObjectType);
             List<NodeFunctionInfo> taskFunctions = nodeTypeData.GetTaskFunctions();
             List<NodeValueInfo> taskReadableProperties = nodeTypeData.GetTaskReadableProperties(compatibleTypes);
             List<NodeValueInfo> taskWritableProperties = nodeTypeData.GetTaskWritableProperties(compatibleTypes);

@@ -43,7 +43,7 @@ namespace MelviLix.Config.Forms
             dataGridViewTextBoxColumn3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             genericColumn1 = new Helpers.GenericColumn();
             dataGridViewTextBoxColumn4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            genericrColumn1 = new Helpers.GenericColumn();
+            genericColumn2 = new Helpers.GenericColumn();
             pnlTop.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)dgvObjects).BeginInit();
             SuspendLayout();
@@ -170,10 +170,10 @@ namespace MelviLix.Config.Forms
             dataGridViewTextBoxColumn4.Name = "dataGridViewTextBoxColumn4";
             dataGridViewTextBoxColumn4.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
-            // genericrColumn1
+            // genericColumn2
             // 
-            genericrColumn1.HeaderText = "Value";
-            genericrColumn1.Name = "genericrColumn1";
+            genericColumn2.HeaderText = "Value";
+            genericColumn2.Name = "genericColumn2";
             // 
             // FunctionsPanel
             // 
@@ -200,7 +200,7 @@ namespace MelviLix.Config.Forms
         private System.Windows.Forms.DataGridViewTextBoxColumn ValueName;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn2;
-        private Helpers.GenericColumn genericrColumn1;
+        private Helpers.GenericColumn genericColumn2;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn3;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn4;
         private System.Windows.Forms.ContextMenuStrip contextMenuStripType;

@@ -33,7 +33,7 @@ namespace MelviLix.Config.Forms
             this.dataGridViewTextBoxColumn2 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.dataGridViewTextBoxColumn3 = new System.Windows.Forms.DataGridViewTextBoxColumn();
             this.dataGridViewTextBoxColumn4 = new System.Windows.Forms.DataGridViewTextBoxColumn();
-            this.genericrColumn1 = new MelviLix.Config.Helpers.GenericColumn();
+            this.genericColumn1 = new MelviLix.Config.Helpers.GenericColumn();
             this.contextMenuStrip1 = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.pnlTop.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.dgvObjects)).BeginInit();
@@ -184,10 +184,10 @@ namespace MelviLix.Config.Forms
             this.dataGridViewTextBoxColumn4.Name = "dataGridViewTextBoxColumn4";
             this.dataGridViewTextBoxColumn4.SortMode = System.Windows.Forms.DataGridViewColumnSortMode.NotSortable;
             // 
-            // genericrColumn1
+            // genericColumn1
             // 
-            this.genericrColumn1.HeaderText = "Value";
-            this.genericrColumn1.Name = "genericrColumn1";
+            this.genericColumn1.HeaderText = "Value";
+            this.genericColumn1.Name = "genericColumn1";
             // 
             // contextMenuStrip1
             // 
@@ -216,7 +216,7 @@ namespace MelviLix.Config.Forms
         private System.Windows.Forms.DataGridViewTextBoxColumn ValueName;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn1;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn2;
-        private MelviLix.Config.Helpers.GenericColumn genericrColumn1;
+        private MelviLix.Config.Helpers.GenericColumn genericColumn1;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn3;
         private System.Windows.Forms.DataGridViewTextBoxColumn dataGridViewTextBoxColumn4;
         private System.Windows.Forms.DataGridViewTextBoxColumn Path;

@@ -247,9 +247,9 @@ namespace MelviLix.Config.Forms
             }
             r.Cells.Add(icImage);
 
-            DataGridViewTextBoxCell ubjType = new DataGridViewTextBoxCell() { Value = vd.UnitDescription };
-            r.Cells.Add(ubjType);
-            ubjType.ReadOnly = true;
+            DataGridViewTextBoxCell unitCell = new DataGridViewTextBoxCell() { Value = vd.UnitDescription };
+            r.Cells.Add(unitCell);
+            unitCell.ReadOnly = true;
 
             // Holds the raw value. Editing it raises the Value branch of
             // dgvObjects_CellValueChanged.

@@ -41,13 +41,13 @@ namespace MelviLix.Helpers.Hardware
             if (!string.IsNullOrEmpty(PhysicalAddress))
             {
                 string[] addressElements = PhysicalAddress.Split('.');
-                int thirdElemetn;
-                if (addressElements.Length == 3 && int.TryParse(addressElements[2], out thirdElemetn))
+                int thirdElement;
+                if (addressElements.Length == 3 && int.TryParse(addressElements[2], out thirdElement))
                 {
                     int group = 8;
-                    if (thirdElemetn < 248)
+                    if (thirdElement < 248)
                     {
-                        int nextRange = thirdElemetn + 1;
+                        int nextRange = thirdElement + 1;
                         return addressElements[0] + "." + addressElements[1] + "." + nextRange + ":" + group;
                     }
                 }

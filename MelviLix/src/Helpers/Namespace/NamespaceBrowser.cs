@@ -251,14 +251,14 @@ public static class NamespaceBrowser
                                 methodAttributes.DisplayName = method.Name;
                             var nodeFunctionInfo =
                                 new NodeFunctionInfo(method.Name, methodAttributes, method);
-                            var prams = method.GetParameters();
-                            var parameterTypeInfoList = new ParameterTypeInfo[prams.Length];
-                            for (var index = 0; index < prams.Length; index++)
+                            var methodParameters = method.GetParameters();
+                            var parameterTypeInfoList = new ParameterTypeInfo[methodParameters.Length];
+                            for (var index = 0; index < methodParameters.Length; index++)
                             {
                                 var t = new ParameterTypeInfo
                                 {
-                                    Name = prams[index].Name,
-                                    Type = Reflector.GetTypeString(prams[index].ParameterType)
+                                    Name = methodParameters[index].Name,
+                                    Type = Reflector.GetTypeString(methodParameters[index].ParameterType)
                                 };
                                 parameterTypeInfoList[index] = t;
                             }
@@ -540,12 +540,12 @@ public static class NamespaceBrowser
     /// Matches parents by exact string. A type that lists the same parent twice appears twice in
     /// the result.
     /// </summary>
-    public static List<NodeTypeInfo> GetAvailableSubObjects(string tape)
+    public static List<NodeTypeInfo> GetAvailableSubObjects(string parentType)
     {
         var retList = new List<NodeTypeInfo>();
         foreach (var objectInfo in NodeTypes)
         foreach (var parent in objectInfo.NodeParents)
-            if (parent == tape)
+            if (parent == parentType)
                 retList.Add(objectInfo);
 
         return retList;

@@ -104,10 +104,10 @@ public class NodeSettingsInfo
             return Reflector.CreateInstance(editor);
         }
 
-        var arro = ValueType?.GetCustomAttributes(typeof(EditorAttribute), true);
-        if (arro is { Length: > 0 })
+        var editorAttributes = ValueType?.GetCustomAttributes(typeof(EditorAttribute), true);
+        if (editorAttributes is { Length: > 0 })
         {
-            return Reflector.CreateInstance(((EditorAttribute)arro[0]).Type);
+            return Reflector.CreateInstance(((EditorAttribute)editorAttributes[0]).Type);
         }
 
         return null;

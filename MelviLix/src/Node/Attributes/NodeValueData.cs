@@ -552,13 +552,13 @@ namespace MelviLix.Node.Attributes
                         else if (!(Math.Abs(_dbl.MinValue) < double.Epsilon) || !(Math.Abs(_dbl.MaxValue) < double.Epsilon))
                             _range = " [" + _dbl.MinValue + "," + _dbl.MaxValue + "]";
 
-                        var _deciamlPlace = "";
+                        var _decimalPlace = "";
                         if (DecimalPlaces != 1)
-                            _deciamlPlace = " (." + DecimalPlaces + ")";
+                            _decimalPlace = " (." + DecimalPlaces + ")";
                         else if (_dbl.DecimalPlaces != 1)
-                            _deciamlPlace = " (." + _dbl.DecimalPlaces + ")";
+                            _decimalPlace = " (." + _dbl.DecimalPlaces + ")";
 
-                        return _str + _range + _deciamlPlace;
+                        return _str + _range + _decimalPlace;
                     }
                     case IValueDataInteger _int:
                     {
@@ -618,16 +618,16 @@ namespace MelviLix.Node.Attributes
             {
                 Host.SetValueSetting(name, key, value);
             }
-            var _newnvdata = Host.GetValueData(name);
-            Image = _newnvdata.Image;
-            Template = _newnvdata.Template;
-            TextTrue = _newnvdata.TextTrue;
-            TextFalse = _newnvdata.TextFalse;
-            Unit = _newnvdata.Unit;
-            MinValue = _newnvdata.MinValue;
-            MaxValue = _newnvdata.MaxValue;
-            DecimalPlaces = _newnvdata.DecimalPlaces;
-            Descriptions = _newnvdata.Descriptions;
+            var _newValueData = Host.GetValueData(name);
+            Image = _newValueData.Image;
+            Template = _newValueData.Template;
+            TextTrue = _newValueData.TextTrue;
+            TextFalse = _newValueData.TextFalse;
+            Unit = _newValueData.Unit;
+            MinValue = _newValueData.MinValue;
+            MaxValue = _newValueData.MaxValue;
+            DecimalPlaces = _newValueData.DecimalPlaces;
+            Descriptions = _newValueData.Descriptions;
         }
 
         /// <summary>

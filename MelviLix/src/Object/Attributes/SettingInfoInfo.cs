@@ -204,13 +204,13 @@ namespace MelviLix.Object.Attributes
                 var editor = System.Type.GetType($"NORSAVANConfig.Editors.{Editor}, NORSAVANConfig, Version=2.0.0.0, Culture=neutral, PublicKeyToken=null");
                 return Reflector.CreateInstance(editor);
             }
-            var arro = ValueType?.GetCustomAttributes(typeof(EditorAttribute), true);
-            if (arro is { Length: > 0 })
+            var editorAttributes = ValueType?.GetCustomAttributes(typeof(EditorAttribute), true);
+            if (editorAttributes is { Length: > 0 })
             {
                 // Only the first EditorAttribute found is used, inherited ones included, so
                 // GenericObject subclasses get the base class's editor unless they declare their
                 // own.
-                var typeInfo = ((EditorAttribute)arro[0]).Type;
+                var typeInfo = ((EditorAttribute)editorAttributes[0]).Type;
                 return Reflector.CreateInstance(typeInfo);
             }
             return null;

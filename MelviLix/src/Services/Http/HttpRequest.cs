@@ -116,7 +116,7 @@ namespace MelviLix.Services.Http
                 return ms.ToArray();
             }
         }
-        public void SendResponse(Stream str, Stream data = null, bool cahed = false)
+        public void SendResponse(Stream str, Stream data = null, bool cached = false)
         {
             string Header = CurrentContext?.KeepAlive == false ? OK200.Replace("keep-alive", "close") : OK200;
             if (data != null && data.Length > 0)
@@ -134,7 +134,7 @@ namespace MelviLix.Services.Http
             {
                 Header += "Content-Length: 0" + Eol;
             }
-            if (cahed)
+            if (cached)
             {
                 int cacheSeconds = 86400 * 30;
                 Header += "Cache-Control: " + string.Format("max-age={0}, public", cacheSeconds) + Eol;

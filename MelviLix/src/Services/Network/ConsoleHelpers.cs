@@ -4,7 +4,7 @@ namespace MelviLix.Services.Network
 {
     public class ConsoleHelpers
     {
-        public static string StringExtract(string text, string starString, string endString = null)
+        public static string StringExtract(string text, string startString, string endString = null)
         {
             // extract a segment of text with starting and ending markers
             if (text == null)
@@ -13,8 +13,8 @@ namespace MelviLix.Services.Network
             }
             try
             {
-                if (text.IndexOf(starString, StringComparison.Ordinal) == -1) return null;
-                int startIndex = text.IndexOf(starString, StringComparison.Ordinal) + starString.Length;
+                if (text.IndexOf(startString, StringComparison.Ordinal) == -1) return null;
+                int startIndex = text.IndexOf(startString, StringComparison.Ordinal) + startString.Length;
                 int endMinusStart = (endString == null ? text.Length : text.IndexOf(endString, startIndex, StringComparison.Ordinal)) - startIndex;
                 return text.Substring(startIndex, endMinusStart);
             }
