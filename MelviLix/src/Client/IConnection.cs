@@ -4,7 +4,7 @@ using MelviLix.Client.Panels;
 namespace MelviLix.Client
 {
     public delegate void DownloadNewVersionDelegate();
-    public delegate void ConnectedDelegate(IConnection downloadClass, ConnectionProfile curentProfile);
+    public delegate void ConnectedDelegate(IConnection downloadClass, ConnectionProfile currentProfile);
     public delegate void ConnectionStatusDelegate(ConnectionStatusFormState state, string message);
 
     public interface IConnection

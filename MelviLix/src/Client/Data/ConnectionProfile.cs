@@ -37,7 +37,7 @@ namespace MelviLix.Client.Data
         public string? CurrentUrl { get; set; }
 
 
-        #region COnstructor, GetData, SetData
+        #region Constructor, GetData, SetData
         public override string ToString()
         {
             return Name;

@@ -32,8 +32,7 @@ namespace MelviLix.Client.Helpers
 
             ListenForResponses();
 
-            var temp = mRequestBuffer;
-            ServerDiscoveryCommon.WriteIntToByteArray(temp, 0, ServerDiscoveryCommon.REQUESTIDENTIFIER);
+            ServerDiscoveryCommon.WriteIntToByteArray(mRequestBuffer, 0, ServerDiscoveryCommon.REQUESTIDENTIFIER);
 
             //Broadcast on all network cards available
             foreach (var networkInterface in NetworkInterface.GetAllNetworkInterfaces())
@@ -61,7 +60,7 @@ namespace MelviLix.Client.Helpers
                         broadcastSocket.Bind(ip);
 
                         // Send request message
-                        broadcastSocket.SendTo(mRequestBuffer, temp.Length,
+                        broadcastSocket.SendTo(mRequestBuffer, mRequestBuffer.Length,
                             SocketFlags.None, ep);
 
                         broadcastSocket.Close();

@@ -234,8 +234,7 @@ namespace MelviLix.Config.Forms
                 var icNode = Host.MainNode.GetNode(icn);
                 if (icNode != null && icNode != Host.MainNode)
                 {
-                    Image icc = icNode.GetIcon(20);
-                    icImage.Value = icc;
+                    icImage.Value = icNode.GetIcon(20);
                     icImage.Tag = icn;
                 }
             }

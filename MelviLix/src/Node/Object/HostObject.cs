@@ -24,7 +24,7 @@ namespace MelviLix.Node.Object
 
         }
         
-        protected HostObject(SerializationInfo info, StreamingContext contex) : base(info, contex)
+        protected HostObject(SerializationInfo info, StreamingContext context) : base(info, context)
         {
 
         }
