@@ -82,10 +82,7 @@ namespace MelviLix.Config.Helpers
 							return bmp;
 						}
 
-						var buffer = new MemoryStream();
-						stream.CopyTo(buffer);
-						buffer.Position = 0;
-						var bmp2 = new Bitmap(buffer);
+						var bmp2 = BitmapFromCopy(stream);
 
 						AddIconBuffer(icon, size, bmp2);
 
@@ -294,6 +291,12 @@ namespace MelviLix.Config.Helpers
 				return SvgDocument.Open<SvgDocument>(stream).Draw();
 			}
 
+			return BitmapFromCopy(stream);
+		}
+
+		// A Bitmap reads its stream for as long as it lives, so it gets a copy that outlives the caller's stream.
+		private static Bitmap BitmapFromCopy(Stream stream)
+		{
 			var buffer = new MemoryStream();
 			stream.CopyTo(buffer);
 			buffer.Position = 0;

@@ -63,24 +63,13 @@ public sealed class Utf8StringWriter : StringWriter
 public static class XmlSerializers
 {
     private static readonly object Lock = new object();
-    private static readonly System.Collections.Generic.Dictionary<Type, XmlSerializer> Serializers = new System.Collections.Generic.Dictionary<Type, XmlSerializer>();
-    private static readonly System.Collections.Generic.Dictionary<(Type, string, string), XmlSerializer> RootedSerializers = new System.Collections.Generic.Dictionary<(Type, string, string), XmlSerializer>();
+    private static readonly System.Collections.Generic.Dictionary<(Type, string, string), XmlSerializer> Serializers = new System.Collections.Generic.Dictionary<(Type, string, string), XmlSerializer>();
 
     public static XmlSerializer GetSerializer<T>(XmlRootAttribute rootAttribute)
     {
         lock (Lock)
         {
-            Type key = typeof(T);
-            if (rootAttribute != null)
-            {
-                var rootKey = (key, rootAttribute.ElementName, rootAttribute.Namespace);
-                if (!RootedSerializers.TryGetValue(rootKey, out var rooted))
-                {
-                    rooted = new XmlSerializer(typeof(T), rootAttribute);
-                    RootedSerializers.Add(rootKey, rooted);
-                }
-                return rooted;
-            }
+            var key = (typeof(T), rootAttribute?.ElementName, rootAttribute?.Namespace);
             if (!Serializers.TryGetValue(key, out var serializer))
             {
                 serializer = new XmlSerializer(typeof(T), rootAttribute);
