@@ -91,6 +91,14 @@ public sealed class ConfigViewTests : IDisposable
             return string.Join(",", f.Configuration.Nodes.Single(n => n.Name == "Devices").Nodes.Select(n => n.Name));
         }));
         Assert.Equal(new[] { "Ground floor" }, devicesOnController.Nodes.Select(n => n.Name).ToArray());
+
+        // The root, selected after a node that moves, has no place to move to.
+        Assert.False(_program.On(f =>
+        {
+            f.NodeTreeView.SelectPath("Devices\\Ground floor");
+            f.NodeTreeView.SelectedNode = f.NodeTreeView.Nodes[0];
+            return f.NodeTreeView.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == "Move Up").Enabled;
+        }));
     }
 
     [Fact]

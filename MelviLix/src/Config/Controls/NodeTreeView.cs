@@ -855,7 +855,7 @@ namespace MelviLix.Config.Controls
             }
             
             NodeHost holder = (NodeHost)this.SelectedNode.Tag;
-            NodeHost parent = (NodeHost)this.SelectedNode.Parent.Tag;
+            NodeHost parent = (NodeHost)this.SelectedNode.Parent?.Tag;
             if (parent != null)
             {
                 if (ConfigurationValidators.CheckIfObjectAlreadyExists(parent, label))
@@ -1259,6 +1259,10 @@ namespace MelviLix.Config.Controls
                 if (((NodeHost)this.SelectedNode.Tag).Parent != null)
                 {
                     MoveEnabled = systemObject && !IsImageNode((NodeHost)this.SelectedNode.Tag);
+                }
+                else
+                {
+                    MoveEnabled = false;
                 }
 
                 this.toolStripMenuAdd.Enabled = this.AddEnabled;
