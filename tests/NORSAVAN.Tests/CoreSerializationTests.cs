@@ -10,6 +10,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Serialization;
+using MelviLix.Helpers.Serialization.Converters;
 using MelviLix.Interfaces;
 using MelviLix.Node.Common;
 using MelviLix.Object;
@@ -26,6 +27,12 @@ public class CorePart : SimpleObject
 {
     [SettingInfo] public string A { get; set; }
     [SettingInfo] public int B { get; set; }
+}
+
+[Serializable]
+public class CorePartPlus : CorePart
+{
+    [SettingInfo] public string C { get; set; }
 }
 
 [Serializable]
@@ -165,6 +172,11 @@ public class CoreSerializationTests : IDisposable
         Assert.Equal(7, back.Part.B);
         Assert.Null(unknown.Inner);
         Assert.Equal("kept", unknown.First);
+
+        var listOptions = new System.Text.Json.JsonSerializerOptions(NorsavanSerializer.DefaultOptions) { Converters = { new SimpleObjectListConverter<CorePart>() } };
+        var parts = System.Text.Json.JsonSerializer.Deserialize<List<CorePart>>(System.Text.Json.JsonSerializer.Serialize(new List<CorePart> { new CorePart { B = 1 }, new CorePartPlus { B = 2, C = "c" } }, listOptions), listOptions);
+        Assert.Equal(new[] { 1, 2 }, parts.Select(p => p.B));
+        Assert.Equal("c", Assert.IsType<CorePartPlus>(parts[1]).C);
     }
 
     [Fact]

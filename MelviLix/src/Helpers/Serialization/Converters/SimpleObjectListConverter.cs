@@ -41,6 +41,12 @@ namespace MelviLix.Helpers.Serialization.Converters
                     string? propertyName = reader.GetString();
                     reader.Read();
 
+                    // The SimpleType that Write puts first names the item's own type
+                    if (propertyName == "SimpleType" && Reflector.ResolveTypeString(reader.GetString()) is Type itemType && ot.IsAssignableFrom(itemType))
+                    {
+                        item = (T?)Reflector.CreateInstance(itemType);
+                    }
+
                     // If the item isn't null, pass the data to it for deserialization
                     if (item != null)
                     {
