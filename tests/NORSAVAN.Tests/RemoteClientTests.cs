@@ -469,7 +469,8 @@ public sealed class RemoteClientTests : IDisposable
         Assert.Equal(new[] { "admin" }, await client.GetDefaultPassUsersAsync(CancellationToken.None));
     }
     // Configuration uploads: the tree GetConfigData gives comes back through ImportConfiguration; a
-    // backup file uploaded in parts restores its tree; a part out of order and a file that is no backup are refused.
+    // backup file uploaded in parts restores its tree; an upload that is no configuration fails to its caller;
+    // a part out of order and a file that is no backup are refused.
     [Fact]
     public async Task ImportConfiguration_AndABackupUploadedInParts_ReplaceTheTree_APartOutOfOrderIsRefused()
     {
@@ -484,6 +485,7 @@ public sealed class RemoteClientTests : IDisposable
 
         await client.ImportConfigurationAsync(new MemoryStream(Encoding.UTF8.GetBytes(tree)));
         Assert.NotNull(Node("General\\Sun"));
+        await Assert.ThrowsAsync<System.Net.Http.HttpRequestException>(() => client.ImportConfigurationAsync(new MemoryStream(Encoding.UTF8.GetBytes("no configuration"))));
         lock (_host.Server.TreeLock)
             Assert.True(Node("General\\Sun").Rename("Sun3"));
 

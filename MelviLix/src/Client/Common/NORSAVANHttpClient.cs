@@ -266,12 +266,13 @@ public class NORSAVANHttpClient
             webClient.DefaultRequestHeaders.Add("Cookie", mCookie);
             var content =
                 new UploadStreamContent(param);
-            _ = await webClient.PutAsync(function, content);
+            (await webClient.PutAsync(function, content)).EnsureSuccessStatusCode();
             param.Close();
             webClient.Dispose();
         }
         catch (Exception)
         {
+            throw;
         }
     }
 }
