@@ -242,6 +242,21 @@ public class NodeModelTests
         Assert.Equal(new[] { "System.Int32, mscorlib", "System.Int32, mscorlib" }, copy.Parameters.Select(p => p.Type));
     }
 
+    // A user's edit sets the hash of a new password; a reset needs the old hash.
+    [Fact]
+    public void UserListEditSetsThePasswordHash_AResetNeedsTheOldOne()
+    {
+        var users = new MelviLix.Data.UserList();
+        users.AddUser(new MelviLix.Data.AdminUser());
+        users.EditUser(0, "admin", "secret", MelviLix.Data.UserType.Administrator, "");
+        byte[] hash = users.UserArray[0].PasswordHash;
+
+        Assert.NotNull(hash);
+        Assert.False(users.ResetPassword("admin", new byte[] { 1 }, new byte[] { 2 }));
+        Assert.True(users.ResetPassword("admin", hash, new byte[] { 2 }));
+        Assert.Equal(new byte[] { 2 }, users.UserArray[0].PasswordHash);
+    }
+
     // References resolve, count their usages and follow renames and removals.
     [Fact]
     public void ReferencesResolveCountUsagesAndFollowRenameAndRemoval()

@@ -117,6 +117,10 @@ namespace MelviLix.Data
 
             for (int i = 0; i < mUserArray.Count; i++)
             {
+                if (mUserArray[i].UserName == userName && mUserArray[i].PasswordHash?.SequenceEqual(oldPass) == true)
+                {
+                    index = i;
+                }
             }
 
             if ((index > -1) && (index < mUserArray.Count))
@@ -151,6 +155,13 @@ namespace MelviLix.Data
         {
             AdminUser au = mUserArray[index];
             au.UserName = userName;
+            if (!string.IsNullOrEmpty(password))
+            {
+                using (SHA256 sha = SHA256.Create())
+                {
+                    au.PasswordHash = sha.ComputeHash(System.Text.Encoding.UTF8.GetBytes(password));
+                }
+            }
             au.ImpersonateUser = themeNameRemote;
             au.UserType = ut;
             mUserArray[index] = au;
