@@ -2,6 +2,7 @@ using System.Collections.Concurrent;
 using MelviLix.Helpers;
 using Newtonsoft.Json;
 using System;
+using System.Linq;
 using System.Runtime.Serialization;
 
 [Obsolete("Leftover from binary serialization.")]
@@ -53,7 +54,7 @@ public class TypeNameConverter : SerializationBinder
 
         type = Type.GetType(ConfigurationConverterHelper.ConvertNodeType(typeName+", "+ assemblyName))!;
         
-        if (type == null!)
+        if (type == null! || !IsDataType(type))
         {
             if (ErrorReport == "")
                 ErrorReport = "Error deserializing types: \n";
@@ -63,5 +64,21 @@ public class TypeNameConverter : SerializationBinder
         }
 
         return type;
+    }
+
+    // A file may name the program's and the plugins' own types, but of the framework's only enums and plain
+    // data: no delegate and no serialization holder, which load and run what the file names.
+    private static readonly string[] FrameworkDataNamespaces = { "System", "System.Collections", "System.Collections.Generic", "System.Collections.ObjectModel", "System.Collections.Specialized", "System.Globalization", "System.Drawing", "System.Net", "System.Text" };
+
+    private static bool IsDataType(Type type)
+    {
+        if (type.IsArray)
+            return IsDataType(type.GetElementType());
+        if (type.IsGenericType && !type.GetGenericArguments().All(IsDataType))
+            return false;
+        string assembly = type.Assembly.GetName().Name;
+        if (assembly != "mscorlib" && assembly != "System" && !assembly.StartsWith("System.") && !assembly.StartsWith("Microsoft.") && assembly != "WindowsBase" && !assembly.StartsWith("Presentation"))
+            return true;
+        return type.IsEnum || (Array.IndexOf(FrameworkDataNamespaces, type.Namespace) >= 0 && !typeof(Delegate).IsAssignableFrom(type) && !type.Name.EndsWith("SerializationHolder"));
     }
 }
