@@ -100,7 +100,7 @@ namespace UICommon.Controls
         private void ServerCertificateErrorDetected(object sender, CoreWebView2ServerCertificateErrorDetectedEventArgs e)
         {
             _ = e.ServerCertificate;
-            e.Action = CoreWebView2ServerCertificateErrorAction.AlwaysAllow;
+            e.Action = CoreWebView2ServerCertificateErrorAction.Default;
         }
 
         public void LoadUrl(string url)
